@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using OddsNEnds;
+using static Amoeba.OddsNEnds;
 using System;
 using System.Collections.Generic;
 using static Amoeba.Animations;

@@ -398,15 +398,15 @@ namespace Amoeba
             // these lines join into a grid. The remaining pixels keep the texture's default
             // contents.
             GridTexture = new Texture2D(Game.GraphicsDevice, 64, 64);
-            Microsoft.Xna.Framework.Graphics.Color[] dataG = new Microsoft.Xna.Framework.Graphics.Color[GridTexture.Width * GridTexture.Height];
+            Color[] dataG = new Color[GridTexture.Width * GridTexture.Height];
             for (int i = 0; i < GridTexture.Height; i++)
             {
-                dataG[i * GridTexture.Width] = new Microsoft.Xna.Framework.Graphics.Color(Microsoft.Xna.Framework.Graphics.Color.White, 0.3f);
+                dataG[i * GridTexture.Width] = new Color(Color.White, 0.3f);
             }
             // Starts at 1 because pixel 0 was already set by the column loop above.
             for (int i = 1; i < GridTexture.Width; i++)
             {
-                dataG[i] = new Microsoft.Xna.Framework.Graphics.Color(Microsoft.Xna.Framework.Graphics.Color.White, 0.3f);
+                dataG[i] = new Color(Color.White, 0.3f);
             }
             GridTexture.SetData(dataG);
 
@@ -431,7 +431,7 @@ namespace Amoeba
                 for (int i = 0; i < Goliath.Animation.Length; i++)
                     Goliath.Animation[i] = Game.Content.Load<Texture2D>(@"Amoeba\Amoeba400\" + i);
                 // Each color channel is at least 160/255, which keeps Goliath bright.
-                Goliath.FillColor = new Microsoft.Xna.Framework.Graphics.Color(random.Next(160, 255) / 255.0f, random.Next(160, 255) / 255.0f, random.Next(160, 255) / 255.0f, 1.0f);
+                Goliath.FillColor = new Color(random.Next(160, 255) / 255.0f, random.Next(160, 255) / 255.0f, random.Next(160, 255) / 255.0f, 1.0f);
                 Goliath.Passive = false;
                 Goliath.MaxVelocity = 10000;
                 Goliath.Acceleration = 0.6f;
@@ -1109,8 +1109,8 @@ namespace Amoeba
             }
             else
             {
-                Microsoft.Xna.Framework.Graphics.Color Blue = new Microsoft.Xna.Framework.Graphics.Color(0, 1, 0);
-                Blue = new Microsoft.Xna.Framework.Graphics.Color(random.Next(0, 255) / 255.0f, random.Next(0, 255) / 255.0f, random.Next(0, 255) / 255.0f);
+                Color Blue = new Color(0, 1, 0);
+                Blue = new Color(random.Next(0, 255) / 255.0f, random.Next(0, 255) / 255.0f, random.Next(0, 255) / 255.0f);
                 a = new GeneratedCircle();
                 ((GeneratedCircle)a).Generate(Blue, random, new Rectangle(), this.Game.GraphicsDevice);
             }
@@ -1145,7 +1145,7 @@ namespace Amoeba
             }
             else
             {
-                Microsoft.Xna.Framework.Graphics.Color Blue = new Microsoft.Xna.Framework.Graphics.Color(random.Next(32, 255) / 255.0f, random.Next(32, 255) / 255.0f, random.Next(32, 255) / 255.0f);
+                Color Blue = new Color(random.Next(32, 255) / 255.0f, random.Next(32, 255) / 255.0f, random.Next(32, 255) / 255.0f);
             }
 
             float splinex = random.Next(0, 6283) / 1000.0f;
@@ -1371,10 +1371,10 @@ namespace Amoeba
         public static void LoadEpinephrine(GraphicsDevice g)
         {
             int r = 40;
-            Microsoft.Xna.Framework.Graphics.Color one = Microsoft.Xna.Framework.Graphics.Color.Navy;
-            Microsoft.Xna.Framework.Graphics.Color two = Microsoft.Xna.Framework.Graphics.Color.Green;
+            Color one = Color.Navy;
+            Color two = Color.Green;
             EpinephrineTex = new Texture2D(g, r + 1, r + 1);
-            Microsoft.Xna.Framework.Graphics.Color[] Data = new Microsoft.Xna.Framework.Graphics.Color[EpinephrineTex.Width * EpinephrineTex.Height];
+            Color[] Data = new Color[EpinephrineTex.Width * EpinephrineTex.Height];
             int radius = r / 2;
             OddsNEnds.DualAnswer offset;
             for (int x = -radius; x <= radius; x++)
@@ -1390,7 +1390,7 @@ namespace Amoeba
                     float m = (float)((Math.Cos(Math.PI * 2 * per) + 1) / 2);
                     // Row stride is Height; it works as the width only because the texture is
                     // square.
-                    Data[x + EpinephrineTex.Width / 2 + (y + EpinephrineTex.Height / 2) * EpinephrineTex.Height] = new Microsoft.Xna.Framework.Graphics.Color((one.R * m + two.R * (1 - m)) / 256.0f, (one.G * m + two.G * (1 - m)) / 256.0f, (one.B * m + two.B * (1 - m)) / 256.0f, 1.0f - per);
+                    Data[x + EpinephrineTex.Width / 2 + (y + EpinephrineTex.Height / 2) * EpinephrineTex.Height] = new Color((one.R * m + two.R * (1 - m)) / 256.0f, (one.G * m + two.G * (1 - m)) / 256.0f, (one.B * m + two.B * (1 - m)) / 256.0f, 1.0f - per);
                 }
             }
             EpinephrineTex.SetData(Data);
@@ -1412,12 +1412,12 @@ namespace Amoeba
             // Runs from -n to n-1, so the meter grows symmetrically from the center.
             for (i = -(int)(width * per); i < (int)(width * per); i++)
             {
-                sb.Draw(EpinephrineTex, new Vector2(r.X + r.Width / 2 + i * EpinephrineTex.Width, r.Y + r.Height - 40), Microsoft.Xna.Framework.Graphics.Color.White);
+                sb.Draw(EpinephrineTex, new Vector2(r.X + r.Width / 2 + i * EpinephrineTex.Width, r.Y + r.Height - 40), Color.White);
             }
             sb.Draw(EpinephrineTex, new Vector2(r.X + r.Width / 2 + i * EpinephrineTex.Width, r.Y + r.Height - 40),
-                new Microsoft.Xna.Framework.Graphics.Color(1, 1, 1, width * per - i));
+                new Color(1, 1, 1, width * per - i));
             sb.Draw(EpinephrineTex, new Vector2(r.X + r.Width / 2 - (i + 1) * EpinephrineTex.Width, r.Y + r.Height - 40),
-                new Microsoft.Xna.Framework.Graphics.Color(1, 1, 1, width * per - i));
+                new Color(1, 1, 1, width * per - i));
         }
 
         /// <summary>
@@ -1860,7 +1860,7 @@ namespace Amoeba
 
         public override void Draw(GameTime gameTime)
         {
-            GraphicsDevice.Clear(Microsoft.Xna.Framework.Graphics.Color.Black);
+            GraphicsDevice.Clear(Color.Black);
 
             spriteBatch.Begin();
 
@@ -1963,7 +1963,7 @@ namespace Amoeba
                         ColonyDirection.Draw(spriteBatch);
                     }
 
-                    spriteBatch.DrawString(MessageFont, BaseCircles.Count + "/" + BaseCirclesMax, new Vector2(view.TitleSafeArea.X + 10, view.TitleSafeArea.Y + 10), Microsoft.Xna.Framework.Graphics.Color.White);
+                    spriteBatch.DrawString(MessageFont, BaseCircles.Count + "/" + BaseCirclesMax, new Vector2(view.TitleSafeArea.X + 10, view.TitleSafeArea.Y + 10), Color.White);
                 }
 
                 DrawEpinephrine(spriteBatch);
@@ -1983,12 +1983,12 @@ namespace Amoeba
                 {
                     string s = "Press Start to Continue or Back to Exit to Main Menu";
                     spriteBatch.DrawString(MessageFont, s,
-                        new Vector2(view.Width / 2 - MessageFont.MeasureString(s).X / 2, view.Height / 2 - MessageFont.MeasureString(s).Y / 2), Microsoft.Xna.Framework.Graphics.Color.White);
+                        new Vector2(view.Width / 2 - MessageFont.MeasureString(s).X / 2, view.Height / 2 - MessageFont.MeasureString(s).Y / 2), Color.White);
                 }
                 if (HintFrames > 0)
                 {
                     spriteBatch.DrawString(MessageFont, Hint, new Vector2(view.Width / 2 - MessageFont.MeasureString(Hint).X / 2, view.TitleSafeArea.Y + 10),
-                        new Microsoft.Xna.Framework.Graphics.Color(Microsoft.Xna.Framework.Graphics.Color.White,
+                        new Color(Color.White,
                         (float)Math.Abs((Math.Sin(Frame / 12.0f)))));
                 }
 
@@ -2047,14 +2047,14 @@ namespace Amoeba
                     string LoadingText = "Loading...";
                     spriteBatch.DrawString(MessageFont, LoadingText,
                     new Vector2(view.Width / 2 - MessageFont.MeasureString(LoadingText).X / 2, view.Height / 2 - MessageFont.MeasureString(LoadingText).Y / 2),
-                    Microsoft.Xna.Framework.Graphics.Color.White);
+                    Color.White);
                 }
                 if (!Loading)
                 {
                     string LoadingText = "Press Start";
                     spriteBatch.DrawString(MessageFont, LoadingText,
                     new Vector2(view.Width / 2 - MessageFont.MeasureString(LoadingText).X / 2, view.Height / 2 - MessageFont.MeasureString(LoadingText).Y / 2),
-                    Microsoft.Xna.Framework.Graphics.Color.White);
+                    Color.White);
                 }
 
                 List<string> Lines = new List<string>();
@@ -2077,7 +2077,7 @@ namespace Amoeba
                     }
                     for (int i = 0; i < Lines.Count; i++)
                     {
-                        spriteBatch.DrawString(MessageFont, Lines[i], new Vector2(view.TitleSafeArea.X, view.TitleSafeArea.Y + MessageFont.MeasureString("Ay").Y * i), Microsoft.Xna.Framework.Graphics.Color.Cyan);
+                        spriteBatch.DrawString(MessageFont, Lines[i], new Vector2(view.TitleSafeArea.X, view.TitleSafeArea.Y + MessageFont.MeasureString("Ay").Y * i), Color.Cyan);
                     }
                     #endregion
                 }

@@ -138,7 +138,7 @@ namespace Amoeba
             vertices[3].TextureCoordinate = new Vector2(1, 1);
             vertices[3].Color = color;
             // One vertex declaration per ball, created against the device that owns the texture.
-            VD = new VertexDeclaration(graphics, VertexPositionColorTexture.VertexElements);
+            VD = VertexPositionColorTexture.VertexDeclaration;
             Radius = radius;
         }
         public Ball(Vector3 position, Color c, Texture2D ball, Effect e)
@@ -166,7 +166,7 @@ namespace Amoeba
             vertices[3].Position = new Vector3(position.X + BallSize, Position.Y + BallSize, Position.Z);
             vertices[3].TextureCoordinate = new Vector2(1, 1);
             vertices[3].Color = color;
-            VD = new VertexDeclaration(graphics, VertexPositionColorTexture.VertexElements);
+            VD = VertexPositionColorTexture.VertexDeclaration;
             // Radius comes from the given position's distance to the origin, so setting Angle
             // afterwards keeps the ball on that same circle.
             Radius = new Vector2(position.X, position.Y).Length();

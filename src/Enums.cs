@@ -10,4 +10,8 @@ namespace Amoeba
     public enum ButtonCommand { None, AorStart, BorBack }
     public enum Difficulty { Easy, Normal, Hard }
     public enum GameMode {Splitting, Halving, Survive, Grow, SplitAndPopulate }
+    /// <summary>
+    /// Stage numbers compared with Animations.Stage.
+    /// </summary>
+    public static class GameStage { public const int PursueAndDestroy = 7; }
 }

@@ -100,7 +100,7 @@ namespace Amoeba
                         {
                             if (Animations.Mode == GameMode.Halving && Player)
                                 Halving = true;
-                            else if (Animations.Mode == GameMode.Split && Player)
+                            else if (Animations.Mode == GameMode.Splitting && Player)
                                 Splitting = true;
                         }
                     }

@@ -2,7 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using OddsNEnds;
+using static Amoeba.OddsNEnds;
 
 namespace Amoeba
 {

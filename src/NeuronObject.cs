@@ -1,6 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using OddsNEnds;
+using static Amoeba.OddsNEnds;
 
 namespace Amoeba
 {

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
@@ -13,7 +12,7 @@ using System.IO;
 
 namespace Amoeba
 {
-    public struct OddsNEnds // (F) a bunch of functions i couldve fit in other files; didnt have time to do that, so im sorry
+    public partial struct OddsNEnds // (F) a bunch of functions i couldve fit in other files; didnt have time to do that, so im sorry
     {
         /// <summary>
         /// Checks both sprites' axis-aligned bounds first, then tests opaque pixels. Each

@@ -562,7 +562,7 @@ namespace Amoeba
                                 GeneratedAmoeba Amoeba =
                                     new GeneratedAmoeba(new Vector2((float)random.Next(view.TitleSafeArea.X + LeftTurret.BaseRect.Width / 2, view.TitleSafeArea.X + view.TitleSafeArea.Width - RightTurret.BaseRect.Width / 2), -100),
                                         random.Next(), Game.GraphicsDevice, 30, Game.Content);
-                                Amoeba.GenerateComplexAmoebaTakeTwo(Amoeba.graphics, 30);
+                                Amoeba.GenerateComplexAmoebaTakeTwo(Amoeba.graphics, 30, null, true);
                                 // Keeps new amoebas at size 20 or more.
                                 if (Amoeba.Size < 20)
                                     Amoeba.Size = 20;

@@ -575,9 +575,9 @@ namespace Amoeba
         private void LoadBlurs()
         {
             Thread.CurrentThread.SetProcessorAffinity(new int[] { 3 });
-            PreBlurTarget = new RenderTarget2D(Game.GraphicsDevice, view.Width, view.Height, 1, Game.GraphicsDevice.PresentationParameters.BackBufferFormat);
-            BlurTarget1 = new RenderTarget2D(Game.GraphicsDevice, view.Width / 4, view.Height / 4, 1, Game.GraphicsDevice.PresentationParameters.BackBufferFormat);
-            BlurTarget2 = new RenderTarget2D(Game.GraphicsDevice, view.Width / 4, view.Height / 4, 1, Game.GraphicsDevice.PresentationParameters.BackBufferFormat);
+            PreBlurTarget = new RenderTarget2D(Game.GraphicsDevice, view.Width, view.Height, false, Game.GraphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.None);
+            BlurTarget1 = new RenderTarget2D(Game.GraphicsDevice, view.Width / 4, view.Height / 4, false, Game.GraphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.None);
+            BlurTarget2 = new RenderTarget2D(Game.GraphicsDevice, view.Width / 4, view.Height / 4, false, Game.GraphicsDevice.PresentationParameters.BackBufferFormat, DepthFormat.None);
         }
         /// <summary>
         /// Creates one throwaway instance of each pickup type only when its shared static texture
