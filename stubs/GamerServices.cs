@@ -3,18 +3,32 @@
 // local disk, and the marketplace licence answers unpaid (trial).
 using System;
 using System.Threading;
+using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 
 namespace Microsoft.Xna.Framework.GamerServices
 {
     /// <summary>
-    /// The component that runs the gamer services; the game adds it first.
+    /// The component that runs the gamer services; the game adds it first, so it also runs the
+    /// controller stand-in (VirtualGamePad) before the screens read the pad.
     /// </summary>
     public class GamerServicesComponent : GameComponent
     {
         public GamerServicesComponent(Game game)
             : base(game)
         {
+        }
+
+        public override void Initialize()
+        {
+            VirtualGamePad.Attach();
+            base.Initialize();
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            VirtualGamePad.Update(Keyboard.GetState());
+            base.Update(gameTime);
         }
     }
 
