@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
@@ -62,6 +64,51 @@ namespace Amoeba.Tests
                 game.RunOneFrame();
                 pending.Invoke(null, null);
             }
+        }
+
+        /// <summary>
+        /// Starts Game1 on an empty data folder, with progress up to the given stage saved (none
+        /// for 0), and steps it to the title screen.
+        /// </summary>
+        public static Game1 ToTitle(int unlockedStages)
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
+            if (unlockedStages > 0)
+            {
+                Player saved = new Player(new Random(1));
+                saved.UnlockedStages = unlockedStages;
+                OddsNEnds.SaveData(Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, null, null)), typeof(Player), saved, "Amoeba");
+            }
+            Game1 game = new Game1();
+            Frames(game, 230);
+            return game;
+        }
+
+        /// <summary>
+        /// Picks the stage from the title menu as a player does: Start, then A on the stage (the
+        /// cursor starts on the highest unlocked one), then A on Easy. Stages past Viral need the
+        /// full version, which the test buys here.
+        /// </summary>
+        public static Game1 PickStage(int stage)
+        {
+            Guide.SimulateTrialMode = stage <= 2;
+            Game1 game = ToTitle(stage);
+            Press(game, Buttons.Start);
+            Frames(game, 3);
+            Press(game, Buttons.A);
+            if (stage != 7)
+                Press(game, Buttons.A);
+            return game;
+        }
+
+        /// <summary>
+        /// Steps the game until the condition holds, at most the given number of frames.
+        /// </summary>
+        public static void FramesUntil(Game game, Func<bool> condition, int most)
+        {
+            for (int i = 0; i < most && !condition(); i++)
+                Frames(game, 1);
+            Assert.True(condition());
         }
 
         /// <summary>

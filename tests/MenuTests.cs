@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
@@ -11,30 +10,12 @@ namespace Amoeba.Tests
 {
     public class MenuTests
     {
-        /// <summary>
-        /// Starts Game1 on an empty data folder, with the given progress saved, and steps it to the
-        /// title screen.
-        /// </summary>
-        static Game1 ToTitle(int unlockedStages)
-        {
-            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
-            if (unlockedStages > 0)
-            {
-                Player saved = new Player(new Random(1));
-                saved.UnlockedStages = unlockedStages;
-                OddsNEnds.SaveData(Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, null, null)), typeof(Player), saved, "Amoeba");
-            }
-            Game1 game = new Game1();
-            GameThread.Frames(game, 230);
-            return game;
-        }
-
         [Fact]
         public void StartThenAOnGrowthThenAOnDifficultyStartsStageOne()
         {
             GameThread.Run(() =>
             {
-                using (Game1 game = ToTitle(0))
+                using (Game1 game = GameThread.ToTitle(0))
                 {
                     GameThread.Press(game, Buttons.Start);
                     GameThread.Frames(game, 3);
@@ -47,9 +28,7 @@ namespace Amoeba.Tests
                     // Lets the stage's loader thread finish before the game goes.
                     FieldInfo loading = typeof(AmoebaStage).GetField("Loading", BindingFlags.NonPublic | BindingFlags.Instance);
                     AmoebaStage stage = game.Components.OfType<AmoebaStage>().Single();
-                    int frames = 0;
-                    while ((bool)loading.GetValue(stage) && frames++ < 3000)
-                        GameThread.Frames(game, 1);
+                    GameThread.FramesUntil(game, () => !(bool)loading.GetValue(stage), 3000);
                 }
             });
         }
@@ -60,7 +39,7 @@ namespace Amoeba.Tests
             GameThread.Run(() =>
             {
                 Guide.SimulateTrialMode = true;
-                using (Game1 game = ToTitle(3))
+                using (Game1 game = GameThread.ToTitle(3))
                 {
                     GameThread.Press(game, Buttons.Start);
                     GameThread.Frames(game, 3);
