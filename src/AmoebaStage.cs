@@ -1060,27 +1060,32 @@ namespace Amoeba
         {
             while (!done)
             {
+                // New ones are made outside the locks: making a texture waits for the game
+                // thread, which may be waiting on the same lock to draw.
                 if (Poisons.Count < PoisonCount)
                 {
+                    PoisonCircle p = (PoisonCircle)GenerateCircle(typeof(PoisonCircle));
                     lock (Poisons)
                     {
-                        Poisons.Add((PoisonCircle)GenerateCircle(typeof(PoisonCircle)));
+                        Poisons.Add(p);
                     }
                 }
                 if (GCircles.Count < CircleCount)
                 {
+                    GeneratedCircle c = (GeneratedCircle)GenerateCircle(typeof(GeneratedCircle));
                     lock (GCircles)
                     {
-                        GCircles.Add((GeneratedCircle)GenerateCircle(typeof(GeneratedCircle)));
+                        GCircles.Add(c);
                     }
                 }
                 if (Others.Count < AmoebaCount && Goliath == null)
                 {
                     int i = random.Next(0, 100);
                     int j = random.Next();
+                    GeneratedAmoeba a = GenerateAmoeba(j);
                     lock (Others)
                     {
-                        Others.Add(GenerateAmoeba(j));
+                        Others.Add(a);
                     }
                 }
                 Thread.Sleep(40);

@@ -219,6 +219,7 @@ namespace Amoeba
                             }
                         }
                         Texture.SetData(colors);
+                        OddsNEnds.Pixels.AddOrUpdate(Texture, colors);
                         Animations.FillCirc[Arr] = Texture;
                     }
                     else
@@ -252,6 +253,7 @@ namespace Amoeba
 
                         }
                         Texture.SetData(colors);
+                        OddsNEnds.Pixels.AddOrUpdate(Texture, colors);
                         Animations.OpenCirc[Arr] = Texture;
                     }
                     else

@@ -1110,6 +1110,7 @@ namespace Amoeba
                             }
                         }
                         t.SetData(colors);
+                        OddsNEnds.Pixels.AddOrUpdate(t, colors);
                         tempanimations[i] = t;
                         Animations.Textures[(int)((size / 20) - 1), i] = tempanimations[i];
                     }

@@ -9,6 +9,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 using System.Xml.Serialization;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 namespace Amoeba
 {
@@ -72,10 +73,8 @@ namespace Amoeba
             // overlap.
             if (newRectA.Intersects(newRectB))
             {
-                Color[] bitsB = new Color[SpriteB.Width * SpriteB.Height];
-                SpriteB.GetData(bitsB);
-                Color[] bitsA = new Color[SpriteA.Width * SpriteA.Height];
-                SpriteA.GetData(bitsA);
+                Color[] bitsB = GetPixels(SpriteB);
+                Color[] bitsA = GetPixels(SpriteA);
                 // Maps B's texel coordinates into A's texel space; stepping by stepX and stepY
                 // walks B's rows without a full transform per pixel.
                 Matrix mat = TransformB * Matrix.Invert(TransformA);
@@ -114,6 +113,23 @@ namespace Amoeba
             }
             else
                 return false;
+        }
+
+        /// <summary>
+        /// Pixel data of the sprites that collide, kept when they are made, since the collision
+        /// threads may not read a texture back from the device while the game thread waits on
+        /// their locks.
+        /// </summary>
+        public static readonly ConditionalWeakTable<Texture2D, Color[]> Pixels = new ConditionalWeakTable<Texture2D, Color[]>();
+
+        static Color[] GetPixels(Texture2D sprite)
+        {
+            return Pixels.GetValue(sprite, t =>
+            {
+                Color[] bits = new Color[t.Width * t.Height];
+                t.GetData(bits);
+                return bits;
+            });
         }
 
         /// <summary>

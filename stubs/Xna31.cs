@@ -1,6 +1,7 @@
 // XNA 3.1 members that MonoGame (XNA 4.0's API) lacks, as extension members that hand on to
 // MonoGame, so the game's calls stay as they were written.
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 
@@ -29,6 +30,8 @@ namespace Microsoft.Xna.Framework.Graphics
         private readonly GraphicsDevice device;
         private bool alphaBlendEnable;
         private Blend sourceBlend = Blend.One, destinationBlend = Blend.Zero;
+        // One state a pair of blend factors: each new BlendState is a device resource.
+        private readonly Dictionary<(Blend, Blend), BlendState> blendStates = new Dictionary<(Blend, Blend), BlendState>();
 
         internal RenderState(GraphicsDevice device)
         {
@@ -62,13 +65,18 @@ namespace Microsoft.Xna.Framework.Graphics
                 device.BlendState = BlendState.Opaque;
                 return;
             }
-            device.BlendState = new BlendState
+            if (!blendStates.TryGetValue((sourceBlend, destinationBlend), out BlendState blend))
             {
-                ColorSourceBlend = sourceBlend,
-                AlphaSourceBlend = sourceBlend,
-                ColorDestinationBlend = destinationBlend,
-                AlphaDestinationBlend = destinationBlend
-            };
+                blend = new BlendState
+                {
+                    ColorSourceBlend = sourceBlend,
+                    AlphaSourceBlend = sourceBlend,
+                    ColorDestinationBlend = destinationBlend,
+                    AlphaDestinationBlend = destinationBlend
+                };
+                blendStates.Add((sourceBlend, destinationBlend), blend);
+            }
+            device.BlendState = blend;
         }
     }
 

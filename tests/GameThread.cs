@@ -8,6 +8,7 @@ using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Storage;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -55,8 +56,8 @@ namespace Amoeba.Tests
         /// </summary>
         public static void Frames(Game game, int count)
         {
-            object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
-            MethodInfo events = platform.GetType().GetMethod("SdlRunLoop", BindingFlags.NonPublic | BindingFlags.Instance);
+            object platform = typeof(Game).GetField("Platform", Private).GetValue(game);
+            MethodInfo events = platform.GetType().GetMethod("SdlRunLoop", Private);
             MethodInfo pending = typeof(Game).Assembly.GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.NonPublic | BindingFlags.Static);
             for (int i = 0; i < count; i++)
             {
@@ -67,38 +68,106 @@ namespace Amoeba.Tests
         }
 
         /// <summary>
-        /// Starts Game1 on an empty data folder, with progress up to the given stage saved (none
-        /// for 0), and steps it to the title screen.
+        /// Starts Game1 on an empty data folder, with the given progress saved (none for null),
+        /// and steps it to the title screen.
         /// </summary>
-        public static Game1 ToTitle(int unlockedStages)
+        public static Game1 ToTitle(Player? saved)
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
-            if (unlockedStages > 0)
-            {
-                Player saved = new Player(new Random(1));
-                saved.UnlockedStages = unlockedStages;
-                OddsNEnds.SaveData(Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, null, null)), typeof(Player), saved, "Amoeba");
-            }
+            if (saved != null)
+                OddsNEnds.SaveData(Storage(), typeof(Player), saved.Value, "Amoeba");
             Game1 game = new Game1();
             Frames(game, 230);
             return game;
         }
 
+        public static Game1 ToTitle(int unlockedStages)
+        {
+            Player saved = new Player(new Random(1));
+            saved.UnlockedStages = unlockedStages;
+            return ToTitle(unlockedStages > 0 ? saved : (Player?)null);
+        }
+
         /// <summary>
-        /// Picks the stage from the title menu as a player does: Start, then A on the stage (the
-        /// cursor starts on the highest unlocked one), then A on Easy. Stages past Viral need the
-        /// full version, which the test buys here.
+        /// The progress saved on the local storage device, or null.
         /// </summary>
-        public static Game1 PickStage(int stage)
+        public static Player? Saved()
+        {
+            StorageDevice storage = null;
+            return (Player?)OddsNEnds.LoadData(Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, null, null), ref storage, typeof(Player), "Amoeba");
+        }
+
+        static StorageDevice Storage()
+        {
+            return Guide.EndShowStorageDeviceSelector(Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, null, null));
+        }
+
+        /// <summary>
+        /// Picks the stage from the title menu as a player does: Start, the stick left from the
+        /// highest unlocked stage to this one, A, the stick right to the difficulty, A (the Army
+        /// stage has no difficulty choice). Without saved progress, the stage is the highest
+        /// unlocked, with its Hard unlocked when that is the difficulty. Stages past Viral need
+        /// the full version, which the test buys here.
+        /// </summary>
+        public static Game1 PickStage(int stage, Difficulty difficulty = Difficulty.Easy, Player? saved = null)
         {
             Guide.SimulateTrialMode = stage <= 2;
-            Game1 game = ToTitle(stage);
+            Player progress = saved ?? new Player(new Random(1));
+            if (saved == null)
+            {
+                progress.UnlockedStages = stage;
+                progress.UnlockedHard[stage] = difficulty == Difficulty.Hard;
+            }
+            Game1 game = ToTitle(progress);
             Press(game, Buttons.Start);
             Frames(game, 3);
+            for (int i = stage; i < progress.UnlockedStages; i++)
+                Tilt(game, new Vector2(-1, 0));
             Press(game, Buttons.A);
             if (stage != 7)
+            {
+                for (int i = 0; i < (int)difficulty; i++)
+                    Tilt(game, new Vector2(1, 0));
                 Press(game, Buttons.A);
+            }
             return game;
+        }
+
+        /// <summary>
+        /// Tilts the left stick long enough to start one slide of the menu, then waits for the
+        /// slide to end.
+        /// </summary>
+        static void Tilt(Game game, Vector2 direction)
+        {
+            VirtualGamePad.SetThumbSticks(direction, Vector2.Zero);
+            Frames(game, 2);
+            VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
+            Frames(game, 18);
+        }
+
+        /// <summary>
+        /// Steps the game until the stage on screen has finished loading, and returns it.
+        /// </summary>
+        public static GameComponent Loaded(Game game)
+        {
+            GameComponent stage = game.Components.OfType<GameComponent>().Single(c => c.GetType().GetField("Loading", Private) != null);
+            FramesUntil(game, () => !Field<bool>(stage, "Loading"), 3000);
+            return stage;
+        }
+
+        const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance;
+
+        /// <summary>
+        /// A private field of the game's own code, read as the test needs it.
+        /// </summary>
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, Private).GetValue(owner);
+        }
+
+        public static void SetField(object owner, string name, object value)
+        {
+            owner.GetType().GetField(name, Private).SetValue(owner, value);
         }
 
         /// <summary>

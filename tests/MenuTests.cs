@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
@@ -26,9 +25,7 @@ namespace Amoeba.Tests
                     Assert.Empty(game.Components.OfType<StartUpScreen>());
                     Assert.Equal(1, Animations.Stage);
                     // Lets the stage's loader thread finish before the game goes.
-                    FieldInfo loading = typeof(AmoebaStage).GetField("Loading", BindingFlags.NonPublic | BindingFlags.Instance);
-                    AmoebaStage stage = game.Components.OfType<AmoebaStage>().Single();
-                    GameThread.FramesUntil(game, () => !(bool)loading.GetValue(stage), 3000);
+                    GameThread.Loaded(game);
                 }
             });
         }
@@ -46,8 +43,7 @@ namespace Amoeba.Tests
                     // The cursor starts on the highest unlocked stage, Split.
                     GameThread.Press(game, Buttons.A);
                     StartUpScreen title = game.Components.OfType<StartUpScreen>().Single();
-                    AmoebaForm notice = (AmoebaForm)typeof(StartUpScreen).GetField("frmTrial", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(title);
-                    Assert.True(notice.Visible);
+                    Assert.True(GameThread.Field<AmoebaForm>(title, "frmTrial").Visible);
                     Assert.Empty(game.Components.OfType<AmoebaStage>());
                 }
             });

@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Amoeba.Tests
+{
+    public class AmoebaStageTests
+    {
+        /// <summary>
+        /// Waits for the stage's loader and starts it with Start; A closes a lesson that opens
+        /// at once (on Hard they stay shut).
+        /// </summary>
+        static AmoebaStage Play(Game1 game)
+        {
+            AmoebaStage stage = (AmoebaStage)GameThread.Loaded(game);
+            GameThread.Press(game, Buttons.Start);
+            GameThread.Frames(game, 30);
+            if (Animations.gameMenu == GameMenu.Paused)
+                GameThread.Press(game, Buttons.A);
+            GameThread.FramesUntil(game, () => Animations.gameMenu == GameMenu.Playing, 60);
+            return stage;
+        }
+
+        [Fact]
+        public void GrowthLoadsMovesWithTheStickPausesAndGoesBackToTheTitle()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(1, Difficulty.Hard))
+                {
+                    AmoebaStage stage = Play(game);
+                    AmoebaCluster you = GameThread.Field<AmoebaCluster>(stage, "You");
+                    Vector2 start = you.Position;
+                    VirtualGamePad.SetThumbSticks(new Vector2(1, 0), Vector2.Zero);
+                    GameThread.Frames(game, 15);
+                    VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
+                    Assert.True(you.Position.X > start.X);
+
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(GameMenu.Paused, Animations.gameMenu);
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+                    GameThread.Press(game, Buttons.Start);
+                    GameThread.Press(game, Buttons.Back);
+                    Assert.Empty(game.Components.OfType<AmoebaStage>());
+                    StartUpScreen title = game.Components.OfType<StartUpScreen>().Single();
+                    Assert.Equal(0, Animations.Stage);
+                    // The title goes on: Start brings the stage buttons back.
+                    GameThread.Press(game, Buttons.Start);
+                    GameThread.Frames(game, 3);
+                    Assert.True(GameThread.Field<bool>(title, "ShowButtons"));
+                }
+            });
+        }
+
+        [Fact]
+        public void SplitIsWonWithEnoughAmoebasAndOnHardGoesToTheTitleWhenTheNextHardIsLocked()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(3, Difficulty.Hard))
+                {
+                    AmoebaStage stage = Play(game);
+                    AmoebaCluster you = GameThread.Field<AmoebaCluster>(stage, "You");
+                    // Hard asks for eight amoebas.
+                    for (int i = 1; i < 7; i++)
+                        you.Amoebas.Add(you.Amoebas[0]);
+                    GameThread.Frames(game, 3);
+                    Assert.Single(game.Components.OfType<AmoebaStage>());
+                    you.Amoebas.Add(you.Amoebas[0]);
+                    GameThread.FramesUntil(game, () => game.Components.OfType<StartUpScreen>().Any(), 10);
+                    Assert.Empty(game.Components.OfType<AmoebaStage>());
+                    Assert.Empty(game.Components.OfType<NeuronStage>());
+                    Player saved = GameThread.Saved().Value;
+                    Assert.Equal(4, saved.UnlockedStages);
+                    Assert.Equal((int)Difficulty.Hard + 1, saved.CompletedDifficulties[3]);
+                }
+            });
+        }
+
+        [Fact]
+        public void ColonialIsWonWithTheWallBuiltAndAReplayNeitherLowersTheRecordNorTheUnlocks()
+        {
+            GameThread.Run(() =>
+            {
+                Player progress = new Player(new Random(1));
+                progress.UnlockedStages = 7;
+                progress.CompletedDifficulties[5] = (int)Difficulty.Normal + 1;
+                using (Game1 game = GameThread.PickStage(5, Difficulty.Easy, progress))
+                {
+                    AmoebaStage stage = Play(game);
+                    List<Circle> wall = GameThread.Field<List<Circle>>(stage, "BaseCircles");
+                    GeneratedCircle circle = GameThread.Field<List<GeneratedCircle>>(stage, "GCircles")[0];
+                    // Easy asks for 300 circles in the wall.
+                    while (wall.Count < 300)
+                        wall.Add(circle);
+                    GameThread.FramesUntil(game, () => game.Components.OfType<TurretStage>().Any(), 10);
+                    Assert.Empty(game.Components.OfType<AmoebaStage>());
+                    Player saved = GameThread.Saved().Value;
+                    Assert.Equal(7, saved.UnlockedStages);
+                    Assert.Equal((int)Difficulty.Normal + 1, saved.CompletedDifficulties[5]);
+                    Assert.False(saved.UnlockedHard[5]);
+                    GameThread.Loaded(game);
+                }
+            });
+        }
+    }
+}
