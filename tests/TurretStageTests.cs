@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Amoeba.Tests
+{
+    public class TurretStageTests
+    {
+        /// <summary>
+        /// Waits for the stage's loader and starts it with Start (on Hard no lesson opens).
+        /// </summary>
+        static TurretStage Play(Game1 game)
+        {
+            TurretStage stage = (TurretStage)GameThread.Loaded(game);
+            GameThread.Press(game, Buttons.Start);
+            Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+            return stage;
+        }
+
+        /// <summary>
+        /// Ends the wave as shooting its last amoeba does: all of them spawned, none left.
+        /// </summary>
+        static void ClearWave(Game1 game, TurretStage stage)
+        {
+            GameThread.SetField(stage, "AmoebaCount", stage.TurretAmoebaAmount);
+            GameThread.Field<List<GeneratedAmoeba>>(stage, "Amoebas").Clear();
+            GameThread.Frames(game, 2);
+        }
+
+        [Fact]
+        public void DefensiveAimsAndFiresWithTheSticksAndTriggersPausesAndGoesBackToTheTitle()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(6, Difficulty.Hard))
+                {
+                    TurretStage stage = Play(game);
+                    GeneratedTurret left = GameThread.Field<GeneratedTurret>(stage, "LeftTurret");
+                    GeneratedTurret right = GameThread.Field<GeneratedTurret>(stage, "RightTurret");
+                    List<PoisonCircle> shots = GameThread.Field<List<PoisonCircle>>(stage, "PCircs");
+                    // Up and right for the left turret, up and left for the right one.
+                    VirtualGamePad.SetThumbSticks(new Vector2(1, 1), new Vector2(-1, 1));
+                    VirtualGamePad.SetTriggers(1, 1);
+                    GameThread.Frames(game, 10);
+                    VirtualGamePad.SetTriggers(0, 0);
+                    VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
+                    Assert.Equal(MathHelper.PiOver4, left.Rotation, 3);
+                    Assert.Equal(MathHelper.TwoPi - MathHelper.PiOver4, right.Rotation, 3);
+                    Assert.Contains(shots, p => p.velocity.X > 0 && p.velocity.Y < 0);
+                    Assert.Contains(shots, p => p.velocity.X < 0 && p.velocity.Y < 0);
+
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(GameMenu.Paused, Animations.gameMenu);
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+                    GameThread.Press(game, Buttons.Start);
+                    GameThread.Press(game, Buttons.Back);
+                    Assert.Empty(game.Components.OfType<TurretStage>());
+                    StartUpScreen title = game.Components.OfType<StartUpScreen>().Single();
+                    Assert.Equal(0, Animations.Stage);
+                    // The title goes on: Start brings the stage buttons back.
+                    GameThread.Press(game, Buttons.Start);
+                    GameThread.Frames(game, 3);
+                    Assert.True(GameThread.Field<bool>(title, "ShowButtons"));
+                }
+            });
+        }
+
+        [Fact]
+        public void DefensiveWavesEndInTheUpgradeMenuAndTheFourthGoesOnToArmy()
+        {
+            GameThread.Run(() =>
+            {
+                Player progress = new Player(new Random(1));
+                progress.UnlockedStages = 7;
+                progress.UnlockedHard[6] = progress.UnlockedHard[7] = true;
+                using (Game1 game = GameThread.PickStage(6, Difficulty.Hard, progress))
+                {
+                    TurretStage stage = Play(game);
+                    ClearWave(game, stage);
+                    Assert.Equal(2, stage.TurretWave);
+                    Assert.True(GameThread.Field<bool>(stage, "WaveComplete"));
+                    // A accepts only a chosen upgrade; X chooses firing power, B a poison layer.
+                    GameThread.Press(game, Buttons.A);
+                    Assert.True(GameThread.Field<bool>(stage, "WaveComplete"));
+                    GameThread.Press(game, Buttons.X);
+                    GameThread.Press(game, Buttons.A);
+                    Assert.False(GameThread.Field<bool>(stage, "WaveComplete"));
+                    Assert.Equal(8, stage.TurretShootingPower);
+                    ClearWave(game, stage);
+                    GameThread.Press(game, Buttons.B);
+                    GameThread.Press(game, Buttons.A);
+                    Assert.NotEmpty(GameThread.Field<List<PoisonCircle>>(stage, "PLayer"));
+                    ClearWave(game, stage);
+                    GameThread.Press(game, Buttons.Y);
+                    GameThread.Press(game, Buttons.A);
+                    Assert.Equal(40, stage.TurretOverheatAmount);
+                    Assert.Single(game.Components.OfType<TurretStage>());
+
+                    // Clearing the fourth wave wins the stage.
+                    ClearWave(game, stage);
+                    Assert.Empty(game.Components.OfType<TurretStage>());
+                    Assert.Single(game.Components.OfType<FinalStage>());
+                    Assert.Equal(7, Animations.Stage);
+                    Player saved = GameThread.Saved().Value;
+                    Assert.Equal(7, saved.UnlockedStages);
+                    Assert.Equal((int)Difficulty.Hard + 1, saved.CompletedDifficulties[6]);
+                    GameThread.Loaded(game);
+                }
+            });
+        }
+
+        [Fact]
+        public void DefensiveIsLostWhenTheColonyIsEatenAndStartPlaysItAgain()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(6, Difficulty.Hard))
+                {
+                    TurretStage stage = Play(game);
+                    ClearWave(game, stage);
+                    GameThread.Press(game, Buttons.X);
+                    GameThread.Press(game, Buttons.A);
+                    // The stage is lost only when the last circle of the colony is eaten.
+                    stage.bkg.Circs.RemoveRange(1, stage.bkg.Circs.Count - 1);
+                    GameThread.Frames(game, 3);
+                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+                    stage.bkg.Circs.Clear();
+                    GameThread.Frames(game, 30);
+                    Assert.Equal(GameMenu.GameOver, Animations.gameMenu);
+                    Assert.True(GameThread.Field<AmoebaForm>(stage, "frmGameOver").Visible);
+                    // Start plays the stage again from its first wave, without the upgrades bought.
+                    GameThread.Press(game, Buttons.Start);
+                    GameThread.Frames(game, 30);
+                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+                    Assert.NotEmpty(stage.bkg.Circs);
+                    Assert.Equal(1, stage.TurretWave);
+                    Assert.Equal(5, stage.TurretShootingPower);
+                }
+            });
+        }
+    }
+}
