@@ -495,6 +495,7 @@ namespace Amoeba
                                                 Photon p = new Photon(random.Next(), Game.GraphicsDevice);
                                                 p.Position = Amoebas[i].Position;
                                                 p.Velocity = Amoebas[i].velocity * 2;
+                                                Photons.Add(p);
 
                                                 Amoebas.Remove(Amoebas[i]);
                                                 i--;
@@ -520,6 +521,7 @@ namespace Amoeba
                                                 Photon p = new Photon(random.Next(), Game.GraphicsDevice);
                                                 p.Position = Amoebas[i].Position;
                                                 p.Velocity = Amoebas[i].velocity;
+                                                Photons.Add(p);
 
                                                 Amoebas.Remove(Amoebas[i]);
                                                 i--;

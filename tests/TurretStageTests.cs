@@ -53,6 +53,18 @@ namespace Amoeba.Tests
                     Assert.Contains(shots, p => p.velocity.X > 0 && p.velocity.Y < 0);
                     Assert.Contains(shots, p => p.velocity.X < 0 && p.velocity.Y < 0);
 
+                    // A shot that finishes an amoeba leaves a photon, credited to the player once
+                    // it has fallen off the screen.
+                    GeneratedAmoeba amoeba = GameThread.Field<List<GeneratedAmoeba>>(stage, "Amoebas")[0];
+                    amoeba.Circles.Clear();
+                    amoeba.Size = 4;
+                    amoeba.Position = new Vector2(640, 690);
+                    shots[0].velocity = Vector2.Zero;
+                    shots[0].Position = amoeba.Position + amoeba.velocity;
+                    GameThread.Frames(game, 1);
+                    Assert.Single(GameThread.Field<List<Photon>>(stage, "Photons"));
+                    GameThread.FramesUntil(game, () => stage.player.CondensedLightPhotons == 1, 100);
+
                     GameThread.Press(game, Buttons.Start);
                     Assert.Equal(GameMenu.Paused, Animations.gameMenu);
                     GameThread.Press(game, Buttons.Start);
