@@ -105,7 +105,7 @@ namespace Amoeba
                     float width = ((float)size * MathHelper.Pi);
                     int x = 0;
                     OddsNEnds.DualAnswer y = new OddsNEnds.DualAnswer();
-                    float radius = (float)Math.Cos(rot * Waves) * rad + (size / 2 - rad);
+                    float radius = (float)Math.Cos(rot * Waves) * rad + (size / 2 - 1 - rad);
                     // The outline is four pixels thick, drawn one radius step inward each time.
                     for (int circles = 0; circles < 4; circles++)
                     {
