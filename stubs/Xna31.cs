@@ -29,6 +29,7 @@ namespace Microsoft.Xna.Framework.Graphics
         private readonly GraphicsDevice device;
         private bool alphaBlendEnable;
         private Blend sourceBlend = Blend.One, destinationBlend = Blend.Zero;
+        private readonly System.Collections.Generic.Dictionary<(Blend, Blend), BlendState> blendStates = new();
 
         internal RenderState(GraphicsDevice device)
         {
@@ -62,13 +63,16 @@ namespace Microsoft.Xna.Framework.Graphics
                 device.BlendState = BlendState.Opaque;
                 return;
             }
-            device.BlendState = new BlendState
-            {
-                ColorSourceBlend = sourceBlend,
-                AlphaSourceBlend = sourceBlend,
-                ColorDestinationBlend = destinationBlend,
-                AlphaDestinationBlend = destinationBlend
-            };
+            // One BlendState per pair, made once: the device keeps every one made.
+            if (!blendStates.TryGetValue((sourceBlend, destinationBlend), out BlendState blend))
+                blendStates[(sourceBlend, destinationBlend)] = blend = new BlendState
+                {
+                    ColorSourceBlend = sourceBlend,
+                    AlphaSourceBlend = sourceBlend,
+                    ColorDestinationBlend = destinationBlend,
+                    AlphaDestinationBlend = destinationBlend
+                };
+            device.BlendState = blend;
         }
     }
 
