@@ -1,0 +1,157 @@
+using System;
+using System.Collections;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Storage;
+using Xunit;
+
+namespace Amoeba.Tests
+{
+    public class VirusStageTests
+    {
+        static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Picks Viral from the title menu. The stage keeps the art it builds in statics, made once
+        /// per process; each test's Game1 has a new graphics device, so the art is built afresh.
+        /// </summary>
+        static Game1 PickViral()
+        {
+            RedBloodCell.Texture = Trinity.Texture = null;
+            AminoAcid.Animation = Vaccum.Animation = TimeStopper.Animation = FastTurn.Animation = StunRod.Animation = null;
+            FlashMine.Animation = SmallPlaqueBlob.Animation = LargePlaqueBlob.Animation = AminoAcidMeter.Animation = null;
+            return GameThread.PickStage(2);
+        }
+
+        /// <summary>
+        /// Waits for the stage's loader threads and starts it with Start.
+        /// </summary>
+        static VirusStage Started(Game1 game)
+        {
+            VirusStage stage = game.Components.OfType<VirusStage>().Single();
+            GameThread.FramesUntil(game, () => !(bool)Field(stage, "Loading"), 3000);
+            GameThread.Press(game, Buttons.Start);
+            Assert.NotEqual(GameMenu.Loading, Animations.gameMenu);
+            return stage;
+        }
+
+        /// <summary>
+        /// Plays until the condition holds, closing with A each tutorial form that pauses the stage.
+        /// </summary>
+        static void PlayUntil(Game1 game, VirusStage stage, Func<bool> condition)
+        {
+            for (int i = 0; i < 2000 && !condition(); i++)
+            {
+                if (Animations.gameMenu == GameMenu.Paused && !(bool)Field(stage, "isPaused"))
+                    GameThread.Press(game, Buttons.A);
+                else
+                    GameThread.Frames(game, 1);
+            }
+            Assert.True(condition());
+        }
+
+        /// <summary>
+        /// Pauses with Start; a tutorial form that opens on the same frame takes the press, so it
+        /// is closed and Start pressed again.
+        /// </summary>
+        static void Pause(Game1 game, VirusStage stage)
+        {
+            for (int i = 0; i < 5 && !(bool)Field(stage, "isPaused"); i++)
+            {
+                PlayUntil(game, stage, () => Animations.gameMenu == GameMenu.Playing);
+                GameThread.Press(game, Buttons.Start);
+            }
+            Assert.True((bool)Field(stage, "isPaused"));
+        }
+
+        /// <summary>
+        /// Spawns an item through the stage's own spawner and puts it just ahead of the player, where
+        /// the next frame's scroll brings it onto the virus's body.
+        /// </summary>
+        static GameObject SpawnOnPlayer(VirusStage stage, string spawner, string list)
+        {
+            typeof(VirusStage).GetMethod(spawner, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(stage, null);
+            GeneratedVirus you = (GeneratedVirus)Field(stage, "You");
+            IList items = (IList)Field(stage, list);
+            GameObject item = (GameObject)items[items.Count - 1];
+            item.Position = you.Position + you.Offset + new Vector2(you.Speed + you.Width / 6, 0);
+            return item;
+        }
+
+        [Fact]
+        public void PickedFromTheMenuItLoadsPlaysPausesAndGoesBackToTheTitle()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = PickViral())
+                {
+                    VirusStage stage = Started(game);
+                    GeneratedVirus you = (GeneratedVirus)Field(stage, "You");
+                    float left = you.Position.X;
+                    VirtualGamePad.SetThumbSticks(new Vector2(1, 0), Vector2.Zero);
+                    PlayUntil(game, stage, () => you.Position.X > left + 50);
+                    VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
+                    Pause(game, stage);
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.False((bool)Field(stage, "isPaused"));
+                    Pause(game, stage);
+                    GameThread.Press(game, Buttons.Back);
+                    Assert.Empty(game.Components.OfType<VirusStage>());
+                    Assert.Single(game.Components.OfType<StartUpScreen>());
+                }
+            });
+        }
+
+        [Fact]
+        public void AFlashMineBlindsAndHittingTheWallLosesThenStartPlaysAgain()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = PickViral())
+                {
+                    VirusStage stage = Started(game);
+                    SpawnOnPlayer(stage, "LoadFlashMine", "FlashMines");
+                    PlayUntil(game, stage, () => Field(stage, "FlashTexture") != null);
+                    VirtualGamePad.SetThumbSticks(new Vector2(0, 1), Vector2.Zero);
+                    PlayUntil(game, stage, () => Animations.gameMenu == GameMenu.GameOver);
+                    VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
+                    GameThread.Frames(game, 30);
+                    Assert.Equal(GameMenu.GameOver, Animations.gameMenu);
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.NotEqual(GameMenu.GameOver, Animations.gameMenu);
+                }
+            });
+        }
+
+        [Fact]
+        public void EightAminoAcidsCompleteTheStageAndGame1SavesAndBuildsSplit()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = PickViral())
+                {
+                    VirusStage stage = Started(game);
+                    for (int i = 0; i < 8; i++)
+                    {
+                        Assert.Equal(2, Animations.Stage);
+                        GameObject acid = SpawnOnPlayer(stage, "LoadAminoAcid", "AminoAcids");
+                        PlayUntil(game, stage, () => !acid.Collectible);
+                    }
+                    Assert.Equal(3, Animations.Stage);
+                    Assert.Empty(game.Components.OfType<VirusStage>());
+                    AmoebaStage split = game.Components.OfType<AmoebaStage>().Single();
+                    StorageDevice storage = null;
+                    Player saved = (Player)OddsNEnds.LoadData(Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, null, null), ref storage, typeof(Player), "Amoeba");
+                    Assert.Equal(3, saved.UnlockedStages);
+                    GameThread.FramesUntil(game, () => !(bool)Field(split, "Loading"), 3000);
+                }
+            });
+        }
+    }
+}
