@@ -58,6 +58,44 @@ namespace Amoeba.Tests
         }
 
         [Fact]
+        public void GrowthIsLostWhenEatenAndWonWhenTheGoliathAbsorbsIt()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(1, Difficulty.Normal))
+                {
+                    AmoebaStage stage = Play(game);
+                    AmoebaCluster you = GameThread.Field<AmoebaCluster>(stage, "You");
+                    // A rival three times the player's size, on top of it, absorbs it.
+                    GeneratedAmoeba rival = GameThread.Field<List<GeneratedAmoeba>>(stage, "Others")[0];
+                    rival.Size = you.Amoebas[0].Size * 3;
+                    rival.Passive = false;
+                    rival.Position = you.Position;
+                    GameThread.FramesUntil(game, () => Animations.gameMenu == GameMenu.GameOver, 900);
+                    Assert.Empty(you.Amoebas);
+                    GameThread.Frames(game, 2);
+                    Assert.True(GameThread.Field<AmoebaForm>(stage, "frmGameOver").Visible);
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+                    you = GameThread.Field<AmoebaCluster>(stage, "You");
+                    Assert.Single(you.Amoebas);
+
+                    // The Goliath joins the chase after the first zoom-out; its touch ends the stage.
+                    GameThread.SetField(stage, "Growth", 1);
+                    GameThread.Field<GeneratedAmoeba>(stage, "Goliath").Position = you.Position;
+                    GameThread.FramesUntil(game, () => game.Components.OfType<VirusStage>().Any(), 10);
+                    Assert.Empty(game.Components.OfType<AmoebaStage>());
+                    Assert.Equal(2, Animations.Stage);
+                    Player saved = GameThread.Saved().Value;
+                    Assert.Equal(2, saved.UnlockedStages);
+                    Assert.Equal((int)Difficulty.Normal + 1, saved.CompletedDifficulties[1]);
+                    Assert.True(saved.UnlockedHard[1]);
+                    GameThread.Loaded(game);
+                }
+            });
+        }
+
+        [Fact]
         public void SplitIsWonWithEnoughAmoebasAndOnHardGoesToTheTitleWhenTheNextHardIsLocked()
         {
             GameThread.Run(() =>

@@ -5,18 +5,12 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
-using Microsoft.Xna.Framework.Storage;
 using Xunit;
 
 namespace Amoeba.Tests
 {
     public class VirusStageTests
     {
-        static object Field(object owner, string name)
-        {
-            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
         /// <summary>
         /// Picks Viral from the title menu. The stage keeps the art it builds in statics, made once
         /// per process; each test's Game1 has a new graphics device, so the art is built afresh.
@@ -34,8 +28,7 @@ namespace Amoeba.Tests
         /// </summary>
         static VirusStage Started(Game1 game)
         {
-            VirusStage stage = game.Components.OfType<VirusStage>().Single();
-            GameThread.FramesUntil(game, () => !(bool)Field(stage, "Loading"), 3000);
+            VirusStage stage = (VirusStage)GameThread.Loaded(game);
             GameThread.Press(game, Buttons.Start);
             Assert.NotEqual(GameMenu.Loading, Animations.gameMenu);
             return stage;
@@ -48,7 +41,7 @@ namespace Amoeba.Tests
         {
             for (int i = 0; i < 2000 && !condition(); i++)
             {
-                if (Animations.gameMenu == GameMenu.Paused && !(bool)Field(stage, "isPaused"))
+                if (Animations.gameMenu == GameMenu.Paused && !GameThread.Field<bool>(stage, "isPaused"))
                     GameThread.Press(game, Buttons.A);
                 else
                     GameThread.Frames(game, 1);
@@ -62,12 +55,12 @@ namespace Amoeba.Tests
         /// </summary>
         static void Pause(Game1 game, VirusStage stage)
         {
-            for (int i = 0; i < 5 && !(bool)Field(stage, "isPaused"); i++)
+            for (int i = 0; i < 5 && !GameThread.Field<bool>(stage, "isPaused"); i++)
             {
                 PlayUntil(game, stage, () => Animations.gameMenu == GameMenu.Playing);
                 GameThread.Press(game, Buttons.Start);
             }
-            Assert.True((bool)Field(stage, "isPaused"));
+            Assert.True(GameThread.Field<bool>(stage, "isPaused"));
         }
 
         /// <summary>
@@ -77,8 +70,8 @@ namespace Amoeba.Tests
         static GameObject SpawnOnPlayer(VirusStage stage, string spawner, string list)
         {
             typeof(VirusStage).GetMethod(spawner, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(stage, null);
-            GeneratedVirus you = (GeneratedVirus)Field(stage, "You");
-            IList items = (IList)Field(stage, list);
+            GeneratedVirus you = GameThread.Field<GeneratedVirus>(stage, "You");
+            IList items = GameThread.Field<IList>(stage, list);
             GameObject item = (GameObject)items[items.Count - 1];
             item.Position = you.Position + you.Offset + new Vector2(you.Speed + you.Width / 6, 0);
             return item;
@@ -92,14 +85,14 @@ namespace Amoeba.Tests
                 using (Game1 game = PickViral())
                 {
                     VirusStage stage = Started(game);
-                    GeneratedVirus you = (GeneratedVirus)Field(stage, "You");
+                    GeneratedVirus you = GameThread.Field<GeneratedVirus>(stage, "You");
                     float left = you.Position.X;
                     VirtualGamePad.SetThumbSticks(new Vector2(1, 0), Vector2.Zero);
                     PlayUntil(game, stage, () => you.Position.X > left + 50);
                     VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
                     Pause(game, stage);
                     GameThread.Press(game, Buttons.Start);
-                    Assert.False((bool)Field(stage, "isPaused"));
+                    Assert.False(GameThread.Field<bool>(stage, "isPaused"));
                     Pause(game, stage);
                     GameThread.Press(game, Buttons.Back);
                     Assert.Empty(game.Components.OfType<VirusStage>());
@@ -117,7 +110,7 @@ namespace Amoeba.Tests
                 {
                     VirusStage stage = Started(game);
                     SpawnOnPlayer(stage, "LoadFlashMine", "FlashMines");
-                    PlayUntil(game, stage, () => Field(stage, "FlashTexture") != null);
+                    PlayUntil(game, stage, () => GameThread.Field<object>(stage, "FlashTexture") != null);
                     VirtualGamePad.SetThumbSticks(new Vector2(0, 1), Vector2.Zero);
                     PlayUntil(game, stage, () => Animations.gameMenu == GameMenu.GameOver);
                     VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
@@ -145,11 +138,9 @@ namespace Amoeba.Tests
                     }
                     Assert.Equal(3, Animations.Stage);
                     Assert.Empty(game.Components.OfType<VirusStage>());
-                    AmoebaStage split = game.Components.OfType<AmoebaStage>().Single();
-                    StorageDevice storage = null;
-                    Player saved = (Player)OddsNEnds.LoadData(Guide.BeginShowStorageDeviceSelector(PlayerIndex.One, null, null), ref storage, typeof(Player), "Amoeba");
-                    Assert.Equal(3, saved.UnlockedStages);
-                    GameThread.FramesUntil(game, () => !(bool)Field(split, "Loading"), 3000);
+                    Assert.Single(game.Components.OfType<AmoebaStage>());
+                    Assert.Equal(3, GameThread.Saved().Value.UnlockedStages);
+                    GameThread.Loaded(game);
                 }
             });
         }
