@@ -724,6 +724,7 @@ namespace Amoeba
             // Puts the virus at the left edge of the title safe area, centred vertically.
             You.Position = new Vector2(view.TitleSafeArea.X + You.Width / 2f, view.TitleSafeArea.Y + view.TitleSafeArea.Height / 2 - You.Height / 2f);//put the player in the center of the view
             You.Rotation = 0f;//flat rotation
+            You.Hits = 3;//the virus can take three hits again
             WBC.Clear();//clear all white blood cells
             RBC.Clear();//clear all red blood cells
             AminoAcids.Clear();//clear all amino acids

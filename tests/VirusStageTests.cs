@@ -102,7 +102,7 @@ namespace Amoeba.Tests
         }
 
         [Fact]
-        public void AFlashMineBlindsAndHittingTheWallLosesThenStartPlaysAgain()
+        public void AFlashMineBlindsAndTheWallOrWhiteCellsLoseThenStartPlaysAgain()
         {
             GameThread.Run(() =>
             {
@@ -118,6 +118,12 @@ namespace Amoeba.Tests
                     Assert.Equal(GameMenu.GameOver, Animations.gameMenu);
                     GameThread.Press(game, Buttons.Start);
                     Assert.NotEqual(GameMenu.GameOver, Animations.gameMenu);
+                    // White cells' damage loses too, and the run after it takes three hits again.
+                    GeneratedVirus you = GameThread.Field<GeneratedVirus>(stage, "You");
+                    you.Hits -= 3;
+                    Assert.Equal(GameMenu.GameOver, Animations.gameMenu);
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(3, you.Hits);
                 }
             });
         }
