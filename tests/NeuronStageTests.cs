@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Amoeba.Tests
+{
+    public class NeuronStageTests : IDisposable
+    {
+        /// <summary>
+        /// The stage's sprites keep their frames in static fields, made once on the graphics
+        /// device of the first game; each test's game has a device of its own, so the frames are
+        /// dropped before and after each test (Viral's time stopper, which this stage loads too).
+        /// </summary>
+        public NeuronStageTests()
+        {
+            NewFrames();
+        }
+
+        public void Dispose()
+        {
+            NewFrames();
+        }
+
+        static void NewFrames()
+        {
+            foreach (Type type in new[] { typeof(GeneratedNeuron), typeof(Neuron), typeof(Goober), typeof(ProtoElectron), typeof(NeuronTimeStopper), typeof(CenterMass), typeof(TimeStopper) })
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
+                    if (field.FieldType == typeof(Texture2D[]))
+                        field.SetValue(null, null);
+        }
+
+        /// <summary>
+        /// Waits for the stage's loader and starts it with Start (on Hard its lessons stay shut).
+        /// </summary>
+        static NeuronStage Play(Game1 game)
+        {
+            NeuronStage stage = (NeuronStage)GameThread.Loaded(game);
+            GameThread.Press(game, Buttons.Start);
+            GameThread.FramesUntil(game, () => Animations.gameMenu == GameMenu.Playing, 60);
+            return stage;
+        }
+
+        [Fact]
+        public void AtomicLoadsMovesWithTheStickPausesAndGoesBackToTheTitle()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(4, Difficulty.Hard))
+                {
+                    NeuronStage stage = Play(game);
+                    GeneratedNeuron you = GameThread.Field<GeneratedNeuron>(stage, "You");
+                    Vector2 start = you.Position;
+                    VirtualGamePad.SetThumbSticks(new Vector2(1, 0), Vector2.Zero);
+                    GameThread.Frames(game, 15);
+                    VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
+                    Assert.True(you.Position.X > start.X);
+
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(GameMenu.Paused, Animations.gameMenu);
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+                    GameThread.Press(game, Buttons.Start);
+                    GameThread.Press(game, Buttons.Back);
+                    Assert.Empty(game.Components.OfType<NeuronStage>());
+                    StartUpScreen title = game.Components.OfType<StartUpScreen>().Single();
+                    GameThread.Press(game, Buttons.Start);
+                    GameThread.Frames(game, 3);
+                    Assert.True(GameThread.Field<bool>(title, "ShowButtons"));
+                }
+            });
+        }
+
+        [Fact]
+        public void AnAtomRopedToTheCenterCountsAndTheTopOfTheLastLevelGoesOnToColonial()
+        {
+            GameThread.Run(() =>
+            {
+                Player progress = new Player(new Random(1));
+                progress.UnlockedStages = 4;
+                progress.UnlockedHard[4] = progress.UnlockedHard[5] = true;
+                using (Game1 game = GameThread.PickStage(4, Difficulty.Hard, progress))
+                {
+                    NeuronStage stage = Play(game);
+                    GeneratedNeuron you = GameThread.Field<GeneratedNeuron>(stage, "You");
+                    CenterMass center = GameThread.Field<CenterMass>(stage, "Center");
+                    List<Neuron> atoms = GameThread.Field<List<Neuron>>(stage, "Neurons");
+                    // The same atoms every run, so none other drifts into the player on the way.
+                    GameThread.SetField(stage, "random", new Random(1));
+                    GameThread.FramesUntil(game, () => atoms.Count > 0, 600);
+                    // The player touches an atom away from the center, then the center: the rope
+                    // pulls the atom in, and it counts once it has faded into the center.
+                    Neuron atom = atoms[0];
+                    you.Position = atom.Position = center.Position + new Vector2(150, 0);
+                    atom.Velocity = Vector2.Zero;
+                    GameThread.Frames(game, 1);
+                    Assert.True(atom.strung);
+                    you.Position = center.Position;
+                    GameThread.FramesUntil(game, () => atom.Absorbing, 600);
+                    Assert.Equal(0, stage.ElectroStrength);
+                    // Hard has 30 atoms in six levels: from the top of the fifth, this atom ends it.
+                    stage.CurrentSubLevel = 5;
+                    stage.ElectroStrength = 30;
+                    GameThread.FramesUntil(game, () => game.Components.OfType<AmoebaStage>().Any(), 60);
+                    Assert.Empty(game.Components.OfType<NeuronStage>());
+                    Assert.Equal(5, Animations.Stage);
+                    Player saved = GameThread.Saved().Value;
+                    Assert.Equal(5, saved.UnlockedStages);
+                    Assert.Equal((int)Difficulty.Hard + 1, saved.CompletedDifficulties[4]);
+                    GameThread.Loaded(game);
+                }
+            });
+        }
+
+        [Fact]
+        public void HittingTheWallsUsesUpHealthToGameOverAndStartPlaysAgain()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(4, Difficulty.Hard))
+                {
+                    NeuronStage stage = Play(game);
+                    // Each bump into a wall costs one health (Hard starts with 20): from 3, the
+                    // third bump ends the game.
+                    GameThread.SetField(stage, "health", 3);
+                    VirtualGamePad.SetThumbSticks(new Vector2(-1, 0), Vector2.Zero);
+                    GameThread.FramesUntil(game, () => GameThread.Field<int>(stage, "health") == 2, 300);
+                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+                    GameThread.FramesUntil(game, () => Animations.gameMenu == GameMenu.GameOver, 600);
+                    VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
+                    Assert.True(GameThread.Field<AmoebaForm>(stage, "frmGameOver").Visible);
+                    stage.ElectroStrength = 4;
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+                    Assert.Equal(20, GameThread.Field<int>(stage, "health"));
+                    Assert.Equal(0, stage.ElectroStrength);
+                }
+            });
+        }
+    }
+}
