@@ -7,6 +7,7 @@ using System.Runtime.ExceptionServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Storage;
 using Xunit;
@@ -76,9 +77,24 @@ namespace Amoeba.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Directory.CreateTempSubdirectory().FullName);
             if (saved != null)
                 OddsNEnds.SaveData(Storage(), typeof(Player), saved.Value, "Amoeba");
+            DropArt();
             Game1 game = new Game1();
             Frames(game, 230);
             return game;
+        }
+
+        /// <summary>
+        /// The game keeps the art it makes in static fields, once a process, on the graphics
+        /// device of the process's one game. Each test's game has a device of its own, so that art
+        /// is dropped first, as a new process starts without it. GeneratedVirus.BackAnimation is
+        /// made with its class and filled anew each time, so it stays.
+        /// </summary>
+        static void DropArt()
+        {
+            foreach (Type type in typeof(Game1).Assembly.GetTypes())
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    if (typeof(Texture).IsAssignableFrom(field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType) && field.Name != "BackAnimation")
+                        field.SetValue(null, null);
         }
 
         public static Game1 ToTitle(int unlockedStages)

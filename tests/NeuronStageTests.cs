@@ -10,31 +10,8 @@ using Xunit;
 
 namespace Amoeba.Tests
 {
-    public class NeuronStageTests : IDisposable
+    public class NeuronStageTests
     {
-        /// <summary>
-        /// The stage's sprites keep their frames in static fields, made once on the graphics
-        /// device of the first game; each test's game has a device of its own, so the frames are
-        /// dropped before and after each test (Viral's time stopper, which this stage loads too).
-        /// </summary>
-        public NeuronStageTests()
-        {
-            NewFrames();
-        }
-
-        public void Dispose()
-        {
-            NewFrames();
-        }
-
-        static void NewFrames()
-        {
-            foreach (Type type in new[] { typeof(GeneratedNeuron), typeof(Neuron), typeof(Goober), typeof(ProtoElectron), typeof(NeuronTimeStopper), typeof(CenterMass), typeof(TimeStopper) })
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public))
-                    if (field.FieldType == typeof(Texture2D[]))
-                        field.SetValue(null, null);
-        }
-
         /// <summary>
         /// Waits for the stage's loader and starts it with Start (on Hard its lessons stay shut).
         /// </summary>

@@ -12,18 +12,6 @@ namespace Amoeba.Tests
     public class VirusStageTests
     {
         /// <summary>
-        /// Picks Viral from the title menu. The stage keeps the art it builds in statics, made once
-        /// per process; each test's Game1 has a new graphics device, so the art is built afresh.
-        /// </summary>
-        static Game1 PickViral()
-        {
-            RedBloodCell.Texture = Trinity.Texture = null;
-            AminoAcid.Animation = Vaccum.Animation = TimeStopper.Animation = FastTurn.Animation = StunRod.Animation = null;
-            FlashMine.Animation = SmallPlaqueBlob.Animation = LargePlaqueBlob.Animation = AminoAcidMeter.Animation = null;
-            return GameThread.PickStage(2);
-        }
-
-        /// <summary>
         /// Waits for the stage's loader threads and starts it with Start.
         /// </summary>
         static VirusStage Started(Game1 game)
@@ -82,7 +70,7 @@ namespace Amoeba.Tests
         {
             GameThread.Run(() =>
             {
-                using (Game1 game = PickViral())
+                using (Game1 game = GameThread.PickStage(2))
                 {
                     VirusStage stage = Started(game);
                     GeneratedVirus you = GameThread.Field<GeneratedVirus>(stage, "You");
@@ -106,7 +94,7 @@ namespace Amoeba.Tests
         {
             GameThread.Run(() =>
             {
-                using (Game1 game = PickViral())
+                using (Game1 game = GameThread.PickStage(2))
                 {
                     VirusStage stage = Started(game);
                     SpawnOnPlayer(stage, "LoadFlashMine", "FlashMines");
@@ -133,7 +121,7 @@ namespace Amoeba.Tests
         {
             GameThread.Run(() =>
             {
-                using (Game1 game = PickViral())
+                using (Game1 game = GameThread.PickStage(2))
                 {
                     VirusStage stage = Started(game);
                     for (int i = 0; i < 8; i++)
