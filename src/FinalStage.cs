@@ -380,7 +380,7 @@ namespace Amoeba
 
                 if (player.AmoebaHealth != 100)
                     count++;
-                if (player.MaxAmmo != MaxMaxAmmo)
+                if (player.MaxAmmo != MaxMaxAmmo && player.RangedAmoebaGenerator)
                     count++;
 
                 int rand = random.Next(0, count);
@@ -393,8 +393,7 @@ namespace Amoeba
                         Left = "Create Amoeba Generator [" + AmoebaGeneratorCircCost + "particles and " + AmoebaGeneratorPhotonCost + "photons]";
                 }
                 // When a branch's option does not apply, rand is bumped so the next check gets a
-                // chance. rand can therefore reach a value above count − 1, and the matching block
-                // may leave its text empty.
+                // chance. rand can therefore reach a value above count − 1.
                 if (rand == 1)
                 {
                     if (player.AmoebaHealth != 100)

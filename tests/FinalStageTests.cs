@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Amoeba.Tests
+{
+    public class FinalStageTests
+    {
+        /// <summary>
+        /// Progress that reaches Army, for a test to add to.
+        /// </summary>
+        static Player Progress()
+        {
+            Player progress = new Player(new Random(1));
+            progress.UnlockedStages = 7;
+            return progress;
+        }
+
+        /// <summary>
+        /// Waits for the stage's loader, starts it with Start and closes its lesson with A.
+        /// </summary>
+        static FinalStage Play(Game1 game)
+        {
+            FinalStage stage = (FinalStage)GameThread.Loaded(game);
+            GameThread.Press(game, Buttons.Start);
+            Assert.True(GameThread.Field<AmoebaForm>(stage, "frmInstructions").Visible);
+            GameThread.Frames(game, 10);
+            GameThread.Press(game, Buttons.A);
+            GameThread.Frames(game, 10);
+            Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+            return stage;
+        }
+
+        static AmoebaCluster You(FinalStage stage)
+        {
+            return GameThread.Field<AmoebaCluster>(stage, "You");
+        }
+
+        /// <summary>
+        /// Leaves one enemy army (one that has a colony when asked) and brings it next to the
+        /// player's.
+        /// </summary>
+        static AmoebaCluster Enemy(FinalStage stage, bool withColony)
+        {
+            List<AmoebaCluster> others = GameThread.Field<List<AmoebaCluster>>(stage, "Others");
+            do
+            {
+                others.Clear();
+                stage.LoadOther();
+            } while ((others[0].Colony != null) != withColony);
+            others[0].Position = You(stage).Position + new Vector2(150, 0);
+            others[0].Aggressive = true;
+            return others[0];
+        }
+
+        [Fact]
+        public void ArmyMovesBuysUpgradesPausesAndGoesBackToTheTitleWithItsProgressSaved()
+        {
+            GameThread.Run(() =>
+            {
+                Player saved;
+                using (Game1 game = GameThread.PickStage(7))
+                {
+                    FinalStage stage = Play(game);
+                    AmoebaCluster you = You(stage);
+                    Vector2 start = you.Position;
+                    VirtualGamePad.SetThumbSticks(new Vector2(1, 0), Vector2.Zero);
+                    GameThread.Frames(game, 30);
+                    VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
+                    Assert.True(you.Position.X > start.X + 20);
+
+                    // X opens the upgrade menu; X marks speed and A buys it. Speed 2 reaches the
+                    // first level.
+                    stage.player.CondensedLightPhotons = 20;
+                    GameThread.Press(game, Buttons.X);
+                    Assert.True(GameThread.Field<bool>(stage, "frmUpgradeShowing"));
+                    for (int i = 0; i < 2; i++)
+                    {
+                        GameThread.Press(game, Buttons.X);
+                        GameThread.Press(game, Buttons.A);
+                    }
+                    Assert.Equal(2, you.Speed, 3);
+                    Assert.Equal(1, stage.player.FinalLevel);
+                    Assert.Equal(0, stage.player.CondensedLightPhotons);
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(GameMenu.Paused, Animations.gameMenu);
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+                    GameThread.Press(game, Buttons.Start);
+                    GameThread.Press(game, Buttons.Back);
+                    Assert.Empty(game.Components.OfType<FinalStage>());
+                    StartUpScreen title = game.Components.OfType<StartUpScreen>().Single();
+                    Assert.Equal(0, Animations.Stage);
+                    // Leaving Army saves the progress; the title goes on.
+                    saved = GameThread.Saved().Value;
+                    Assert.Equal(1, saved.FinalLevel);
+                    GameThread.Press(game, Buttons.Start);
+                    GameThread.Frames(game, 3);
+                    Assert.True(GameThread.Field<bool>(title, "ShowButtons"));
+                }
+                // The saved army comes back on the next start.
+                using (Game1 game = GameThread.PickStage(7, Difficulty.Easy, saved))
+                {
+                    FinalStage stage = (FinalStage)GameThread.Loaded(game);
+                    Assert.Equal(2, You(stage).Speed, 3);
+                    Assert.Equal(50, You(stage).Amoebas.Count);
+                }
+            });
+        }
+
+        [Fact]
+        public void ArmyKillsEarnPhotonsAndKillingAColonysDefendersCapturesIt()
+        {
+            GameThread.Run(() =>
+            {
+                // From the first level on, enemy armies may come with a colony.
+                Player progress = Progress();
+                progress.FinalLevel = 1;
+                using (Game1 game = GameThread.PickStage(7, Difficulty.Easy, progress))
+                {
+                    FinalStage stage = Play(game);
+                    AmoebaCluster enemy = Enemy(stage, true);
+                    int defenders = enemy.Amoebas.Count;
+                    foreach (GeneratedAmoeba amoeba in enemy.Amoebas)
+                        amoeba.Health = 0.5f;
+                    GameThread.FramesUntil(game, () => You(stage).Colony != null, 600);
+                    Assert.Same(enemy.Colony, You(stage).Colony);
+                    Assert.True(stage.player.HasColony);
+                    Assert.Equal(defenders, stage.player.CondensedLightPhotons);
+                    Assert.Equal(50, You(stage).Amoebas.Count);
+                }
+            });
+        }
+
+        [Fact]
+        public void ArmyColonyMenuOpensWithAInsideTheColonyAndBuysWithParticlesAndPhotons()
+        {
+            GameThread.Run(() =>
+            {
+                Player progress = Progress();
+                progress.HasColony = true;
+                progress.ColonyCircs = 100;
+                progress.UsableCircles = 20000;
+                progress.CondensedLightPhotons = 5000;
+                using (Game1 game = GameThread.PickStage(7, Difficulty.Easy, progress))
+                {
+                    FinalStage stage = Play(game);
+                    AmoebaSelectionForm form = GameThread.Field<AmoebaSelectionForm>(stage, "frmColony");
+                    // Each opening offers three upgrades at random; each one offered is bought.
+                    for (int i = 0; i < 4; i++)
+                    {
+                        GameThread.Press(game, Buttons.A);
+                        Assert.True(GameThread.Field<bool>(stage, "frmColonyShowing"));
+                        foreach (Buttons button in new[] { Buttons.X, Buttons.B, Buttons.Y })
+                        {
+                            int particles = stage.player.UsableCircles;
+                            GameThread.Press(game, button);
+                            GameThread.Press(game, Buttons.A);
+                            Assert.True(stage.player.UsableCircles < particles, GameThread.Field<string>(stage, "ColonyStatusString"));
+                        }
+                        GameThread.Press(game, Buttons.Start);
+                        Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void ArmyIsLostWhenAllItsAmoebasAreEatenAndStartStartsItOver()
+        {
+            GameThread.Run(() =>
+            {
+                Player progress = Progress();
+                progress.FinalLevel = 1;
+                progress.CondensedLightPhotons = 30;
+                using (Game1 game = GameThread.PickStage(7, Difficulty.Easy, progress))
+                {
+                    FinalStage stage = Play(game);
+                    Enemy(stage, false);
+                    foreach (GeneratedAmoeba amoeba in You(stage).Amoebas)
+                        amoeba.Health = 0.1f;
+                    GameThread.FramesUntil(game, () => Animations.gameMenu == GameMenu.GameOver, 600);
+                    Assert.Empty(You(stage).Amoebas);
+                    GameThread.Frames(game, 2);
+                    Assert.True(GameThread.Field<AmoebaForm>(stage, "frmGameOver").Visible);
+                    // Start plays the stage over with a new army of 50 and no progress.
+                    GameThread.Press(game, Buttons.Start);
+                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+                    Assert.Equal(50, You(stage).Amoebas.Count);
+                    Assert.Equal(0, stage.player.FinalLevel);
+                    Assert.Equal(0, stage.player.CondensedLightPhotons);
+                }
+            });
+        }
+    }
+}
