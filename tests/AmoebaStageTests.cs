@@ -40,19 +40,7 @@ namespace Amoeba.Tests
                     VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
                     Assert.True(you.Position.X > start.X);
 
-                    GameThread.Press(game, Buttons.Start);
-                    Assert.Equal(GameMenu.Paused, Animations.gameMenu);
-                    GameThread.Press(game, Buttons.Start);
-                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
-                    GameThread.Press(game, Buttons.Start);
-                    GameThread.Press(game, Buttons.Back);
-                    Assert.Empty(game.Components.OfType<AmoebaStage>());
-                    StartUpScreen title = game.Components.OfType<StartUpScreen>().Single();
-                    Assert.Equal(0, Animations.Stage);
-                    // The title goes on: Start brings the stage buttons back.
-                    GameThread.Press(game, Buttons.Start);
-                    GameThread.Frames(game, 3);
-                    Assert.True(GameThread.Field<bool>(title, "ShowButtons"));
+                    GameThread.PauseResumeAndLeave(game);
                 }
             });
         }

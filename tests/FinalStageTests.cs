@@ -89,21 +89,10 @@ namespace Amoeba.Tests
                     GameThread.Press(game, Buttons.Start);
                     Assert.Equal(GameMenu.Playing, Animations.gameMenu);
 
-                    GameThread.Press(game, Buttons.Start);
-                    Assert.Equal(GameMenu.Paused, Animations.gameMenu);
-                    GameThread.Press(game, Buttons.Start);
-                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
-                    GameThread.Press(game, Buttons.Start);
-                    GameThread.Press(game, Buttons.Back);
-                    Assert.Empty(game.Components.OfType<FinalStage>());
-                    StartUpScreen title = game.Components.OfType<StartUpScreen>().Single();
-                    Assert.Equal(0, Animations.Stage);
-                    // Leaving Army saves the progress; the title goes on.
+                    GameThread.PauseResumeAndLeave(game);
+                    // Leaving Army saves the progress.
                     saved = GameThread.Saved().Value;
                     Assert.Equal(1, saved.FinalLevel);
-                    GameThread.Press(game, Buttons.Start);
-                    GameThread.Frames(game, 3);
-                    Assert.True(GameThread.Field<bool>(title, "ShowButtons"));
                 }
                 // The saved army comes back on the next start.
                 using (Game1 game = GameThread.PickStage(7, Difficulty.Easy, saved))

@@ -162,6 +162,26 @@ namespace Amoeba.Tests
         }
 
         /// <summary>
+        /// Start pauses and Start resumes the stage; Start and Back leave it for the title, where
+        /// Start brings the stage buttons back.
+        /// </summary>
+        public static void PauseResumeAndLeave(Game game)
+        {
+            Press(game, Buttons.Start);
+            Assert.Equal(GameMenu.Paused, Animations.gameMenu);
+            Press(game, Buttons.Start);
+            Assert.Equal(GameMenu.Playing, Animations.gameMenu);
+            Press(game, Buttons.Start);
+            Press(game, Buttons.Back);
+            Assert.DoesNotContain(game.Components, c => c.GetType().GetField("Loading", Private) != null);
+            StartUpScreen title = game.Components.OfType<StartUpScreen>().Single();
+            Assert.Equal(0, Animations.Stage);
+            Press(game, Buttons.Start);
+            Frames(game, 3);
+            Assert.True(Field<bool>(title, "ShowButtons"));
+        }
+
+        /// <summary>
         /// Steps the game until the stage on screen has finished loading, and returns it.
         /// </summary>
         public static GameComponent Loaded(Game game)

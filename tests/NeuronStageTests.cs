@@ -38,17 +38,7 @@ namespace Amoeba.Tests
                     VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
                     Assert.True(you.Position.X > start.X);
 
-                    GameThread.Press(game, Buttons.Start);
-                    Assert.Equal(GameMenu.Paused, Animations.gameMenu);
-                    GameThread.Press(game, Buttons.Start);
-                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
-                    GameThread.Press(game, Buttons.Start);
-                    GameThread.Press(game, Buttons.Back);
-                    Assert.Empty(game.Components.OfType<NeuronStage>());
-                    StartUpScreen title = game.Components.OfType<StartUpScreen>().Single();
-                    GameThread.Press(game, Buttons.Start);
-                    GameThread.Frames(game, 3);
-                    Assert.True(GameThread.Field<bool>(title, "ShowButtons"));
+                    GameThread.PauseResumeAndLeave(game);
                 }
             });
         }

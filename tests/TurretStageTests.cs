@@ -65,19 +65,7 @@ namespace Amoeba.Tests
                     Assert.Single(GameThread.Field<List<Photon>>(stage, "Photons"));
                     GameThread.FramesUntil(game, () => stage.player.CondensedLightPhotons == 1, 100);
 
-                    GameThread.Press(game, Buttons.Start);
-                    Assert.Equal(GameMenu.Paused, Animations.gameMenu);
-                    GameThread.Press(game, Buttons.Start);
-                    Assert.Equal(GameMenu.Playing, Animations.gameMenu);
-                    GameThread.Press(game, Buttons.Start);
-                    GameThread.Press(game, Buttons.Back);
-                    Assert.Empty(game.Components.OfType<TurretStage>());
-                    StartUpScreen title = game.Components.OfType<StartUpScreen>().Single();
-                    Assert.Equal(0, Animations.Stage);
-                    // The title goes on: Start brings the stage buttons back.
-                    GameThread.Press(game, Buttons.Start);
-                    GameThread.Frames(game, 3);
-                    Assert.True(GameThread.Field<bool>(title, "ShowButtons"));
+                    GameThread.PauseResumeAndLeave(game);
                 }
             });
         }
