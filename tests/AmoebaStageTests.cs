@@ -10,21 +10,6 @@ namespace Amoeba.Tests
 {
     public class AmoebaStageTests
     {
-        /// <summary>
-        /// Waits for the stage's loader and starts it with Start; A closes a lesson that opens
-        /// at once (on Hard they stay shut).
-        /// </summary>
-        static AmoebaStage Play(Game1 game)
-        {
-            AmoebaStage stage = (AmoebaStage)GameThread.Loaded(game);
-            GameThread.Press(game, Buttons.Start);
-            GameThread.Frames(game, 30);
-            if (Animations.gameMenu == GameMenu.Paused)
-                GameThread.Press(game, Buttons.A);
-            GameThread.FramesUntil(game, () => Animations.gameMenu == GameMenu.Playing, 60);
-            return stage;
-        }
-
         [Fact]
         public void GrowthLoadsMovesWithTheStickPausesAndGoesBackToTheTitle()
         {
@@ -32,7 +17,7 @@ namespace Amoeba.Tests
             {
                 using (Game1 game = GameThread.PickStage(1, Difficulty.Hard))
                 {
-                    AmoebaStage stage = Play(game);
+                    AmoebaStage stage = (AmoebaStage)GameThread.Started(game);
                     AmoebaCluster you = GameThread.Field<AmoebaCluster>(stage, "You");
                     Vector2 start = you.Position;
                     VirtualGamePad.SetThumbSticks(new Vector2(1, 0), Vector2.Zero);
@@ -52,7 +37,7 @@ namespace Amoeba.Tests
             {
                 using (Game1 game = GameThread.PickStage(1, Difficulty.Normal))
                 {
-                    AmoebaStage stage = Play(game);
+                    AmoebaStage stage = (AmoebaStage)GameThread.Started(game);
                     AmoebaCluster you = GameThread.Field<AmoebaCluster>(stage, "You");
                     // A rival three times the player's size, on top of it, absorbs it.
                     GeneratedAmoeba rival = GameThread.Field<List<GeneratedAmoeba>>(stage, "Others")[0];
@@ -90,7 +75,7 @@ namespace Amoeba.Tests
             {
                 using (Game1 game = GameThread.PickStage(3, Difficulty.Hard))
                 {
-                    AmoebaStage stage = Play(game);
+                    AmoebaStage stage = (AmoebaStage)GameThread.Started(game);
                     AmoebaCluster you = GameThread.Field<AmoebaCluster>(stage, "You");
                     // Hard asks for eight amoebas.
                     for (int i = 1; i < 7; i++)
@@ -118,7 +103,7 @@ namespace Amoeba.Tests
                 progress.CompletedDifficulties[5] = (int)Difficulty.Normal + 1;
                 using (Game1 game = GameThread.PickStage(5, Difficulty.Easy, progress))
                 {
-                    AmoebaStage stage = Play(game);
+                    AmoebaStage stage = (AmoebaStage)GameThread.Started(game);
                     List<Circle> wall = GameThread.Field<List<Circle>>(stage, "BaseCircles");
                     GeneratedCircle circle = GameThread.Field<List<GeneratedCircle>>(stage, "GCircles")[0];
                     // Easy asks for 300 circles in the wall.

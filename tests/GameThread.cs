@@ -162,6 +162,21 @@ namespace Amoeba.Tests
         }
 
         /// <summary>
+        /// Waits for the stage's loader and starts it with Start; A closes a lesson that opens at
+        /// once (on Hard they stay shut). Returns the stage.
+        /// </summary>
+        public static GameComponent Started(Game game)
+        {
+            GameComponent stage = Loaded(game);
+            Press(game, Buttons.Start);
+            Frames(game, 30);
+            if (Animations.gameMenu == GameMenu.Paused)
+                Press(game, Buttons.A);
+            FramesUntil(game, () => Animations.gameMenu == GameMenu.Playing, 60);
+            return stage;
+        }
+
+        /// <summary>
         /// Start pauses and Start resumes the stage; Start and Back leave it for the title, where
         /// Start brings the stage buttons back.
         /// </summary>

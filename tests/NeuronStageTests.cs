@@ -12,17 +12,6 @@ namespace Amoeba.Tests
 {
     public class NeuronStageTests
     {
-        /// <summary>
-        /// Waits for the stage's loader and starts it with Start (on Hard its lessons stay shut).
-        /// </summary>
-        static NeuronStage Play(Game1 game)
-        {
-            NeuronStage stage = (NeuronStage)GameThread.Loaded(game);
-            GameThread.Press(game, Buttons.Start);
-            GameThread.FramesUntil(game, () => Animations.gameMenu == GameMenu.Playing, 60);
-            return stage;
-        }
-
         [Fact]
         public void AtomicLoadsMovesWithTheStickPausesAndGoesBackToTheTitle()
         {
@@ -30,7 +19,7 @@ namespace Amoeba.Tests
             {
                 using (Game1 game = GameThread.PickStage(4, Difficulty.Hard))
                 {
-                    NeuronStage stage = Play(game);
+                    NeuronStage stage = (NeuronStage)GameThread.Started(game);
                     GeneratedNeuron you = GameThread.Field<GeneratedNeuron>(stage, "You");
                     Vector2 start = you.Position;
                     VirtualGamePad.SetThumbSticks(new Vector2(1, 0), Vector2.Zero);
@@ -53,7 +42,7 @@ namespace Amoeba.Tests
                 progress.UnlockedHard[4] = progress.UnlockedHard[5] = true;
                 using (Game1 game = GameThread.PickStage(4, Difficulty.Hard, progress))
                 {
-                    NeuronStage stage = Play(game);
+                    NeuronStage stage = (NeuronStage)GameThread.Started(game);
                     GeneratedNeuron you = GameThread.Field<GeneratedNeuron>(stage, "You");
                     CenterMass center = GameThread.Field<CenterMass>(stage, "Center");
                     List<Neuron> atoms = GameThread.Field<List<Neuron>>(stage, "Neurons");
@@ -91,7 +80,7 @@ namespace Amoeba.Tests
             {
                 using (Game1 game = GameThread.PickStage(4, Difficulty.Hard))
                 {
-                    NeuronStage stage = Play(game);
+                    NeuronStage stage = (NeuronStage)GameThread.Started(game);
                     // Each bump into a wall costs one health (Hard starts with 20): from 3, the
                     // third bump ends the game.
                     GameThread.SetField(stage, "health", 3);

@@ -11,17 +11,6 @@ namespace Amoeba.Tests
     public class TurretStageTests
     {
         /// <summary>
-        /// Waits for the stage's loader and starts it with Start (on Hard no lesson opens).
-        /// </summary>
-        static TurretStage Play(Game1 game)
-        {
-            TurretStage stage = (TurretStage)GameThread.Loaded(game);
-            GameThread.Press(game, Buttons.Start);
-            Assert.Equal(GameMenu.Playing, Animations.gameMenu);
-            return stage;
-        }
-
-        /// <summary>
         /// Ends the wave as shooting its last amoeba does: all of them spawned, none left.
         /// </summary>
         static void ClearWave(Game1 game, TurretStage stage)
@@ -38,7 +27,7 @@ namespace Amoeba.Tests
             {
                 using (Game1 game = GameThread.PickStage(6, Difficulty.Hard))
                 {
-                    TurretStage stage = Play(game);
+                    TurretStage stage = (TurretStage)GameThread.Started(game);
                     GeneratedTurret left = GameThread.Field<GeneratedTurret>(stage, "LeftTurret");
                     GeneratedTurret right = GameThread.Field<GeneratedTurret>(stage, "RightTurret");
                     List<PoisonCircle> shots = GameThread.Field<List<PoisonCircle>>(stage, "PCircs");
@@ -80,7 +69,7 @@ namespace Amoeba.Tests
                 progress.UnlockedHard[6] = progress.UnlockedHard[7] = true;
                 using (Game1 game = GameThread.PickStage(6, Difficulty.Hard, progress))
                 {
-                    TurretStage stage = Play(game);
+                    TurretStage stage = (TurretStage)GameThread.Started(game);
                     ClearWave(game, stage);
                     Assert.Equal(2, stage.TurretWave);
                     Assert.True(GameThread.Field<bool>(stage, "WaveComplete"));
@@ -121,7 +110,7 @@ namespace Amoeba.Tests
             {
                 using (Game1 game = GameThread.PickStage(6, Difficulty.Hard))
                 {
-                    TurretStage stage = Play(game);
+                    TurretStage stage = (TurretStage)GameThread.Started(game);
                     ClearWave(game, stage);
                     GameThread.Press(game, Buttons.X);
                     GameThread.Press(game, Buttons.A);
