@@ -151,13 +151,13 @@ namespace Amoeba
                 // OffsetX on both sides.
                 while (i < Text.Length&&(NewLine==null||Text.Substring(i,1)!=NewLine.ToString()) && sf.MeasureString(ToDisplay+TempsToAdd).X + OffsetX < DrawRect.Width - OffsetX)
                 {
-                    IsWordWrapped=true;
                     TempsToAdd += Text.Substring(i, 1);
                     // Text is committed only at a word end (space, last character, or before a
                     // NewLine), so a partial word is carried over to the next line.
                     if (NewLine!=null&&i == Text.Replace(NewLine.ToString(), "").Length-1 || i == Text.Length - 1 || Text.Substring(i, 1) == " " ||
                         (NewLine!=null&&i != 0 && i != Text.Length - 1 && Text.Substring(i + 1, 1) == NewLine.ToString()))
                     {
+                        IsWordWrapped=true;
                         AddedChar += TempsToAdd.Length;
                         if (NewLine != null && i < Text.Length - 1 && Text.Substring(i + 1, 1) == NewLine.ToString())
                             ToDisplay += TempsToAdd.TrimEnd(NewLine.Value);
@@ -167,8 +167,8 @@ namespace Amoeba
                     }
                     i++;
                 }
-                // Stops when no character fit, so a single word wider than the rectangle ends the
-                // drawing instead of looping forever.
+                // Stops when no word was committed, so a single word wider than the rectangle ends
+                // the drawing instead of looping forever.
                 if (IsWordWrapped||( NewLine!=null&&i < Text.Length && Text.Substring(i,1)==NewLine.ToString()))
                 {
                     if (NewLine != null && i < Text.Length && Text.Substring(i, 1) == NewLine.ToString())
@@ -200,7 +200,7 @@ namespace Amoeba
                 if (Storage != null && Storage.IsConnected)
                 {
                     XmlSerializer xml = new XmlSerializer(StructType);
-                    StorageContainer cont = Storage.OpenContainer(ContainerName);
+                    using StorageContainer cont = Storage.OpenContainer(ContainerName);
                     string fullName = Path.Combine(cont.Path, "Save.ta");
                     if (File.Exists(fullName))
                         File.Delete(fullName);
@@ -226,7 +226,7 @@ namespace Amoeba
                 Storage = Guide.EndShowStorageDeviceSelector(result);
                 if (Storage != null && Storage.IsConnected)
                 {
-                    StorageContainer cont = Storage.OpenContainer(ContainerName);
+                    using StorageContainer cont = Storage.OpenContainer(ContainerName);
                     string fullName = Path.Combine(cont.Path, "Save.ta");
                     if (File.Exists(fullName))
                     {

@@ -102,13 +102,12 @@ namespace Amoeba
                 xb.OnClick();
         }
         /// <summary>
-        /// Raises the click event with this control's ID; if no handler is attached, k is null and
-        /// the call throws.
+        /// Raises the click event with this control's ID; with no handler attached nothing runs.
         /// </summary>
         public virtual void OnClick()
         {
             Click click = k;
-            click(this, ID); // (F) clicking is ON
+            if (click != null) click(this, ID); // (F) clicking is ON
         }
     }
 }

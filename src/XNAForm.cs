@@ -95,10 +95,10 @@ namespace Amoeba
                             }
                         }
                         // When nothing was focused, or the focused control had no button after it,
-                        // focus wraps to the first button; with no buttons at all this loop never
-                        // ends.
+                        // focus wraps to the first button; with no buttons at all nothing takes focus.
                         if (!Down)
                         {
+                            break2 = true;
                             foreach (XNAControl x in Controls.ToArray())
                             {
                                 if (x.GetType() == typeof(XNAButton))
@@ -148,7 +148,8 @@ namespace Amoeba
                         if (!down)
                         {
                             // Wraps to the last button in the list when no earlier button took
-                            // focus.
+                            // focus; with no buttons at all nothing takes focus.
+                            break2 = true;
                             for (int i = Controls.Count - 1; i >= 0; i--)
                             {
                                 if (Controls[i].GetType() == typeof(XNAButton))

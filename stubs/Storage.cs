@@ -24,13 +24,21 @@ namespace Microsoft.Xna.Framework.Storage
         }
     }
 
-    public class StorageContainer
+    public class StorageContainer : IDisposable
     {
         public string Path { get; }
 
         internal StorageContainer(string path)
         {
             Path = path;
+        }
+
+        /// <summary>
+        /// XNA commits a container's changes when it is disposed; here files are written straight
+        /// to the folder, so there is nothing left to commit.
+        /// </summary>
+        public void Dispose()
+        {
         }
     }
 }
