@@ -138,10 +138,10 @@ namespace Amoeba {
             if (Open) {
                 sb.Draw(Texture, Rect, Color.White);
                 // Text and buttons show only when the box is fully open, so they never spill out
-                // of a half-sized Rect.
+                // of a half-sized Rect; lines that start below the box are not drawn.
                 if (!Opening && !Closing) {
                     Vector2 d = new Vector2(boarderWidth * 2, boarderWidth);
-                    for (int y = 0; y < Lines.Count; y++) {
+                    for (int y = 0; y < Lines.Count && d.Y < Texture.Height; y++) {
                         for (int x = 0; x < Lines[y].Length; x++) {
                             Color clr = c[(int)d.X + (int)d.Y * Texture.Width];
                             sb.DrawString(currentFont, Lines[y].Substring(x, 1), new Vector2(d.X + Rect.X, d.Y + Rect.Y), Color.White);
@@ -228,15 +228,16 @@ namespace Amoeba {
                 Visible = true;
                 // Opening a dialog pauses gameplay only if it was playing.
                 if (Animations.gameMenu == GameMenu.Playing) Animations.gameMenu = GameMenu.Paused;
-                Opening = true;
+                // A form already open stays open; only a closed one starts its opening.
+                if (!Open) Opening = true;
                 Open = true;
             }
         }
 
         public void Close() {
-            // Close is ignored while opening; Open stays true until the reverse animation reaches
-            // frame 0.
-            if (!Opening) Closing = true;
+            // Close is ignored while opening or when not open; Open stays true until the reverse
+            // animation reaches frame 0.
+            if (!Opening && Open) Closing = true;
         }
     }
 }

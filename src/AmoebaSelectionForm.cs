@@ -91,7 +91,7 @@ namespace Amoeba {
                 // Both A and Enter accept on the keyboard.
                 if (ks.IsKeyDown(Keys.A) || ks.IsKeyDown(Keys.Enter)) {
 
-                    if (RightSelected) {
+                    if (LeftSelected) {
                         if (OnClick != null)
                             OnClick(0);
                     }
@@ -99,7 +99,7 @@ namespace Amoeba {
                         if (OnClick != null)
                             OnClick(1);
                     }
-                    else if (LeftSelected) {
+                    else if (RightSelected) {
                         if (OnClick != null)
                             OnClick(2);
                     }
