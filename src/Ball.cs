@@ -25,6 +25,7 @@ namespace Amoeba
         private GraphicsDevice graphics;
         private VertexDeclaration VD;
         private VertexPositionColorTexture[] vertices;
+        private static Random random = new Random(Environment.TickCount);
 
 
         /// <summary>
@@ -105,21 +106,21 @@ namespace Amoeba
             }
         }
         /// <summary>
-        /// Angle is set before Radius is assigned, so the first placement uses a radius of 0 and
-        /// the ball starts near the origin until Angle is set again.
+        /// Radius is assigned before Angle, so the ball starts on its circle.
         /// </summary>
         public Ball(float radius, float angle, float ZDepth, Color c, Texture2D ball, Effect e)
         {
             position.Z = ZDepth;
+            Radius = radius;
             Angle = angle;
 
             color = c;
             BallTexture = ball;
             effect = e;
             graphics = ball.GraphicsDevice;
-            // Seeding from TickCount makes balls built within the same tick all pick the same
-            // Direction.
-            Random r = new Random(Environment.TickCount);
+            // One generator for all balls, so balls built within the same tick still pick their
+            // Direction apart.
+            Random r = random;
             int num = r.Next(0, 2);
             if (num == 0)
                 Direction = 1;
@@ -139,7 +140,6 @@ namespace Amoeba
             vertices[3].Color = color;
             // One vertex declaration per ball, created against the device that owns the texture.
             VD = VertexPositionColorTexture.VertexDeclaration;
-            Radius = radius;
         }
         public Ball(Vector3 position, Color c, Texture2D ball, Effect e)
         {
@@ -148,7 +148,7 @@ namespace Amoeba
             BallTexture = ball;
             effect = e;
             graphics = ball.GraphicsDevice;
-            Random r = new Random(Environment.TickCount);
+            Random r = random;
             int num = r.Next(0, 2);
             if (num == 0)
                 Direction = 1;
