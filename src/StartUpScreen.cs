@@ -353,7 +353,7 @@ namespace Amoeba
                         // this stage.
                         if (CurrentDifficulty < 1 || (CurrentDifficulty < 2 && player.UnlockedHard[currentButton])) MovingDown = true;
                     }
-                    if (gpState.IsButtonDown(Buttons.A) && PrevGP.IsButtonUp(Buttons.A) && PrevGP.IsConnected && !MovingRight && !MovingLeft)
+                    if (gpState.IsButtonDown(Buttons.A) && PrevGP.IsButtonUp(Buttons.A) && PrevGP.IsConnected && !MovingDown && !MovingUp)
                     {
                         // The cast relies on the enum order matching DifficultyStrings: 0 Easy, 1
                         // Normal, 2 Hard.
@@ -613,10 +613,10 @@ namespace Amoeba
             else if (Credits)
             {
                 string Skip = "Go Back";
-                spriteBatch.Draw(Animations.ButtonB, new Vector2(view.TitleSafeArea.Y + view.TitleSafeArea.Height - 10 - Animations.ButtonB.Height,
-                    view.Width / 2 - Animations.ButtonB.Width / 2 - MessageFont.MeasureString(Skip).X / 2), Color.White);
-                spriteBatch.DrawString(MessageFont, Skip, new Vector2(view.TitleSafeArea.Y + view.TitleSafeArea.Height - 10 - Animations.ButtonB.Height + MessageFont.MeasureString(Skip).Y / 2,
-                    view.Width / 2 + Animations.ButtonB.Width / 2 - MessageFont.MeasureString(Skip).X / 2), Color.Red);
+                spriteBatch.Draw(Animations.ButtonB, new Vector2(view.Width / 2 - Animations.ButtonB.Width / 2 - MessageFont.MeasureString(Skip).X / 2,
+                    view.TitleSafeArea.Y + view.TitleSafeArea.Height - 10 - Animations.ButtonB.Height), Color.White);
+                spriteBatch.DrawString(MessageFont, Skip, new Vector2(view.Width / 2 + Animations.ButtonB.Width / 2 - MessageFont.MeasureString(Skip).X / 2,
+                    view.TitleSafeArea.Y + view.TitleSafeArea.Height - 10 - Animations.ButtonB.Height + MessageFont.MeasureString(Skip).Y / 2), Color.Red);
                 string[] CreditLines = new string[100];
                 int index = 0;
                 CreditLines[index] = "Lead Developer/Programmer:"; index++;
