@@ -35,9 +35,9 @@ namespace Amoeba
             set
             {
                 velocity = value;
-                // Speeds above MaxVeloc are scaled to just under it: with MaxVeloc 16 and speed 20
-                // the factor is 16/20 - 0.1 = 0.7, giving 14.
-                if (velocity.Length() > MaxVeloc)
+                // Speeds of MaxVeloc and above are scaled to just under it: with MaxVeloc 16 and
+                // speed 20 the factor is 16/20 - 0.1 = 0.7, giving 14.
+                if (velocity.Length() >= MaxVeloc)
                     velocity *= MaxVeloc / velocity.Length() - 0.1f;
             }
             get
@@ -95,9 +95,10 @@ namespace Amoeba
             {
                 Vector2 DragForce = -Velocity;
                 // Normalizing keeps drag at a fixed AccelConstant / 3 (about 0.133) per update
-                // whatever the speed; at zero velocity it must not produce NaN.
+                // whatever the speed, but never more than the speed, so the cell stops at zero;
+                // at zero velocity it must not produce NaN.
                 DragForce = OddsNEnds.NormalizeWithoutNA(DragForce);
-                Velocity += DragForce * AccelConstant / 3;
+                Velocity += DragForce * Math.Min(AccelConstant / 3, Velocity.Length());
             }
 
             Position += Velocity + MagneticVelocity;

@@ -170,7 +170,9 @@ namespace Amoeba
                 // direction.
                 float blotch = random.Next(75, 150) / 100.0f;
                 if (random.Next(0, 2) == 1) blotch *= -1;
-                float blotchwidth = tex.Width;
+                // The ring starts two pixels inside full width, so its first, unchecked step stays
+                // inside the texture.
+                float blotchwidth = tex.Width - 2;
                 for (float j = 0; j < 2 * MathHelper.Pi; j += .005f)
                 {
                     x = (float)Math.Cos(j) * blotchwidth / 2 + tex.Width / 2;

@@ -20,7 +20,7 @@ namespace Amoeba
             {
                 velocity = value;
                 if (velocity.Length() > MaxVeloc)
-                    velocity *= MaxVeloc / velocity.Length() - .1f;
+                    velocity *= MaxVeloc / velocity.Length() * .9f;
             } 
         }
         public float MaxVeloc;

@@ -274,6 +274,7 @@ namespace Amoeba
 
             // Just For Preliminary Loading
             this . spriteBatch = new SpriteBatch ( Game . GraphicsDevice ) ;
+            this . spriteBatch . Dispose () ;
             this . spriteBatch = new SpriteBatch ( this . GraphicsDevice ) ;
             this . view = Game . GraphicsDevice . Viewport ;
 
@@ -729,6 +730,7 @@ namespace Amoeba
                             {
                                 ( ( Neuron ) youStrings [i] . neuron ) . Absorbing = true ;
                                 youStrings . Remove ( youStrings [i] ) ;
+                                --i ;
                             }
 
                             // Check if Time Stopper consumer is consumed
@@ -736,6 +738,7 @@ namespace Amoeba
                             {
                                 ( ( NeuronTimeStopper ) youStrings [i] . neuron ) . Absorbing = true ;
                                 youStrings . Remove ( youStrings [i] ) ;
+                                --i ;
                             }
 
                             // Check if you snap out of the center too far to grab electrons

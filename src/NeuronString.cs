@@ -58,10 +58,10 @@ namespace Amoeba
               Points[i] = Points[i - 1] + newp;
               length2++;
             }
-            // Pulling ends when the midpoint lies within 2 pixels of the straight line from start
-            // toward end, or when the chain is at least 32 units shorter than that line. After
-            // that, one point is removed from the front per update.
-            if (DonePulling || (Points[Points.Count / 2] - (StartPosition + diff * (Points.Count / 2f))).Length() <= 2 || length2 <= length - 32)
+            // Pulling ends when no point is left, when the midpoint lies within 2 pixels of the
+            // straight line from start toward end, or when the chain is at least 32 units shorter
+            // than that line. After that, one point is removed from the front per update.
+            if (DonePulling || Points.Count == 0 || (Points[Points.Count / 2] - (StartPosition + diff * (Points.Count / 2f))).Length() <= 2 || length2 <= length - 32)
             {
               DonePulling = true;
               if (Points.Count > 0)

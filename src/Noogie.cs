@@ -86,8 +86,8 @@ namespace Amoeba
     /// </summary>
     public Texture2D[] Generate(int width)
     {
-      Color MainColor = new Color(1, 0, 1);
-      Color OtherColor = new Color(1, 1, 0);
+      Color MainColor = new Color(1f, 0f, 1f);
+      Color OtherColor = new Color(1f, 1f, 0f);
       Texture2D[] Animation = new Texture2D[20];
       for (int h = 0; h < Animation.Length; h++)
       {

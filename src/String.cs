@@ -44,7 +44,11 @@ namespace Amoeba
       // The zero vector stands in for "no previous point", so a stroke that genuinely passes
       // through (0,0) restarts from there.
       if (PrevPoint == Vector2.Zero)
+      {
         PrevPoint = Position;
+        // The loop below has no length to step along on a first call, so its point is added here.
+        Points.Add(new Vector2((int)Position.X, (int)Position.Y));
+      }
       Vector2 diff = Position - PrevPoint;
       float length = diff.Length();
       // A half-pixel step with integer rounding leaves no gaps. Contains drops duplicates, but

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
@@ -95,6 +96,66 @@ namespace Amoeba.Tests
                     Assert.Equal(GameMenu.Playing, Animations.gameMenu);
                     Assert.Equal(20, GameThread.Field<int>(stage, "health"));
                     Assert.Equal(0, stage.ElectroStrength);
+                }
+            });
+        }
+
+        [Fact]
+        public void ThePlayersCellDrawsAtTopSpeedAndCoastsToAStop()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.ToTitle(0))
+                {
+                    GeneratedNeuron you = new GeneratedNeuron(game.GraphicsDevice, 1, Color.Red);
+                    // A wall bounce doubles a speed of 8 into the top speed; its frame is still found.
+                    you.Velocity = new Vector2(16, 0);
+                    Task<Texture2D> frame = Task.Run(() => you.Texture);
+                    Assert.True(frame.Wait(5000));
+                    // With the stick let go, drag slows the cell to a stop without turning it back.
+                    you.Velocity = new Vector2(1, 0);
+                    for (int i = 0; i < 10; i++)
+                    {
+                        you.Update();
+                        Assert.True(you.Velocity.X >= 0);
+                    }
+                    Assert.Equal(Vector2.Zero, you.Velocity);
+                }
+            });
+        }
+
+        [Fact]
+        public void AnAtomTooFastIsSlowedOnItsWayAndARopeOfOnePointEndsItsPull()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.ToTitle(0))
+                {
+                    Neuron atom = new Neuron(game.GraphicsDevice, 1);
+                    atom.Velocity = new Vector2(100, 0);
+                    Assert.InRange(atom.Velocity.X, 0, atom.MaxVeloc);
+
+                    NeuronString rope = new NeuronString(game.GraphicsDevice, 1280, 720, Vector2.Zero, Color.White, atom);
+                    rope.AddPoint(new Vector2(200, 300));
+                    rope.Pulling = true;
+                    rope.Update(false);
+                    Assert.True(rope.DonePulling);
+                }
+            });
+        }
+
+        [Fact]
+        public void NoogiesAreMagentaWithAYellowNucleus()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.ToTitle(0))
+                {
+                    Noogie noogie = new Noogie(game.GraphicsDevice, 1);
+                    Color[] pixels = new Color[noogie.Texture.Width * noogie.Texture.Height];
+                    noogie.Texture.GetData(pixels);
+                    Assert.Contains(pixels, c => c.A == 255 && c.R == 255 && c.G == 0 && c.B == 255);
+                    Assert.Contains(pixels, c => c.A > 0 && c.R > 200 && c.G > 200 && c.B < 100);
                 }
             });
         }
