@@ -92,11 +92,11 @@ namespace Amoeba
             for (int i = 0; i < SqSize / 4; i++)
             {
                 Vector2 v2 = Vector2.Zero;
-                v2.X = random.Next(7, width - 6);
-                v2.X -= width / 2;
-                v2.Y = (float)-Math.Sqrt(Math.Pow(width * 3 / 4, 2) - Math.Pow(v2.X, 2)) / 16
-                    + width * 4 / 7 - view.TitleSafeArea.Y * 1.25f;
-                v2.X += width / 2;
+                v2.X = random.Next(7, this.width - 6);
+                v2.X -= this.width / 2;
+                v2.Y = (float)-Math.Sqrt(Math.Pow(this.width * 3 / 4, 2) - Math.Pow(v2.X, 2)) / 16
+                    + this.width * 4 / 7 - view.TitleSafeArea.Y * 1.25f;
+                v2.X += this.width / 2;
 
 
                 GeneratedCircle gc = new GeneratedCircle();

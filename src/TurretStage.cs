@@ -224,6 +224,7 @@ namespace Amoeba
 
             AmoebaCount = 0;
             TurretWave = 1;
+            TurretPoisonLayers = 0;
             TurretShootingPower = 5;
 
             if (Animations.Difficulty == Difficulty.Easy)
@@ -917,6 +918,8 @@ namespace Amoeba
                                     // above.
                                     MediaPlayer.Play(TurretSong[0]);
                                     CurrentSong++;
+                                    if (CurrentSong > TurretSong.Length - 1)
+                                        CurrentSong = 0;
                                 }
                             }
                         }

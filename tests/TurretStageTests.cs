@@ -1,15 +1,30 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 namespace Amoeba.Tests
 {
     public class TurretStageTests
     {
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_NumJoysticks();
+        [DllImport("libSDL2-2.0.so.0")] static extern int SDL_JoystickDetachVirtual(int deviceIndex);
+
+        /// <summary>
+        /// The keys that MonoGame's window reports down, as its key events leave them.
+        /// </summary>
+        static List<Keys> KeysDown(Game1 game)
+        {
+            object platform = typeof(Game).GetField("Platform", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+            return (List<Keys>)platform.GetType().GetField("_keys", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(platform);
+        }
+
         /// <summary>
         /// Ends the wave as shooting its last amoeba does: all of them spawned, none left.
         /// </summary>
@@ -129,6 +144,32 @@ namespace Amoeba.Tests
                     Assert.NotEmpty(stage.bkg.Circs);
                     Assert.Equal(1, stage.TurretWave);
                     Assert.Equal(5, stage.TurretShootingPower);
+                }
+            });
+        }
+
+        [Fact]
+        public void WithNoPadEnterStartsDefensiveAndItsSongComesRoundAgain()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(6, Difficulty.Hard))
+                {
+                    GameThread.Loaded(game);
+                    // The pad is unplugged on the loading screen, and Enter on the keyboard starts.
+                    for (int i = SDL_NumJoysticks() - 1; i >= 0; i--)
+                        SDL_JoystickDetachVirtual(i);
+                    GameThread.Frames(game, 2);
+                    KeysDown(game).Add(Keys.Enter);
+                    GameThread.Frames(game, 2);
+                    KeysDown(game).Remove(Keys.Enter);
+                    GameThread.Frames(game, 2);
+                    Assert.NotEqual(GameMenu.Loading, Animations.gameMenu);
+                    Assert.Equal(MediaState.Playing, MediaPlayer.State);
+                    // The song ends, and the stage plays it again.
+                    MediaPlayer.Stop();
+                    GameThread.Frames(game, 2);
+                    Assert.Equal(MediaState.Playing, MediaPlayer.State);
                 }
             });
         }
