@@ -539,6 +539,7 @@ namespace Amoeba
             // run on. Each loader asks for its own one.
             Thread.CurrentThread.SetProcessorAffinity(new int[] { 5 });
             LoadThreads();//load these things through multiple threads to speed things up some
+            LoadThread2.Join();//the content manager is not thread safe, so the pickups load theirs first
             //load all of the textures from the Content Pipeline
             effect = this.Game.Content.Load<Effect>("Effects");//load the effects (shaders)
             Kooteney = this.Game.Content.Load<SpriteFont>("Kooteney");//load the kooteney font
@@ -976,6 +977,8 @@ namespace Amoeba
                     }
                     // All spawning, movement and collision below runs only while not paused, so
                     // pausing freezes the whole field.
+                    // At game over it plays on behind the blur, but red cells and amino acids no
+                    // longer count.
                     if (Animations.gameMenu != GameMenu.Paused && Animations.gameMenu != GameMenu.Loading)
                     {
                         HintFrames--;
@@ -1004,7 +1007,7 @@ namespace Amoeba
                                 Rectangle rect = new Rectangle((int)(RBC[r].CollideRect.X - You.Offset.X), (int)(RBC[r].CollideRect.Y - You.Offset.Y), RBC[r].CollideRect.Width, RBC[r].CollideRect.Height);
                                 // Collectible is cleared on pickup, so one cell counts once even
                                 // if it stays overlapped over later frames.
-                                if (RBC[r].Collectible && OddsNEnds.IsColiidingPerPixel(You.Texture, You.Rect, You.Rotation, RedBloodCell.Texture, rect, 0))//collide with RBC
+                                if (RBC[r].Collectible && Animations.gameMenu != GameMenu.GameOver && OddsNEnds.IsColiidingPerPixel(You.Texture, You.Rect, You.Rotation, RedBloodCell.Texture, rect, 0))//collide with RBC
                                 {
                                     RBCMeter.Count += 100 / RequiredRBCs;
                                     Bloop2.Play();
@@ -1442,6 +1445,8 @@ namespace Amoeba
                             if (FlashFrame <= 0)
                             {
                                 Flashed = false;
+                                if (FlashTexture != null)
+                                    FlashTexture.Dispose();
                                 FlashTexture = null;
                             }
                         }
@@ -1544,7 +1549,7 @@ namespace Amoeba
                                 Rectangle rect = new Rectangle((int)(AminoAcids[aa].CollideRect.X - You.Offset.X), (int)(AminoAcids[aa].CollideRect.Y - You.Offset.Y), AminoAcids[aa].CollideRect.Width, AminoAcids[aa].CollideRect.Height);
                                 // The amino acid animates, so the test uses the frame currently
                                 // shown.
-                                if (AminoAcids[aa].Collectible && OddsNEnds.IsColiidingPerPixel(You.Texture, You.Rect, You.Rotation, AminoAcid.Animation[(int)AminoAcids[aa].Frame], rect, 0))//collide with amino acid, here's where you're getting the acid you need
+                                if (AminoAcids[aa].Collectible && Animations.gameMenu != GameMenu.GameOver && OddsNEnds.IsColiidingPerPixel(You.Texture, You.Rect, You.Rotation, AminoAcid.Animation[(int)AminoAcids[aa].Frame], rect, 0))//collide with amino acid, here's where you're getting the acid you need
                                 {
                                     Bloop1.Play();
                                     AAMeter.Count += 13F;
@@ -1927,6 +1932,8 @@ namespace Amoeba
                                 Stunned = false;
                                 Flashed = false;
                                 PlaqueLaunching = false;
+                                if (FlashTexture != null)
+                                    FlashTexture.Dispose();
                                 FlashTexture = null;
                                 PlaqueLaunchingFrame = 0;
                                 StunnedFrame = 0;
@@ -1951,6 +1958,8 @@ namespace Amoeba
                                 Stunned = false;
                                 Flashed = false;
                                 PlaqueLaunching = false;
+                                if (FlashTexture != null)
+                                    FlashTexture.Dispose();
                                 FlashTexture = null;
                                 PlaqueLaunchingFrame = 0;
                                 StunnedFrame = 0;
@@ -2026,6 +2035,7 @@ namespace Amoeba
                     //puts the copy into a texture to draw later
                     FlashTexture = new Texture2D(Game.GraphicsDevice, ResolveTex.Width, ResolveTex.Height);
                     FlashTexture.SetData<int>(data);
+                    ResolveTex.Dispose();
                 }
                 GraphicsDevice.Clear(Color.Black);//make the screen black first
                 Viewport view = Game.GraphicsDevice.Viewport;

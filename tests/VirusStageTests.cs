@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -138,5 +139,47 @@ namespace Amoeba.Tests
                 }
             });
         }
+
+        [Fact]
+        public void AfterALossTheVacuumPullsNothingInAndTheStageStaysUnfinished()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(2))
+                {
+                    VirusStage stage = Started(game);
+                    PlayUntil(game, stage, () => Animations.gameMenu == GameMenu.Playing);
+                    // The vacuum is pulling in the amino acid that would finish the stage when the virus is lost.
+                    GameObject acid = SpawnOnPlayer(stage, "LoadAminoAcid", "AminoAcids");
+                    acid.Position.X += 200;
+                    stage.AminoAcidCount = 91;
+                    GameThread.SetField(stage, "Vaccuming", true);
+                    GameThread.Field<GeneratedVirus>(stage, "You").Hits -= 3;
+                    GameThread.Frames(game, 60);
+                    Assert.True(acid.Collectible);
+                    Assert.Equal(2, Animations.Stage);
+                }
+            });
+        }
+
+        [Fact]
+        public void AFlashReleasesItsScreenCopiesWhenItEnds()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(2))
+                {
+                    VirusStage stage = Started(game);
+                    SpawnOnPlayer(stage, "LoadFlashMine", "FlashMines");
+                    PlayUntil(game, stage, () => GameThread.Field<object>(stage, "FlashTexture") != null);
+                    Texture2D copy = GameThread.Field<Texture2D>(stage, "ResolveTex");
+                    Texture2D flash = GameThread.Field<Texture2D>(stage, "FlashTexture");
+                    PlayUntil(game, stage, () => !GameThread.Field<bool>(stage, "Flashed"));
+                    Assert.True(copy.IsDisposed);
+                    Assert.True(flash.IsDisposed);
+                }
+            });
+        }
+
     }
 }
