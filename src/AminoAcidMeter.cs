@@ -86,7 +86,7 @@ namespace Amoeba
                 {
                     FillColor = StartColor;
                     brighten = false;
-                    darken = true;
+                    darken = false;
                 }
             }
 

@@ -50,7 +50,9 @@ namespace Amoeba
                 if (displayCount > count) displayCount = count;
                 // The texture is rebuilt every frame the display value is still moving, so a slow
                 // approach means many texture allocations.
+                Texture2D old = Texture;
                 Texture = GenerateMeter(Texture.Height);
+                old.Dispose();
             }
 
             // Per-channel flash step is 11 for channels at or above 128, scaled down for darker
@@ -89,7 +91,7 @@ namespace Amoeba
                 {
                     FillColor = StartColor;
                     brighten = false;
-                    darken = true;
+                    darken = false;
                 }
             }
 

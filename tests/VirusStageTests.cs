@@ -181,5 +181,31 @@ namespace Amoeba.Tests
             });
         }
 
+        [Fact]
+        public void AMeterFlashEndsOnItsStartColourAndEachOldTextureIsReleased()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = new Game1())
+                {
+                    GameThread.Frames(game, 2);
+                    SpriteBatch sb = new SpriteBatch(game.GraphicsDevice);
+                    Meter meter = new Meter(game.GraphicsDevice, Color.White);
+                    Texture2D first = meter.Texture;
+                    meter.Count = 50;
+                    for (int i = 0; i < 80; i++)
+                    {
+                        sb.Begin();
+                        meter.Draw(sb);
+                        sb.End();
+                        // One brighten step and a dozen darken steps, then the flash is over.
+                        if (i >= 40)
+                            Assert.Equal(Color.White, meter.FillColor);
+                    }
+                    Assert.True(first.IsDisposed);
+                }
+            });
+        }
+
     }
 }
