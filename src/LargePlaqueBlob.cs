@@ -109,7 +109,7 @@ namespace Amoeba
             {
                 Texture2D texture = new Texture2D(graphics, size, size);
                 Color[] colors = new Color[texture.Width * texture.Height];
-                Color OuterColor = new Color(1, 1, 0, 1);
+                Color OuterColor = new Color(1f, 1f, 0f, 1f);
                 Color BorderColor = new Color(255 / 255f, 200 / 255f, 0 / 255f, 1);
                 float BlobSize = 0.7f;
 

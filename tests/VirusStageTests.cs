@@ -207,5 +207,23 @@ namespace Amoeba.Tests
             });
         }
 
+        [Fact]
+        public void LargePlaqueFadesToYellowOnItsRightHalf()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = new Game1())
+                {
+                    GameThread.Frames(game, 2);
+                    LargePlaqueBlob blob = new LargePlaqueBlob(game.GraphicsDevice, 1, true, game.Content);
+                    Color[] pixels = new Color[200 * 200];
+                    blob.GenerateLargePlaqueBlob(200)[0].GetData(pixels);
+                    // Four fifths of the way to the edge: mostly the outer yellow, little of the orange border.
+                    Color pixel = pixels[180 + 100 * 200];
+                    Assert.Equal(255, pixel.R);
+                    Assert.True(pixel.G > 240);
+                }
+            });
+        }
     }
 }
