@@ -78,7 +78,7 @@ namespace Amoeba
       Bottom.Height);
 
       // Four extra strips on each side keep the edges covered while scrolling. Indices past the
-      // set end are shifted down by one set length, and negative indices reuse the last strip.
+      // set end are shifted down by one set length, and negative indices up by one.
       for (int i = start - 4; i < start + view.Width / TextureWidth + 4; i++)
       {
         int sindex = i;
@@ -91,7 +91,7 @@ namespace Amoeba
           if (i >= 0)
             sindex -= TextureTop.Length;
           else
-            sindex = TextureTop.Length - 1;
+            sindex += TextureTop.Length;
         }
 
         // The X position counts full sets plus i strips of 100 pixels, so strips from the next set

@@ -85,6 +85,9 @@ namespace Amoeba
         {
             this.graphics = graphics;
             this.FillColor = FillColor;
+            // The last creature's body frames go, unless they are the kept wave frames.
+            if (Animation != null && Animation != BackgroundAnimation)
+                foreach (Texture2D texture in Animation) texture.Dispose();
             Animation = GenerateVirus(128);
             waves = true;
             if(BackgroundAnimation == null)
@@ -227,6 +230,8 @@ namespace Amoeba
             for (int i = 0; i < Animation.Length; i++)
             {
                 Animation[i] = new Texture2D(graphics, width, width / 6);
+                if (BackAnimation[i] != null)
+                    BackAnimation[i].Dispose();
                 BackAnimation[i] = new Texture2D(graphics, width, width / 6);
                 Color[] Data = new Color[Animation[i].Width * Animation[i].Height];
                 Color ColorBase = Color.White;
@@ -415,7 +420,7 @@ namespace Amoeba
                     else
                         buckets[x - (int)(end - 1 - bottomRatio)].Low = newY;
                     Data[x + newY * Animation[i].Width] = ColorBase;
-                    if (y >= 1 && Data[x + ((int)y - 1) * Animation[i].Width] == default(Color))
+                    if (y >= 1 && Data[x + (newY - 1) * Animation[i].Width] == default(Color))
                         Data[x + (newY - 1) * Animation[i].Width] = ColorBase;
                     if (Data[x + (newY + 1) * Animation[i].Width] == default(Color))
                         Data[x + (newY + 1) * Animation[i].Width] = ColorBase;

@@ -133,7 +133,7 @@ namespace Amoeba
                         // which gives the glow inside the caps.
                         float alpha = (1 - (Math.Abs(size / 2 - i) / (radius / 2)));
                         value[xOffset + i * texture.Width] = 
-                            new Color((float)color.A / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(alpha));
+                            new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(alpha));
                     }
 
                     xOffset = (int)Math.Sqrt(
@@ -151,7 +151,7 @@ namespace Amoeba
                     {
                         float alpha = (1 - (Math.Abs(size / 2 - i) / (radius / 2)));
                         value[xOffset + i * texture.Width] =
-                            new Color((float)color.A / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(alpha));
+                            new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(alpha));
                     }
                 }
 
@@ -166,18 +166,18 @@ namespace Amoeba
                     points.Low = size / 2 - (radius / 2) + 1;
 
                     value[xOffset + (int)points.High * texture.Width] = color;
-                    value[xOffset + (int)(points.High - 1) * texture.Width] = new Color((float)color.A / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(0.5f));
-                    value[xOffset + (int)(points.High + 1) * texture.Width] = new Color((float)color.A / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(0.5f));
+                    value[xOffset + (int)(points.High - 1) * texture.Width] = new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(0.5f));
+                    value[xOffset + (int)(points.High + 1) * texture.Width] = new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(0.5f));
 
                     value[xOffset + (int)points.Low * texture.Width] = color;
-                    value[xOffset + (int)(points.Low - 1) * texture.Width] = new Color((float)color.A / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(0.5f));
-                    value[xOffset + (int)(points.Low + 1) * texture.Width] = new Color((float)color.A / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(0.5f));
+                    value[xOffset + (int)(points.Low - 1) * texture.Width] = new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(0.5f));
+                    value[xOffset + (int)(points.Low + 1) * texture.Width] = new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(0.5f));
 
                     for (int i = (int)points.Low + 2; i <= (int)points.High - 2; i++)
                     {
                         float alpha = (1 - (Math.Abs(size / 2 - i) / (radius / 2)));
-                        value[xOffset + (i + 1) * texture.Width] =
-                            new Color((float)color.A / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(alpha));
+                        value[xOffset + i * texture.Width] =
+                            new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(alpha));
                     }
                 }
 
