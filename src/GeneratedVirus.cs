@@ -15,8 +15,8 @@ namespace Amoeba
     class GeneratedVirus
     {
         /// <summary>
-        /// Uses the current frame's size times Scale. Position is the top-left corner here, while
-        /// Draw treats Position as the sprite's centre.
+        /// Uses the current frame's size times Scale. X and Y hold Position, the sprite's centre as
+        /// Draw places it and as OddsNEnds.IsColiidingPerPixel reads it.
         /// </summary>
         public Rectangle Rect { get { return new Rectangle((int)Position.X, (int)Position.Y, (int)(Texture.Width * Scale), (int)(Texture.Height * Scale)); } }
         public float Width { get { return Animation[Frame % Animation.Length].Width * Scale; } }
@@ -454,6 +454,9 @@ namespace Amoeba
             Texture2D[] Animation = new Texture2D[10 * 2];
 
             int[] OldValue = new int[size];
+            // Stepped marks the columns that the even frame drew, so the odd frame after it
+            // repeats those alone.
+            bool[] Stepped = new bool[size];
             for (int i = 0; i < Animation.Length; i++)
             {
                 Animation[i] = new Texture2D(graphics, size, size / 6);
@@ -461,7 +464,10 @@ namespace Amoeba
                 float scale = 1f;
                 int dir = 1;
                 if (i % 2 == 0)
+                {
                     OldValue = new int[size];
+                    Stepped = new bool[size];
+                }
                 // The starting value can exceed the height, but the clamp below pulls it into
                 // range on the first step.
                 int value = random.Next(0, size);
@@ -486,6 +492,12 @@ namespace Amoeba
                         if (OldValue[(int)x] >= height / 2 - 1) OldValue[(int)x] = height / 2 - 2;
                         else if (OldValue[(int)x] <= -height / 2 + 1) OldValue[(int)x] = -height / 2 + 2;
                         value = OldValue[(int)x];
+                        Stepped[(int)x] = true;
+                    }
+                    else if (!Stepped[(int)x])
+                    {
+                        x += scale;
+                        continue;
                     }
                     Data[(int)x + (OldValue[(int)x] + height / 2) * Animation[i].Width] = Color.White;
                     Data[(int)(x - 1) + (OldValue[(int)x] + height / 2) * Animation[i].Width] = ColorBase;

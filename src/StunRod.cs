@@ -104,8 +104,9 @@ namespace Amoeba
         {
             Texture2D[] output = new Texture2D[15];
             // newOffset holds one lightning row offset per column and is kept across frames. Odd
-            // frames reuse the path drawn by the even frame before them.
+            // frames reuse the path drawn by the even frame before them, on the columns it stepped on.
             int[] newOffset = new int[size];
+            bool[] stepped = new bool[size];
             for (int z = 0; z < output.Length; z++)
             {
                 float radius = size / 4;
@@ -188,6 +189,7 @@ namespace Amoeba
                 // A new path is drawn only on even frames. Odd frames redraw the stored offsets,
                 // which gives the flicker.
                 if (z % 2 == 0) newOffset = new int[size];
+                if (z % 2 == 0) stepped = new bool[size];
                 bool doIt = true;
                 int previousOffset = 0;
                 for (float i = 0; i < size - 1; i += Speed)
@@ -211,7 +213,10 @@ namespace Amoeba
                         else if (newOffset[(int)i] <= -size / 2 + 1)
                             newOffset[(int)i] = -size / 2 + 2;
                         previousOffset = newOffset[(int)i];
+                        stepped[(int)i] = true;
                     }
+                    else if (!stepped[(int)i])
+                        continue;
 
                     // The bolt is a white pixel with coloured neighbours. When doIt is false, it
                     // only writes pixels that are still empty.

@@ -105,21 +105,21 @@ namespace Amoeba {
 
                 //Generate the circle
                 for (int angle = 0; angle < 360; angle += 40) {
-                    // The radius falls linearly with the frame index; at size 16 frame 0 gives 7
+                    // The radius falls linearly with the frame index; at size 16 frame 0 gives 6
                     // and frame 15 gives 3.
-                    int radius = (int)((size / 2 - 1) * (1 - (float)increment / (float)animation.Length));
+                    int radius = (int)((size / 2 - 2) * (1 - (float)increment / (float)animation.Length));
                     // The inner dots sit a quarter size inside the outer ring, wrapping up by half
-                    // the size when that would go below zero.
+                    // the size less two when that would go below zero.
                     int roRadius = radius - size / 4;
                     if (roRadius < 0)
-                        roRadius += size / 2;
+                        roRadius += size / 2 - 2;
                     int X = (int)(Math.Cos(angle * Math.PI / 180) * radius);
                     int Y = (int)(Math.Sin(angle * Math.PI / 180) * radius);
 
 
                     data[X + size / 2 + (Y + size / 2) * texture.Width] = mainColor;
-                    // The four neighbours get a half-alpha copy so each dot looks soft; the radius
-                    // stays at most size / 2 - 1 so they stay in the texture.
+                    // The four neighbours get a half-alpha copy so each dot looks soft; the radii
+                    // stay at most size / 2 - 2 so they stay in the texture.
                     data[X + 1 + size / 2 + (Y + size / 2) * texture.Width] = new Color(mainColor.R / 255f, mainColor.G / 255f, mainColor.B / 255f, .5f);
                     data[X - 1 + size / 2 + (Y + size / 2) * texture.Width] = new Color(mainColor.R / 255f, mainColor.G / 255f, mainColor.B / 255f, .5f);
                     data[X + size / 2 + (Y + 1 + size / 2) * texture.Width] = new Color(mainColor.R / 255f, mainColor.G / 255f, mainColor.B / 255f, .5f);

@@ -208,6 +208,37 @@ namespace Amoeba.Tests
         }
 
         [Fact]
+        public void PickupDotsStayInTheirRowAndOddBoltsRepeatTheEvenOnes()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = new Game1())
+                {
+                    GameThread.Frames(game, 2);
+                    Color[] pixels = new Color[16 * 16];
+                    new Vaccum(game.GraphicsDevice, 1).GenerateVaccum(16)[0].GetData(pixels);
+                    // The outer ring's dot at angle zero sits at column 15 of row 8; nothing spills into row 9.
+                    Assert.Equal(default(Color), pixels[9 * 16]);
+
+                    Texture2D[] bolts = new GeneratedVirus(game.GraphicsDevice, Color.Green, game.Content).GenerateLightningCover(128);
+                    int height = 128 / 6;
+                    Color[] even = new Color[128 * height], odd = new Color[128 * height];
+                    for (int i = 1; i < bolts.Length; i += 2)
+                    {
+                        bolts[i - 1].GetData(even);
+                        bolts[i].GetData(odd);
+                        // The odd frame draws the even frame's bolt mirrored about the centre row, and nothing else
+                        // (the last column holds the first step's left neighbour, a row off).
+                        for (int x = 0; x < 127; x++)
+                            for (int y = 0; y < height; y++)
+                                if (odd[x + y * 128] != default(Color))
+                                    Assert.NotEqual(default(Color), even[x + (height / 2 * 2 - y) * 128]);
+                    }
+                }
+            });
+        }
+
+        [Fact]
         public void LargePlaqueFadesToYellowOnItsRightHalf()
         {
             GameThread.Run(() =>
