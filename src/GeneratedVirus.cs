@@ -15,8 +15,8 @@ namespace Amoeba
     class GeneratedVirus
     {
         /// <summary>
-        /// Uses the current frame's size times Scale. Position is the top-left corner here, while
-        /// Draw treats Position as the sprite's centre.
+        /// Uses the current frame's size times Scale. X and Y hold Position, the sprite's centre as
+        /// Draw places it and as OddsNEnds.IsColiidingPerPixel reads it.
         /// </summary>
         public Rectangle Rect { get { return new Rectangle((int)Position.X, (int)Position.Y, (int)(Texture.Width * Scale), (int)(Texture.Height * Scale)); } }
         public float Width { get { return Animation[Frame % Animation.Length].Width * Scale; } }
@@ -85,6 +85,9 @@ namespace Amoeba
         {
             this.graphics = graphics;
             this.FillColor = FillColor;
+            // The last creature's body frames go, unless they are the kept wave frames.
+            if (Animation != null && Animation != BackgroundAnimation)
+                foreach (Texture2D texture in Animation) texture.Dispose();
             Animation = GenerateVirus(128);
             waves = true;
             if(BackgroundAnimation == null)
@@ -227,6 +230,8 @@ namespace Amoeba
             for (int i = 0; i < Animation.Length; i++)
             {
                 Animation[i] = new Texture2D(graphics, width, width / 6);
+                if (BackAnimation[i] != null)
+                    BackAnimation[i].Dispose();
                 BackAnimation[i] = new Texture2D(graphics, width, width / 6);
                 Color[] Data = new Color[Animation[i].Width * Animation[i].Height];
                 Color ColorBase = Color.White;
@@ -415,7 +420,7 @@ namespace Amoeba
                     else
                         buckets[x - (int)(end - 1 - bottomRatio)].Low = newY;
                     Data[x + newY * Animation[i].Width] = ColorBase;
-                    if (y >= 1 && Data[x + ((int)y - 1) * Animation[i].Width] == default(Color))
+                    if (y >= 1 && Data[x + (newY - 1) * Animation[i].Width] == default(Color))
                         Data[x + (newY - 1) * Animation[i].Width] = ColorBase;
                     if (Data[x + (newY + 1) * Animation[i].Width] == default(Color))
                         Data[x + (newY + 1) * Animation[i].Width] = ColorBase;
@@ -449,6 +454,9 @@ namespace Amoeba
             Texture2D[] Animation = new Texture2D[10 * 2];
 
             int[] OldValue = new int[size];
+            // Stepped marks the columns that the even frame drew, so the odd frame after it
+            // repeats those alone.
+            bool[] Stepped = new bool[size];
             for (int i = 0; i < Animation.Length; i++)
             {
                 Animation[i] = new Texture2D(graphics, size, size / 6);
@@ -456,7 +464,10 @@ namespace Amoeba
                 float scale = 1f;
                 int dir = 1;
                 if (i % 2 == 0)
+                {
                     OldValue = new int[size];
+                    Stepped = new bool[size];
+                }
                 // The starting value can exceed the height, but the clamp below pulls it into
                 // range on the first step.
                 int value = random.Next(0, size);
@@ -481,6 +492,12 @@ namespace Amoeba
                         if (OldValue[(int)x] >= height / 2 - 1) OldValue[(int)x] = height / 2 - 2;
                         else if (OldValue[(int)x] <= -height / 2 + 1) OldValue[(int)x] = -height / 2 + 2;
                         value = OldValue[(int)x];
+                        Stepped[(int)x] = true;
+                    }
+                    else if (!Stepped[(int)x])
+                    {
+                        x += scale;
+                        continue;
                     }
                     Data[(int)x + (OldValue[(int)x] + height / 2) * Animation[i].Width] = Color.White;
                     Data[(int)(x - 1) + (OldValue[(int)x] + height / 2) * Animation[i].Width] = ColorBase;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -135,6 +136,123 @@ namespace Amoeba.Tests
                     Assert.Single(game.Components.OfType<AmoebaStage>());
                     Assert.Equal(3, GameThread.Saved().Value.UnlockedStages);
                     GameThread.Loaded(game);
+                }
+            });
+        }
+
+        [Fact]
+        public void AfterALossTheVacuumPullsNothingInAndTheStageStaysUnfinished()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(2))
+                {
+                    VirusStage stage = Started(game);
+                    PlayUntil(game, stage, () => Animations.gameMenu == GameMenu.Playing);
+                    // The vacuum is pulling in the amino acid that would finish the stage when the virus is lost.
+                    GameObject acid = SpawnOnPlayer(stage, "LoadAminoAcid", "AminoAcids");
+                    acid.Position.X += 200;
+                    stage.AminoAcidCount = 91;
+                    GameThread.SetField(stage, "Vaccuming", true);
+                    GameThread.Field<GeneratedVirus>(stage, "You").Hits -= 3;
+                    GameThread.Frames(game, 60);
+                    Assert.True(acid.Collectible);
+                    Assert.Equal(2, Animations.Stage);
+                }
+            });
+        }
+
+        [Fact]
+        public void AFlashReleasesItsScreenCopiesWhenItEnds()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(2))
+                {
+                    VirusStage stage = Started(game);
+                    SpawnOnPlayer(stage, "LoadFlashMine", "FlashMines");
+                    PlayUntil(game, stage, () => GameThread.Field<object>(stage, "FlashTexture") != null);
+                    Texture2D copy = GameThread.Field<Texture2D>(stage, "ResolveTex");
+                    Texture2D flash = GameThread.Field<Texture2D>(stage, "FlashTexture");
+                    PlayUntil(game, stage, () => !GameThread.Field<bool>(stage, "Flashed"));
+                    Assert.True(copy.IsDisposed);
+                    Assert.True(flash.IsDisposed);
+                }
+            });
+        }
+
+        [Fact]
+        public void AMeterFlashEndsOnItsStartColourAndEachOldTextureIsReleased()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = new Game1())
+                {
+                    GameThread.Frames(game, 2);
+                    SpriteBatch sb = new SpriteBatch(game.GraphicsDevice);
+                    Meter meter = new Meter(game.GraphicsDevice, Color.White);
+                    Texture2D first = meter.Texture;
+                    meter.Count = 50;
+                    for (int i = 0; i < 80; i++)
+                    {
+                        sb.Begin();
+                        meter.Draw(sb);
+                        sb.End();
+                        // One brighten step and a dozen darken steps, then the flash is over.
+                        if (i >= 40)
+                            Assert.Equal(Color.White, meter.FillColor);
+                    }
+                    Assert.True(first.IsDisposed);
+                }
+            });
+        }
+
+        [Fact]
+        public void PickupDotsStayInTheirRowAndOddBoltsRepeatTheEvenOnes()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = new Game1())
+                {
+                    GameThread.Frames(game, 2);
+                    Color[] pixels = new Color[16 * 16];
+                    new Vaccum(game.GraphicsDevice, 1).GenerateVaccum(16)[0].GetData(pixels);
+                    // The outer ring's dot at angle zero sits at column 15 of row 8; nothing spills into row 9.
+                    Assert.Equal(default(Color), pixels[9 * 16]);
+
+                    Texture2D[] bolts = new GeneratedVirus(game.GraphicsDevice, Color.Green, game.Content).GenerateLightningCover(128);
+                    int height = 128 / 6;
+                    Color[] even = new Color[128 * height], odd = new Color[128 * height];
+                    for (int i = 1; i < bolts.Length; i += 2)
+                    {
+                        bolts[i - 1].GetData(even);
+                        bolts[i].GetData(odd);
+                        // The odd frame draws the even frame's bolt mirrored about the centre row, and nothing else
+                        // (the last column holds the first step's left neighbour, a row off).
+                        for (int x = 0; x < 127; x++)
+                            for (int y = 0; y < height; y++)
+                                if (odd[x + y * 128] != default(Color))
+                                    Assert.NotEqual(default(Color), even[x + (height / 2 * 2 - y) * 128]);
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void LargePlaqueFadesToYellowOnItsRightHalf()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = new Game1())
+                {
+                    GameThread.Frames(game, 2);
+                    LargePlaqueBlob blob = new LargePlaqueBlob(game.GraphicsDevice, 1, true, game.Content);
+                    Color[] pixels = new Color[200 * 200];
+                    blob.GenerateLargePlaqueBlob(200)[0].GetData(pixels);
+                    // Four fifths of the way to the edge: mostly the outer yellow, little of the orange border.
+                    Color pixel = pixels[180 + 100 * 200];
+                    Assert.Equal(255, pixel.R);
+                    Assert.True(pixel.G > 240);
                 }
             });
         }
