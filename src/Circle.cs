@@ -313,9 +313,8 @@ namespace Amoeba
         public virtual void Draw(SpriteBatch sb, Vector2 Offset)
         {
             Viewport v = sb.GraphicsDevice.Viewport;
-            // The integer division scales the size only by whole multiples of 1280x720; a smaller
-            // viewport makes the factor zero.
-            sb.Draw(Texture, new Rectangle((int)(Position.X - Offset.X), (int)(Position.Y - Offset.Y), Rect.Width * (v.Width / 1280), Rect.Height * (v.Height / 720)), null, circleColor, 0, new Vector2(Texture.Width / 2, Texture.Height / 2), SpriteEffects.None, 0);
+            // The size is scaled by the viewport's share of 1280x720.
+            sb.Draw(Texture, new Rectangle((int)(Position.X - Offset.X), (int)(Position.Y - Offset.Y), (int)(Rect.Width * (v.Width / 1280f)), (int)(Rect.Height * (v.Height / 720f))), null, circleColor, 0, new Vector2(Texture.Width / 2, Texture.Height / 2), SpriteEffects.None, 0);
         }
         public void ReverseY()
         {

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -116,6 +118,33 @@ namespace Amoeba.Tests
                     Assert.Equal((int)Difficulty.Normal + 1, saved.CompletedDifficulties[5]);
                     Assert.False(saved.UnlockedHard[5]);
                     GameThread.Loaded(game);
+                }
+            });
+        }
+
+        [Fact]
+        public void CirclesAreDrawnInAViewportSmallerThan1280x720()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = new Game1())
+                {
+                    GameThread.Frames(game, 2);
+                    PoisonCircle circle = new PoisonCircle();
+                    circle.Generate(new Random(1), new Vector2(320, 180), game.GraphicsDevice);
+                    using (RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 640, 360))
+                    using (SpriteBatch batch = new SpriteBatch(game.GraphicsDevice))
+                    {
+                        game.GraphicsDevice.SetRenderTarget(target);
+                        game.GraphicsDevice.Clear(Color.Transparent);
+                        batch.Begin();
+                        circle.Draw(batch, Vector2.Zero);
+                        batch.End();
+                        game.GraphicsDevice.SetRenderTarget(null);
+                        Color[] pixels = new Color[640 * 360];
+                        target.GetData(pixels);
+                        Assert.Contains(pixels, p => p.A > 0);
+                    }
                 }
             });
         }
