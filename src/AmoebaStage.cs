@@ -1692,7 +1692,11 @@ namespace Amoeba
                             {
                                 Vector2 rightThumb = GP.ThumbSticks.Right;
                                 PoisonCircle c = You.Shoot(new Vector2(rightThumb.X, -rightThumb.Y));
-                                if (c != null) Poisons.Add(c);
+                                if (c != null)
+                                    lock (Poisons)
+                                    {
+                                        Poisons.Add(c);
+                                    }
                             }
 
                             // Right trigger spends 1 epinephrine per frame for a boost, and only
@@ -1743,7 +1747,11 @@ namespace Amoeba
                             if (MouseL.RightButton == ButtonState.Pressed)
                             {
                                 PoisonCircle c = You.Shoot(new Vector2(MouseP.X, MouseP.Y));
-                                if (c != null) Poisons.Add(c);
+                                if (c != null)
+                                    lock (Poisons)
+                                    {
+                                        Poisons.Add(c);
+                                    }
                             }
                             if (Key.IsKeyDown(Keys.Space))
                             {

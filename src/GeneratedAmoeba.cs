@@ -1386,7 +1386,7 @@ namespace Amoeba
                     for (int i = 0; i < Circles.Count; i++)
                     {
                         Circle c = Circles[i];
-                        if (c.GetType() == typeof(PoisonCircle))
+                        if (c.GetType() == typeof(PoisonCircle) && !((PoisonCircle)c).Hostile)
                         {
                             FireFrames = 0;
                             ((PoisonCircle)c).Hostile = true;

@@ -123,6 +123,77 @@ namespace Amoeba.Tests
         }
 
         [Fact]
+        public void GrowthShootsCaughtPoisonsNotLodgedOnesAndAddsTheShotUnderTheListLock()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(1, Difficulty.Hard))
+                {
+                    AmoebaStage stage = (AmoebaStage)GameThread.Started(game);
+                    try
+                    {
+                        GeneratedAmoeba cell = GameThread.Field<AmoebaCluster>(stage, "You").Amoebas[0];
+                        List<PoisonCircle> poisons = GameThread.Field<List<PoisonCircle>>(stage, "Poisons");
+                        // A rival's shot lodged in the cell is not the player's to fire.
+                        PoisonCircle lodged = Poison(game, cell, true);
+                        cell.AddHostilePoison(lodged);
+                        VirtualGamePad.SetThumbSticks(Vector2.Zero, new Vector2(1, 0));
+                        GameThread.Frames(game, 15);
+                        Assert.DoesNotContain(lodged, poisons);
+                        Assert.Contains(lodged, cell.Circles);
+
+                        // A caught one is fired, and joins the list only while no other thread holds it.
+                        PoisonCircle caught = Poison(game, cell, false);
+                        cell.AddNonHostilePoison(caught);
+                        int before = -1, during = -1;
+                        using (ManualResetEventSlim held = new ManualResetEventSlim())
+                        {
+                            Thread holder = new Thread(() =>
+                            {
+                                lock (poisons)
+                                {
+                                    before = poisons.Count;
+                                    held.Set();
+                                    Thread.Sleep(500);
+                                    during = poisons.Count;
+                                }
+                            });
+                            holder.Start();
+                            held.Wait();
+                            GameThread.Frames(game, 1);
+                            holder.Join();
+                        }
+                        Assert.Equal(before, during);
+                        Assert.Contains(caught, poisons);
+                    }
+                    finally
+                    {
+                        VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
+                        Stop(game, stage);
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Ends the stage's worker threads, as leaving it does, before the game and its device go.
+        /// </summary>
+        static void Stop(Game game, AmoebaStage stage)
+        {
+            stage.done = true;
+            GameThread.FramesUntil(game, () => !new[] { "CircleThread", "AmoebaAIThread", "CircleUpdateThread" }.Any(t => GameThread.Field<Thread>(stage, t).IsAlive), 300);
+        }
+
+        static PoisonCircle Poison(Game game, GeneratedAmoeba cell, bool hostile)
+        {
+            PoisonCircle poison = new PoisonCircle();
+            poison.Generate(new Random(1), cell.Position, game.GraphicsDevice);
+            poison.Size = 10;
+            poison.Hostile = hostile;
+            return poison;
+        }
+
+        [Fact]
         public void CirclesAreDrawnInAViewportSmallerThan1280x720()
         {
             GameThread.Run(() =>
