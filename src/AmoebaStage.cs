@@ -44,7 +44,10 @@ namespace Amoeba
         /// only while no Goliath exists.
         /// </summary>
         int AmoebaCount = 20;
-        Random random = new Random();
+        // Drawn from by the game thread and the worker threads at once, so it is the thread-safe
+        // shared generator: a lock would be held while circles made from it wait on the game
+        // thread for their textures.
+        Random random = Random.Shared;
         Texture2D GridTexture;
         #endregion
 
@@ -738,10 +741,16 @@ namespace Amoeba
                                 }
                             }
 
-                            // Rivals above size 300 are dropped from the list.
+                            // Rivals above size 300 are dropped from the list, and the pass goes
+                            // on with the rival that took its place.
                             if (a.Size > 300)
                             {
-                                Others.Remove(a);
+                                lock (Others)
+                                {
+                                    Others.Remove(a);
+                                    i--;
+                                }
+                                continue;
                             }
 
                             if (a != null)
@@ -1497,7 +1506,10 @@ namespace Amoeba
                                 // Goliath is added to Others here so it is drawn and collides with
                                 // shots. The AI loop skips it by reference.
                                 if (!Others.Contains(Goliath))
-                                    Others.Add(Goliath);
+                                    lock (Others)
+                                    {
+                                        Others.Add(Goliath);
+                                    }
                                 if ((Goliath.Position - You.Position).Length() < view.TitleSafeArea.Width / 2)
                                 {
                                     if (!msgBoxGoliath && Animations.Stage == 1)
@@ -1761,7 +1773,7 @@ namespace Amoeba
                                     You.AccelAdjustmentPercent -= 1;
                                 }
                             }
-                            if (Key.IsKeyDown(Keys.LeftShift) || (Key.IsKeyDown(Keys.RightShift) && Epinephrine < MaxEpinephrine))
+                            if ((Key.IsKeyDown(Keys.LeftShift) || Key.IsKeyDown(Keys.RightShift)) && Epinephrine < MaxEpinephrine)
                             {
                                 if (You.ConsumeInternalCircles())
                                     Epinephrine += 0.1f;

@@ -194,6 +194,37 @@ namespace Amoeba.Tests
         }
 
         [Fact]
+        public void GrowthDropsARivalPast300OnlyUnderTheListLock()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(1, Difficulty.Hard))
+                {
+                    AmoebaStage stage = (AmoebaStage)GameThread.Started(game);
+                    try
+                    {
+                        AmoebaCluster you = GameThread.Field<AmoebaCluster>(stage, "You");
+                        List<GeneratedAmoeba> others = GameThread.Field<List<GeneratedAmoeba>>(stage, "Others");
+                        // The first rival the AI thread looks at, near but not touching the player.
+                        GeneratedAmoeba rival = others[0];
+                        lock (others)
+                        {
+                            rival.Position = you.Position + new Vector2(800, 0);
+                            rival.Size = 301;
+                            Thread.Sleep(500);
+                            Assert.Contains(rival, others);
+                        }
+                        GameThread.FramesUntil(game, () => !others.Contains(rival), 300);
+                    }
+                    finally
+                    {
+                        Stop(game, stage);
+                    }
+                }
+            });
+        }
+
+        [Fact]
         public void CirclesAreDrawnInAViewportSmallerThan1280x720()
         {
             GameThread.Run(() =>
