@@ -145,7 +145,9 @@ namespace Amoeba
         public Vector2 Position
         {
             get { return position + ParentPos; }
-            set { position = value; MovingPosition = value; }
+            // A MovingPosition that sits on the cell moves with it; a target set apart from the
+            // cell (the cluster's) is kept, so the easing in Update goes on toward it.
+            set { if (MovingPosition == position) MovingPosition = value; position = value; }
         }
 
         public Vector2 velocity
@@ -320,6 +322,7 @@ namespace Amoeba
             set {
                 if (value && !splitting)
                 {
+                    SplittingFrame = 0;
                     if (SplitAnimations == null) GenerateBinaryFission();
                     // A new random orientation between 0 and 6.28 radians is picked each time a
                     // split starts. SplitAnimations is built only once and then reused.
@@ -452,17 +455,24 @@ namespace Amoeba
                     Vector2 v = Position - c.Position;
                     // A circle that has drifted beyond 0.85*size from the centre is pulled most of
                     // the way back and dropped from this cell, which shrinks it. The loop carries
-                    // on using c after that.
+                    // on using c after that, and the index steps back to the circle that took its
+                    // place.
                     if (v.Length() > size * .85f)
                     {
                         c.Position += v * .9f;
                         RemoveGeneratedCircle((GeneratedCircle)c);
+                        i--;
                     }
                     Vector2 change = OddsNEnds.NormalizeWithoutNA(AbsorbedPosition - c.Position);
                     c.Position += change * 2;
                     if (OddsNEnds.IsColiidingPerPixel(a.Texture, a.CollideRect, a.Rotation, c.Texture, c.CollideRect, c.Rotation))
                     {
-                        RemoveGeneratedCircle((GeneratedCircle)c);
+                        // A dropped circle has already shrunk this cell.
+                        if (Circles.Contains(c))
+                        {
+                            RemoveGeneratedCircle((GeneratedCircle)c);
+                            i--;
+                        }
                         a.AddGeneratedCircle((GeneratedCircle)c);
                         circlesremoved++;
                     }
@@ -525,7 +535,7 @@ namespace Amoeba
                                     if (colors[(int)(x + Translation[j].X + (high.High + Translation[j].Y) * SplitAnimations[i].Width)] != FillColor)
                                         colors[(int)(x + Translation[j].X + (high.High + Translation[j].Y) * SplitAnimations[i].Width)] =
                                         new Color((255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f,
-                                    (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * ((float)y / (float)Steps)));
+                                    (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * ((float)y / (float)Steps)) / 255f);
                                     high.High--;
                                 }
                             }
@@ -541,13 +551,13 @@ namespace Amoeba
                             {
                                 for (int y = 0; y < Steps; y++)
                                 {
-                                    if (colors[(int)(x + Translation[j].X + (high.High + Translation[j].Y) * SplitAnimations[i].Width)] != FillColor)
+                                    if (colors[(int)(x + Translation[j].X + (high.Low + Translation[j].Y) * SplitAnimations[i].Width)] != FillColor)
                                     {
                                         colors[(int)(x + Translation[j].X + (high.Low + Translation[j].Y) * SplitAnimations[i].Width)] =
                                         new Color((255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f,
-                                    (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * ((float)y / (float)Steps)));
-                                        high.Low++;
+                                    (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * ((float)y / (float)Steps)) / 255f);
                                     }
+                                    high.Low++;
                                 }
                             }
                             else
@@ -1036,7 +1046,7 @@ namespace Amoeba
                                     colors[(int)(x + t.Width / 2 + (high + t.Height / 2) * t.Width)] =
                                         new Color((Color.White.R * (borderPercent + (1 - borderPercent) / Steps * y)) / 255,
                                     (Color.White.G * (borderPercent + (1 - borderPercent) / Steps * y)) / 255,
-                                    (Color.White.B * (borderPercent + (1 - borderPercent) / Steps * y)) / 255, (Color.White.A * ((float)y / (float)Steps)));
+                                    (Color.White.B * (borderPercent + (1 - borderPercent) / Steps * y)) / 255, (Color.White.A * ((float)y / (float)Steps)) / 255);
                                     high--;
                                 }
                             }
@@ -1079,7 +1089,7 @@ namespace Amoeba
                                     colors[(int)(x + t.Width / 2 + (high + t.Height / 2) * t.Width)] =
                                         new Color((Color.White.R * (borderPercent + (1 - borderPercent) / Steps * y)) / 255,
                                     (Color.White.G * (borderPercent + (1 - borderPercent) / Steps * y)) / 255, (Color.White.B * (borderPercent + (1 - borderPercent) / Steps * y)) / 255,
-                                    (Color.White.A * ((float)y / (float)Steps)));
+                                    (Color.White.A * ((float)y / (float)Steps)) / 255);
                                     high++;
                                 }
                             }
@@ -1196,12 +1206,13 @@ namespace Amoeba
                 GeneratedCircle g = new GeneratedCircle();
                 g.Generate(FillColor, random, SizeRect, graphics);
                 OddsNEnds.DualAnswer MinMax = FetchY((int)g.Position.X, 0);
-                // Each circle is moved toward y = 0 one pixel at a time until it fits at least 3
-                // pixels inside the outline. At y = 0 it is generated again.
+                // Each circle is moved toward the cell's centre line one pixel at a time until it
+                // fits at least 3 pixels inside the outline. Within a pixel of it, it is generated
+                // again.
                 while (!(g.Top >= MinMax.Low + 3 && g.Bottom <= MinMax.High - 3))
                 {
-                    if (g.Position.Y != 0)
-                        g.Position.Y -= 1 * Math.Abs(g.Position.Y) / g.Position.Y;
+                    if (Math.Abs(g.Position.Y - Position.Y) >= 1)
+                        g.Position.Y -= 1 * Math.Abs(g.Position.Y - Position.Y) / (g.Position.Y - Position.Y);
                     else
                     {
                         g.Generate(FillColor, random, Rect, graphics);

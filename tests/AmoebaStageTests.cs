@@ -250,5 +250,17 @@ namespace Amoeba.Tests
                 }
             });
         }
+
+        [Fact]
+        public void ACellEasesAllTheWayToTheTargetItIsGiven()
+        {
+            // A Growth stage cell given a target, as a cluster gives its cells one.
+            Animations.Stage = 1;
+            GeneratedAmoeba cell = new GeneratedAmoeba(new Vector2(100, 0), 1, null, 30, null);
+            cell.MovingPosition = new Vector2(200, 0);
+            for (int i = 0; i < 40; i++)
+                cell.Update(Vector2.Zero, Vector2.Zero, false, false);
+            Assert.InRange(cell.Position.X, 195, 200);
+        }
     }
 }
