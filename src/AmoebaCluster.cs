@@ -426,7 +426,7 @@ namespace Amoeba
                 // Places the two children symmetrically along the parent's rotation, relative to
                 // the cluster position.
                 g.Position = new Vector2(Pos[i].X * (float)Math.Cos(Sender.Rotation), Pos[i].X * (float)Math.Sin(Sender.Rotation)) + Sender.Position - Position;
-                g.Player = true;
+                g.Player = isPlayer;
                 g.Animation = Sender.Animation;
                 g.SplitAnimations = Sender.SplitAnimations;
                 g.Update(Position, Vector2.Zero, false, true);

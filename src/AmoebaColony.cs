@@ -78,7 +78,7 @@ namespace Amoeba
             {
                 Vector2 p = Vector2.Zero;
                 p.X = random.Next(-Radius, Radius);
-                p.Y = -(float)Math.Sqrt(Math.Pow(Radius, 2) - Math.Pow(p.X, 2));
+                p.Y = (float)Math.Sqrt(Math.Pow(Radius, 2) - Math.Pow(p.X, 2));
                 GeneratedCircle g = new GeneratedCircle();
                 // Each colour channel runs from 0.25 to just under 1.
                 Color color=new Color((float)random.Next(64,256)/256f, (float)random.Next(64, 256) / 256f, (float)random.Next(64, 256) / 256f,1);
