@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -118,6 +120,147 @@ namespace Amoeba.Tests
                     GameThread.Loaded(game);
                 }
             });
+        }
+
+        [Fact]
+        public void GrowthShootsCaughtPoisonsNotLodgedOnesAndAddsTheShotUnderTheListLock()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(1, Difficulty.Hard))
+                {
+                    AmoebaStage stage = (AmoebaStage)GameThread.Started(game);
+                    try
+                    {
+                        GeneratedAmoeba cell = GameThread.Field<AmoebaCluster>(stage, "You").Amoebas[0];
+                        List<PoisonCircle> poisons = GameThread.Field<List<PoisonCircle>>(stage, "Poisons");
+                        // A rival's shot lodged in the cell is not the player's to fire.
+                        PoisonCircle lodged = Poison(game, cell, true);
+                        cell.AddHostilePoison(lodged);
+                        VirtualGamePad.SetThumbSticks(Vector2.Zero, new Vector2(1, 0));
+                        GameThread.Frames(game, 15);
+                        Assert.DoesNotContain(lodged, poisons);
+                        Assert.Contains(lodged, cell.Circles);
+
+                        // A caught one is fired, and joins the list only while no other thread holds it.
+                        PoisonCircle caught = Poison(game, cell, false);
+                        cell.AddNonHostilePoison(caught);
+                        int before = -1, during = -1;
+                        using (ManualResetEventSlim held = new ManualResetEventSlim())
+                        {
+                            Thread holder = new Thread(() =>
+                            {
+                                lock (poisons)
+                                {
+                                    before = poisons.Count;
+                                    held.Set();
+                                    Thread.Sleep(500);
+                                    during = poisons.Count;
+                                }
+                            });
+                            holder.Start();
+                            held.Wait();
+                            GameThread.Frames(game, 1);
+                            holder.Join();
+                        }
+                        Assert.Equal(before, during);
+                        Assert.Contains(caught, poisons);
+                    }
+                    finally
+                    {
+                        VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
+                        Stop(game, stage);
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// Ends the stage's worker threads, as leaving it does, before the game and its device go.
+        /// </summary>
+        static void Stop(Game game, AmoebaStage stage)
+        {
+            stage.done = true;
+            GameThread.FramesUntil(game, () => !new[] { "CircleThread", "AmoebaAIThread", "CircleUpdateThread" }.Any(t => GameThread.Field<Thread>(stage, t).IsAlive), 300);
+        }
+
+        static PoisonCircle Poison(Game game, GeneratedAmoeba cell, bool hostile)
+        {
+            PoisonCircle poison = new PoisonCircle();
+            poison.Generate(new Random(1), cell.Position, game.GraphicsDevice);
+            poison.Size = 10;
+            poison.Hostile = hostile;
+            return poison;
+        }
+
+        [Fact]
+        public void GrowthDropsARivalPast300OnlyUnderTheListLock()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(1, Difficulty.Hard))
+                {
+                    AmoebaStage stage = (AmoebaStage)GameThread.Started(game);
+                    try
+                    {
+                        AmoebaCluster you = GameThread.Field<AmoebaCluster>(stage, "You");
+                        List<GeneratedAmoeba> others = GameThread.Field<List<GeneratedAmoeba>>(stage, "Others");
+                        // The first rival the AI thread looks at, near but not touching the player.
+                        GeneratedAmoeba rival = others[0];
+                        lock (others)
+                        {
+                            rival.Position = you.Position + new Vector2(800, 0);
+                            rival.Size = 301;
+                            Thread.Sleep(500);
+                            Assert.Contains(rival, others);
+                        }
+                        GameThread.FramesUntil(game, () => !others.Contains(rival), 300);
+                    }
+                    finally
+                    {
+                        Stop(game, stage);
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void CirclesAreDrawnInAViewportSmallerThan1280x720()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = new Game1())
+                {
+                    GameThread.Frames(game, 2);
+                    PoisonCircle circle = new PoisonCircle();
+                    circle.Generate(new Random(1), new Vector2(320, 180), game.GraphicsDevice);
+                    using (RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 640, 360))
+                    using (SpriteBatch batch = new SpriteBatch(game.GraphicsDevice))
+                    {
+                        game.GraphicsDevice.SetRenderTarget(target);
+                        game.GraphicsDevice.Clear(Color.Transparent);
+                        batch.Begin();
+                        circle.Draw(batch, Vector2.Zero);
+                        batch.End();
+                        game.GraphicsDevice.SetRenderTarget(null);
+                        Color[] pixels = new Color[640 * 360];
+                        target.GetData(pixels);
+                        Assert.Contains(pixels, p => p.A > 0);
+                    }
+                }
+            });
+        }
+
+        [Fact]
+        public void ACellEasesAllTheWayToTheTargetItIsGiven()
+        {
+            // A Growth stage cell given a target, as a cluster gives its cells one.
+            Animations.Stage = 1;
+            GeneratedAmoeba cell = new GeneratedAmoeba(new Vector2(100, 0), 1, null, 30, null);
+            cell.MovingPosition = new Vector2(200, 0);
+            for (int i = 0; i < 40; i++)
+                cell.Update(Vector2.Zero, Vector2.Zero, false, false);
+            Assert.InRange(cell.Position.X, 195, 200);
         }
     }
 }
