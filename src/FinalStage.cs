@@ -448,7 +448,7 @@ namespace Amoeba
 
                 // Top (Y-button slot) options. Colony size is the fallback, so Top is never empty.
                 count = 1;
-                if (player.ColonyHealingRate != MaxHealingRate && player.ColonyHealingAura)
+                if (player.ColonyHealingRate < MaxHealingRate && player.ColonyHealingAura)
                     count++;
                 if (player.ColonyPoisonRate != MaxPoisonRate && player.ColonyPoisonField)
                     count++;
@@ -462,7 +462,7 @@ namespace Amoeba
                 }
                 if (rand == 1)
                 {
-                    if (player.ColonyHealingRate != MaxHealingRate && player.ColonyHealingAura)
+                    if (player.ColonyHealingRate < MaxHealingRate && player.ColonyHealingAura)
                         Top = "Increase Healing Rate [" + ColonyHealingRateCircCost + " particles and " + ColonyHealingRatePhotonCost + "photons]";
                     else
                         rand++;
@@ -667,8 +667,7 @@ namespace Amoeba
                     if (player.UsableCircles >= ColonyCircleCost)
                     {
                         player.UsableCircles -= ColonyCircleCost;
-                        // This message shows the count before the 10 new circles are added.
-                        ColonyStatusString = ColonyCircleCost + " Circles added to Colony Wall. Total: " + You.Colony.Circs.Count;
+                        ColonyStatusString = ColonyCircleCost + " Circles added to Colony Wall. Total: " + (You.Colony.Circs.Count + ColonyCircleCost);
                         AddCircsToColony(ColonyCircleCost);
                         player.ColonyCircs = You.Colony.Circs.Count;
                     }

@@ -188,5 +188,36 @@ namespace Amoeba.Tests
                 }
             });
         }
+
+        [Fact]
+        public void ArmyColonyMenuStopsOfferingTheHealingRateAtItsCapAndCountsTheWallItBuilds()
+        {
+            GameThread.Run(() =>
+            {
+                // Ten purchases of 10 take the healing rate from 1 to 101, past the cap of 100.
+                Player progress = Progress();
+                progress.HasColony = true;
+                progress.ColonyCircs = 100;
+                progress.UsableCircles = 20000;
+                progress.ColonyHealingAura = true;
+                progress.ColonyHealingRate = 101;
+                using (Game1 game = GameThread.PickStage(7, Difficulty.Easy, progress))
+                {
+                    FinalStage stage = Play(game);
+                    AmoebaSelectionForm form = GameThread.Field<AmoebaSelectionForm>(stage, "frmColony");
+                    for (int i = 0; i < 10; i++)
+                    {
+                        GameThread.Press(game, Buttons.A);
+                        Assert.StartsWith("Increase Colony Size", form.TopText);
+                        GameThread.Press(game, Buttons.Start);
+                    }
+                    GameThread.Press(game, Buttons.A);
+                    GameThread.Press(game, Buttons.Y);
+                    GameThread.Press(game, Buttons.A);
+                    Assert.EndsWith("Total: " + You(stage).Colony.Circs.Count, GameThread.Field<string>(stage, "ColonyStatusString"));
+                }
+            });
+        }
+
     }
 }
