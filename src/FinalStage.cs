@@ -1557,10 +1557,10 @@ namespace Amoeba
                                 else if (!PoisonKilledAmoeba && IsAttacking && You.PursuingColony != null && You.IsPursuingColony)
                                 {
                                     You.IndividualVelocity = true;
-                                    // This inner loop drives every amoeba each time, and it runs
-                                    // once per outer i, so each wall circle takes damage Count
-                                    // times per frame.
-                                    for (int j = 0; j < You.Amoebas.Count; j++)
+                                    // This pass drives amoeba i alone (the outer loop steps
+                                    // through the amoebas), so each attacker hits its wall circle
+                                    // once per frame.
+                                    for (int j = i; j == i; j++)
                                     {
                                         GeneratedAmoeba amoeba = You.Amoebas[j];
                                         if (!amoeba.IsAttackingCirc || amoeba.AttackingColonyCirc == null)
@@ -1584,9 +1584,10 @@ namespace Amoeba
                                             if (amoeba.AttackingColonyCirc.health <= 0)
                                             {
                                                 amoeba.IsAttackingCirc = false;
-                                                You.PursuingColony.Circs.Remove(amoeba.AttackingColonyCirc);
-                                                // Each wall circle destroyed yields one particle.
-                                                player.UsableCircles++;
+                                                // Each wall circle destroyed yields one particle,
+                                                // once, though several attackers may share it.
+                                                if (You.PursuingColony.Circs.Remove(amoeba.AttackingColonyCirc))
+                                                    player.UsableCircles++;
                                                 if (You.PursuingColony.Circs.Count == 0)
                                                 {
                                                     You.PursuingColony = null;

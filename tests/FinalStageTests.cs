@@ -219,5 +219,45 @@ namespace Amoeba.Tests
             });
         }
 
+        [Fact]
+        public void ArmyTearsAnEnemyWallDownOneHitPerAttackerAndOneParticlePerCircle()
+        {
+            GameThread.Run(() =>
+            {
+                // With a colony of its own, the army tears down the wall of a colony whose
+                // defenders it kills, in place of taking it.
+                Player progress = Progress();
+                progress.FinalLevel = 1;
+                progress.HasColony = true;
+                progress.ColonyCircs = 100;
+                using (Game1 game = GameThread.PickStage(7, Difficulty.Easy, progress))
+                {
+                    FinalStage stage = Play(game);
+                    AmoebaCluster enemy = Enemy(stage, true);
+                    AmoebaColony colony = enemy.Colony;
+                    // The colony is brought next to the army too, its wall with it.
+                    Vector2 shift = You(stage).Position + new Vector2(100, 0) - colony.Position;
+                    colony.Position += shift;
+                    foreach (GeneratedCircle circle in colony.Circs)
+                        circle.Position += shift;
+                    foreach (GeneratedAmoeba amoeba in enemy.Amoebas)
+                        amoeba.Health = 0.5f;
+                    GameThread.FramesUntil(game, () => You(stage).IsPursuingColony, 600);
+                    int circles = colony.Circs.Count;
+                    float health = colony.Circs.Sum(c => c.health);
+                    GameThread.Frames(game, 1);
+                    // Each attacker drains strength / 90 a frame.
+                    Assert.True(health - colony.Circs.Sum(c => c.health) <= You(stage).Amoebas.Count / 90f + 0.001f);
+
+                    // Weak circles fall to the first hit; attackers often share one.
+                    foreach (GeneratedCircle circle in colony.Circs)
+                        circle.health = 0.001f;
+                    int particles = stage.player.UsableCircles;
+                    GameThread.FramesUntil(game, () => colony.Circs.Count == 0, 600);
+                    Assert.Equal(circles, stage.player.UsableCircles - particles);
+                }
+            });
+        }
+
     }
 }
