@@ -1021,9 +1021,9 @@ namespace Amoeba
                 other.FiringSpeed = FiringSpeed;
                 other.Speed = Speed;
 
-                // This heads in a direction built from two random components in 0..6.28. It is not
-                // a uniform random angle.
-                other.velocity = other.Speed * (1 / other.Acceleration) * OddsNEnds.NormalizeWithoutNA(new Vector2(random.Next(0, 628), random.Next(0, 628)) / 100.0f);
+                // This heads in a direction built from two random components in -6.28..6.28. It is
+                // not a uniform random angle.
+                other.velocity = other.Speed * (1 / other.Acceleration) * OddsNEnds.NormalizeWithoutNA(new Vector2(random.Next(-628, 628), random.Next(-628, 628)) / 100.0f);
 
                 other.Aggressive = random.Next(0, 6) != 0;
 
@@ -1193,8 +1193,16 @@ namespace Amoeba
                                                 secondCluster = Others[o];
                                                 currCl = (Others[o].Position - other.Position).Length();
                                             }
-                                            else
-                                                Others.Remove(secondCluster);
+                                            else if (Others[o].Colony == null || Others[o].Colony.Circs.Count == 0)
+                                            {
+                                                // An empty cluster is despawned as at the end of a
+                                                // pass (below), unless its colony wall stands. Both
+                                                // loops step back with the list.
+                                                Others.RemoveAt(o);
+                                                if (o < l)
+                                                    l--;
+                                                o--;
+                                            }
                                         }
                                     }
 

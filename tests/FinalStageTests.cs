@@ -259,5 +259,43 @@ namespace Amoeba.Tests
             });
         }
 
+        [Fact]
+        public void ArmyEnemiesSetOutEveryWayAndAnAggressiveOneKeepsTheArmyItFacesBesideAnEmptyOne()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(7))
+                {
+                    FinalStage stage = Play(game);
+                    List<AmoebaCluster> others = GameThread.Field<List<AmoebaCluster>>(stage, "Others");
+                    List<Vector2> headings = new List<Vector2>();
+                    for (int i = 0; i < 12; i++)
+                    {
+                        others.Clear();
+                        stage.LoadOther();
+                        headings.Add(others[0].velocity);
+                    }
+                    Assert.Contains(headings, v => v.X < 0);
+                    Assert.Contains(headings, v => v.Y < 0);
+
+                    // An aggressive army, a live army nearer to it than the player, and an army
+                    // just emptied, nearer still.
+                    others.Clear();
+                    for (int i = 0; i < 3; i++)
+                        stage.LoadOther();
+                    AmoebaCluster aggressive = others[0], live = others[1], empty = others[2];
+                    Vector2 you = You(stage).Position;
+                    aggressive.Position = you + new Vector2(600, 0);
+                    aggressive.Aggressive = true;
+                    live.Position = you + new Vector2(600, 300);
+                    empty.Position = you + new Vector2(600, 100);
+                    empty.Amoebas.Clear();
+                    GameThread.Frames(game, 1);
+                    Assert.Contains(live, others);
+                    Assert.DoesNotContain(empty, others);
+                }
+            });
+        }
+
     }
 }
