@@ -1326,7 +1326,7 @@ namespace Amoeba
                                             {
                                                 if ((other.Amoebas[amoeba].Position - amoeba_to_attack.Position).Length() < other.Range)
                                                 {
-                                                    if (amoeba_to_attack.PursuingAmoeba == null || (other.Amoebas[amoeba].PursuingAmoeba.Position - other.Amoebas[amoeba].Position).Length() > other.Amoebas[amoeba].Size * 2)
+                                                    if (amoeba_to_attack.PursuingAmoeba == null || (amoeba_to_attack.PursuingAmoeba.Position - amoeba_to_attack.Position).Length() > other.Amoebas[amoeba].Size * 2)
                                                     {
                                                         amoeba_to_attack.PursuingAmoeba = other.Amoebas[amoeba];
                                                     }
@@ -1468,7 +1468,7 @@ namespace Amoeba
                                     {
                                         if ((You.Amoebas[i].Position - amoeba_to_attack.Position).Length() < You.Amoebas[i].Size * 0.86f)
                                         {
-                                            if (amoeba_to_attack.PursuingAmoeba == null || (You.Amoebas[i].PursuingAmoeba.Position - You.Amoebas[i].Position).Length() > You.Amoebas[i].Size * 2)
+                                            if (amoeba_to_attack.PursuingAmoeba == null || (amoeba_to_attack.PursuingAmoeba.Position - amoeba_to_attack.Position).Length() > You.Amoebas[i].Size * 2)
                                             {
                                                 amoeba_to_attack.PursuingAmoeba = You.Amoebas[i];
                                             }
@@ -1532,7 +1532,7 @@ namespace Amoeba
                                         // Ranged attacks need ammo, and each shot costs 1.
                                         if ((You.Amoebas[i].Position - amoeba_to_attack.Position).Length() < You.Range && player.Ammo > 0)
                                         {
-                                            if (amoeba_to_attack.PursuingAmoeba == null || (You.Amoebas[i].PursuingAmoeba.Position - You.Amoebas[i].Position).Length() > You.Amoebas[i].Size * 2)
+                                            if (amoeba_to_attack.PursuingAmoeba == null || (amoeba_to_attack.PursuingAmoeba.Position - amoeba_to_attack.Position).Length() > You.Amoebas[i].Size * 2)
                                             {
                                                 amoeba_to_attack.PursuingAmoeba = You.Amoebas[i];
                                             }

@@ -297,5 +297,41 @@ namespace Amoeba.Tests
             });
         }
 
+        [Fact]
+        public void ArmyRangedEnemiesLeaveAnAmoebasCloseFightAlone()
+        {
+            GameThread.Run(() =>
+            {
+                using (Game1 game = GameThread.PickStage(7))
+                {
+                    FinalStage stage = Play(game);
+                    // The player's last amoeba holds back (the attack cool-down runs on), while
+                    // a ranged enemy army closes in.
+                    AmoebaCluster you = You(stage);
+                    while (you.Amoebas.Count > 1)
+                        you.RemoveAmoeba(you.Amoebas[1]);
+                    GeneratedAmoeba victim = you.Amoebas[0];
+                    victim.Health = 100000;
+                    GameThread.SetField(stage, "StartAttackTime", 1000000);
+                    GameThread.SetField(stage, "AttackingTimeLeft", 4);
+                    AmoebaCluster enemy = Enemy(stage, false);
+                    enemy.Position = you.Position + new Vector2(350, 0);
+                    foreach (GeneratedAmoeba amoeba in enemy.Amoebas)
+                        amoeba.Ranged = true;
+                    // Once the first enemy fights it at close quarters, the shots of those still
+                    // coming leave that be.
+                    Func<bool> close = () => victim.PursuingAmoeba != null && (victim.PursuingAmoeba.Position - victim.Position).Length() < victim.Size * 2;
+                    Func<bool> coming = () => enemy.Amoebas.Any(a => (a.Position - victim.Position).Length() > victim.Size * 2);
+                    GameThread.FramesUntil(game, close, 600);
+                    Assert.True(coming());
+                    for (int i = 0; i < 600 && coming(); i++)
+                    {
+                        GameThread.Frames(game, 1);
+                        Assert.True(close());
+                    }
+                }
+            });
+        }
+
     }
 }
