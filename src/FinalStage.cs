@@ -1986,9 +1986,8 @@ namespace Amoeba
                 int heightHealth = 4;
                 int spacing = 2;
 
-                // Bars stop before endPos. This bound uses heightHealth only, but rows are placed
-                // at (spacing + heightHealth) × i, so the last bars can pass endPos.
-                for (int i = 0; i < You.Amoebas.Count && (startPos + (heightHealth * i)) < endPos; i++)
+                // Bars stop before endPos. Rows are placed at (spacing + heightHealth) × i.
+                for (int i = 0; i < You.Amoebas.Count && (startPos + ((spacing + heightHealth) * i)) < endPos; i++)
                 {
                     spriteBatch.Draw(blankTexture, new Rectangle(view.TitleSafeArea.X, startPos + ((spacing + heightHealth) * i), ((int)You.Amoebas[i].Health * 2) + 1, heightHealth), Color.Green);
                 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -333,5 +334,31 @@ namespace Amoeba.Tests
             });
         }
 
+        [Fact]
+        public void ArmyHealthBarsStopAtTheirEnd()
+        {
+            GameThread.Run(() =>
+            {
+                Player progress = Progress();
+                progress.Ameobas = 100;
+                for (int i = 50; i < 100; i++)
+                    progress.AmoebaHealths.Add(50);
+                using (Game1 game = GameThread.PickStage(7, Difficulty.Easy, progress))
+                {
+                    FinalStage stage = Play(game);
+                    // Bars are 4 pixels high, 6 apart, from 100 to before 620 (720 less 100).
+                    using (RenderTarget2D target = new RenderTarget2D(game.GraphicsDevice, 1280, 720))
+                    {
+                        game.GraphicsDevice.SetRenderTarget(target);
+                        stage.Draw(new GameTime());
+                        game.GraphicsDevice.SetRenderTarget(null);
+                        Color[] pixels = new Color[1280 * 720];
+                        target.GetData(pixels);
+                        Assert.Equal(Color.Green, pixels[(100 + 6 * 86 + 1) * 1280 + 5]);
+                        Assert.NotEqual(Color.Green, pixels[(100 + 6 * 87 + 1) * 1280 + 5]);
+                    }
+                }
+            });
+        }
     }
 }
