@@ -448,7 +448,7 @@ namespace Amoeba
 
                 // Top (Y-button slot) options. Colony size is the fallback, so Top is never empty.
                 count = 1;
-                if (player.ColonyHealingRate != MaxHealingRate && player.ColonyHealingAura)
+                if (player.ColonyHealingRate < MaxHealingRate && player.ColonyHealingAura)
                     count++;
                 if (player.ColonyPoisonRate != MaxPoisonRate && player.ColonyPoisonField)
                     count++;
@@ -462,7 +462,7 @@ namespace Amoeba
                 }
                 if (rand == 1)
                 {
-                    if (player.ColonyHealingRate != MaxHealingRate && player.ColonyHealingAura)
+                    if (player.ColonyHealingRate < MaxHealingRate && player.ColonyHealingAura)
                         Top = "Increase Healing Rate [" + ColonyHealingRateCircCost + " particles and " + ColonyHealingRatePhotonCost + "photons]";
                     else
                         rand++;
@@ -667,8 +667,7 @@ namespace Amoeba
                     if (player.UsableCircles >= ColonyCircleCost)
                     {
                         player.UsableCircles -= ColonyCircleCost;
-                        // This message shows the count before the 10 new circles are added.
-                        ColonyStatusString = ColonyCircleCost + " Circles added to Colony Wall. Total: " + You.Colony.Circs.Count;
+                        ColonyStatusString = ColonyCircleCost + " Circles added to Colony Wall. Total: " + (You.Colony.Circs.Count + ColonyCircleCost);
                         AddCircsToColony(ColonyCircleCost);
                         player.ColonyCircs = You.Colony.Circs.Count;
                     }
@@ -1022,9 +1021,9 @@ namespace Amoeba
                 other.FiringSpeed = FiringSpeed;
                 other.Speed = Speed;
 
-                // This heads in a direction built from two random components in 0..6.28. It is not
-                // a uniform random angle.
-                other.velocity = other.Speed * (1 / other.Acceleration) * OddsNEnds.NormalizeWithoutNA(new Vector2(random.Next(0, 628), random.Next(0, 628)) / 100.0f);
+                // This heads in a direction built from two random components in -6.28..6.28. It is
+                // not a uniform random angle.
+                other.velocity = other.Speed * (1 / other.Acceleration) * OddsNEnds.NormalizeWithoutNA(new Vector2(random.Next(-628, 628), random.Next(-628, 628)) / 100.0f);
 
                 other.Aggressive = random.Next(0, 6) != 0;
 
@@ -1194,8 +1193,16 @@ namespace Amoeba
                                                 secondCluster = Others[o];
                                                 currCl = (Others[o].Position - other.Position).Length();
                                             }
-                                            else
-                                                Others.Remove(secondCluster);
+                                            else if (Others[o].Colony == null || Others[o].Colony.Circs.Count == 0)
+                                            {
+                                                // An empty cluster is despawned as at the end of a
+                                                // pass (below), unless its colony wall stands. Both
+                                                // loops step back with the list.
+                                                Others.RemoveAt(o);
+                                                if (o < l)
+                                                    l--;
+                                                o--;
+                                            }
                                         }
                                     }
 
@@ -1319,7 +1326,7 @@ namespace Amoeba
                                             {
                                                 if ((other.Amoebas[amoeba].Position - amoeba_to_attack.Position).Length() < other.Range)
                                                 {
-                                                    if (amoeba_to_attack.PursuingAmoeba == null || (other.Amoebas[amoeba].PursuingAmoeba.Position - other.Amoebas[amoeba].Position).Length() > other.Amoebas[amoeba].Size * 2)
+                                                    if (amoeba_to_attack.PursuingAmoeba == null || (amoeba_to_attack.PursuingAmoeba.Position - amoeba_to_attack.Position).Length() > other.Amoebas[amoeba].Size * 2)
                                                     {
                                                         amoeba_to_attack.PursuingAmoeba = other.Amoebas[amoeba];
                                                     }
@@ -1461,7 +1468,7 @@ namespace Amoeba
                                     {
                                         if ((You.Amoebas[i].Position - amoeba_to_attack.Position).Length() < You.Amoebas[i].Size * 0.86f)
                                         {
-                                            if (amoeba_to_attack.PursuingAmoeba == null || (You.Amoebas[i].PursuingAmoeba.Position - You.Amoebas[i].Position).Length() > You.Amoebas[i].Size * 2)
+                                            if (amoeba_to_attack.PursuingAmoeba == null || (amoeba_to_attack.PursuingAmoeba.Position - amoeba_to_attack.Position).Length() > You.Amoebas[i].Size * 2)
                                             {
                                                 amoeba_to_attack.PursuingAmoeba = You.Amoebas[i];
                                             }
@@ -1525,7 +1532,7 @@ namespace Amoeba
                                         // Ranged attacks need ammo, and each shot costs 1.
                                         if ((You.Amoebas[i].Position - amoeba_to_attack.Position).Length() < You.Range && player.Ammo > 0)
                                         {
-                                            if (amoeba_to_attack.PursuingAmoeba == null || (You.Amoebas[i].PursuingAmoeba.Position - You.Amoebas[i].Position).Length() > You.Amoebas[i].Size * 2)
+                                            if (amoeba_to_attack.PursuingAmoeba == null || (amoeba_to_attack.PursuingAmoeba.Position - amoeba_to_attack.Position).Length() > You.Amoebas[i].Size * 2)
                                             {
                                                 amoeba_to_attack.PursuingAmoeba = You.Amoebas[i];
                                             }
@@ -1558,10 +1565,10 @@ namespace Amoeba
                                 else if (!PoisonKilledAmoeba && IsAttacking && You.PursuingColony != null && You.IsPursuingColony)
                                 {
                                     You.IndividualVelocity = true;
-                                    // This inner loop drives every amoeba each time, and it runs
-                                    // once per outer i, so each wall circle takes damage Count
-                                    // times per frame.
-                                    for (int j = 0; j < You.Amoebas.Count; j++)
+                                    // This pass drives amoeba i alone (the outer loop steps
+                                    // through the amoebas), so each attacker hits its wall circle
+                                    // once per frame.
+                                    for (int j = i; j == i; j++)
                                     {
                                         GeneratedAmoeba amoeba = You.Amoebas[j];
                                         if (!amoeba.IsAttackingCirc || amoeba.AttackingColonyCirc == null)
@@ -1585,9 +1592,10 @@ namespace Amoeba
                                             if (amoeba.AttackingColonyCirc.health <= 0)
                                             {
                                                 amoeba.IsAttackingCirc = false;
-                                                You.PursuingColony.Circs.Remove(amoeba.AttackingColonyCirc);
-                                                // Each wall circle destroyed yields one particle.
-                                                player.UsableCircles++;
+                                                // Each wall circle destroyed yields one particle,
+                                                // once, though several attackers may share it.
+                                                if (You.PursuingColony.Circs.Remove(amoeba.AttackingColonyCirc))
+                                                    player.UsableCircles++;
                                                 if (You.PursuingColony.Circs.Count == 0)
                                                 {
                                                     You.PursuingColony = null;
@@ -1978,9 +1986,8 @@ namespace Amoeba
                 int heightHealth = 4;
                 int spacing = 2;
 
-                // Bars stop before endPos. This bound uses heightHealth only, but rows are placed
-                // at (spacing + heightHealth) × i, so the last bars can pass endPos.
-                for (int i = 0; i < You.Amoebas.Count && (startPos + (heightHealth * i)) < endPos; i++)
+                // Bars stop before endPos. Rows are placed at (spacing + heightHealth) × i.
+                for (int i = 0; i < You.Amoebas.Count && (startPos + ((spacing + heightHealth) * i)) < endPos; i++)
                 {
                     spriteBatch.Draw(blankTexture, new Rectangle(view.TitleSafeArea.X, startPos + ((spacing + heightHealth) * i), ((int)You.Amoebas[i].Health * 2) + 1, heightHealth), Color.Green);
                 }
