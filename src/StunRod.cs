@@ -188,8 +188,11 @@ namespace Amoeba
                 int Direction = 1;
                 // A new path is drawn only on even frames. Odd frames redraw the stored offsets,
                 // which gives the flicker.
-                if (z % 2 == 0) newOffset = new int[size];
-                if (z % 2 == 0) stepped = new bool[size];
+                if (z % 2 == 0)
+                {
+                    newOffset = new int[size];
+                    stepped = new bool[size];
+                }
                 bool doIt = true;
                 int previousOffset = 0;
                 for (float i = 0; i < size - 1; i += Speed)
