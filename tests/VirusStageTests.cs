@@ -100,6 +100,12 @@ namespace Amoeba.Tests
                     VirusStage stage = Started(game);
                     SpawnOnPlayer(stage, "LoadFlashMine", "FlashMines");
                     PlayUntil(game, stage, () => GameThread.Field<object>(stage, "FlashTexture") != null);
+                    // The flash releases its screen copies when it ends.
+                    Texture2D copy = GameThread.Field<Texture2D>(stage, "ResolveTex");
+                    Texture2D flash = GameThread.Field<Texture2D>(stage, "FlashTexture");
+                    PlayUntil(game, stage, () => !GameThread.Field<bool>(stage, "Flashed"));
+                    Assert.True(copy.IsDisposed);
+                    Assert.True(flash.IsDisposed);
                     VirtualGamePad.SetThumbSticks(new Vector2(0, 1), Vector2.Zero);
                     PlayUntil(game, stage, () => Animations.gameMenu == GameMenu.GameOver);
                     VirtualGamePad.SetThumbSticks(Vector2.Zero, Vector2.Zero);
@@ -158,25 +164,6 @@ namespace Amoeba.Tests
                     GameThread.Frames(game, 60);
                     Assert.True(acid.Collectible);
                     Assert.Equal(2, Animations.Stage);
-                }
-            });
-        }
-
-        [Fact]
-        public void AFlashReleasesItsScreenCopiesWhenItEnds()
-        {
-            GameThread.Run(() =>
-            {
-                using (Game1 game = GameThread.PickStage(2))
-                {
-                    VirusStage stage = Started(game);
-                    SpawnOnPlayer(stage, "LoadFlashMine", "FlashMines");
-                    PlayUntil(game, stage, () => GameThread.Field<object>(stage, "FlashTexture") != null);
-                    Texture2D copy = GameThread.Field<Texture2D>(stage, "ResolveTex");
-                    Texture2D flash = GameThread.Field<Texture2D>(stage, "FlashTexture");
-                    PlayUntil(game, stage, () => !GameThread.Field<bool>(stage, "Flashed"));
-                    Assert.True(copy.IsDisposed);
-                    Assert.True(flash.IsDisposed);
                 }
             });
         }
