@@ -92,13 +92,12 @@ namespace Amoeba
                 VertexPositionColorTexture BottomLeft = vertices[0], BottomRight = vertices[1], TopRight = vertices[2], TopLeft = vertices[3];
 
                 // Reads vertices, so the quad must already exist before Life is set.
-                Color Lily = new Color(color.R / 255f, color.G / 255f, color.B / 255f, (float)color.A * (((float)(1 * MaxLife - life)) / (float)MaxLife) / 255);
-                Color c = Lily;
+                Color fadeColor = new Color(color.R / 255f, color.G / 255f, color.B / 255f, color.A * ((MaxLife - life) / (float)MaxLife) / 255);
 
-                TopLeft.Color = Lily;
-                TopRight.Color = c = Lily;
-                BottomRight.Color = c = Lily;
-                BottomLeft.Color = c = Lily;
+                TopLeft.Color = fadeColor;
+                TopRight.Color = fadeColor;
+                BottomRight.Color = fadeColor;
+                BottomLeft.Color = fadeColor;
                 vertices[0] = BottomLeft;
                 vertices[1] = BottomRight;
                 vertices[2] = TopRight;
@@ -120,9 +119,7 @@ namespace Amoeba
             graphics = ball.GraphicsDevice;
             // One generator for all balls, so balls built within the same tick still pick their
             // Direction apart.
-            Random r = random;
-            int num = r.Next(0, 2);
-            if (num == 0)
+            if (random.Next(0, 2) == 0)
                 Direction = 1;
             else
                 Direction = -1;
@@ -148,9 +145,7 @@ namespace Amoeba
             BallTexture = ball;
             effect = e;
             graphics = ball.GraphicsDevice;
-            Random r = random;
-            int num = r.Next(0, 2);
-            if (num == 0)
+            if (random.Next(0, 2) == 0)
                 Direction = 1;
             else
                 Direction = -1;
