@@ -67,8 +67,7 @@ namespace Amoeba
                 Balls[i].Angle += Balls[i].Speed * r.Next(0, 100) / 100.0f;
 
                 // Roughly one update in eleven reverses the ball's drift direction.
-                int seed = r.Next(0, 11);
-                if (seed == 1)
+                if (r.Next(0, 11) == 1)
                 {
                     Balls[i].Direction *= -1;
                 }
@@ -98,7 +97,7 @@ namespace Amoeba
             // their spiral and trails show.
             Matrix worldMatri = Matrix.CreateTranslation(0, 0, -depth);
             Matrix viewMatri = Matrix.CreateLookAt(new Vector3(0, 0, -1), new Vector3(0, 0, 0), new Vector3(0, 1, 0));
-            Matrix perspectieveMatri = Matrix.CreatePerspectiveFieldOfView((float)(Math.PI / 4), (float)graphics.Viewport.AspectRatio, 1.0f, 15000.0f);
+            Matrix perspectieveMatri = Matrix.CreatePerspectiveFieldOfView((float)(Math.PI / 4), graphics.Viewport.AspectRatio, 1.0f, 15000.0f);
             
             for (int i = 0; i < Balls.Length; i++)
             {
