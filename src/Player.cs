@@ -38,21 +38,21 @@ namespace Amoeba
         public Player(Random random)
         {
             AmoebaSeed = random.Next();
-            // One channel chosen by z is bright (200-254) and the others muted (40-135), so the
+            // One channel chosen by brightChannel is bright (200-254) and the others muted (40-135), so the
             // fill colour always leans toward red, green or blue.
-            int z = random.Next(0, 3);
-            int x = random.Next(40, 136);
-            int y = random.Next(40, 136);
-            int w = random.Next(40, 136);
-            if (z == 0)
-                x = random.Next(200, 255);
-            else if (z == 1)
-                y = random.Next(200, 255);
+            int brightChannel = random.Next(0, 3);
+            int red = random.Next(40, 136);
+            int green = random.Next(40, 136);
+            int blue = random.Next(40, 136);
+            if (brightChannel == 0)
+                red = random.Next(200, 255);
+            else if (brightChannel == 1)
+                green = random.Next(200, 255);
             else
-                w = random.Next(200, 255);
+                blue = random.Next(200, 255);
 
             // Alpha ranges over 196-255.
-            FillColor = new Color(x / 255f, y / 255f, w / 255f, random.Next(196, 256) / 255f);
+            FillColor = new Color(red / 255f, green / 255f, blue / 255f, random.Next(196, 256) / 255f);
             UnlockedStages = 1;
             // Eight entries each, one per stage index.
             UnlockedHard = new bool[8];
