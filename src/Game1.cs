@@ -109,7 +109,7 @@ namespace Amoeba
         {
             // Stage 7 is the final stage, which has no StageComplete handler. Progress is
             // therefore saved here, when leaving it for the menu.
-            if (Animations.Stage == 7) Save(player);
+            if (Animations.Stage == GameStage.PursueAndDestroy) Save(player);
             RemoveComponents();
             // The music of the stage being left stops here, since MediaPlayer is shared by the
             // whole game.

@@ -290,7 +290,7 @@ namespace Amoeba
                             // Stage 7 skips difficulty choice and starts at whatever
                             // Animations.Difficulty already holds (Normal from the constructor, or
                             // the last choice made).
-                            if (Animations.Stage != 7)
+                            if (Animations.Stage != GameStage.PursueAndDestroy)
                             {
                                 ShowDifficulty = true;
                                 ShowButtons = false;
