@@ -94,8 +94,8 @@ namespace Amoeba
                             yPosA >= 0 && yPosA < SpriteA.Height)
                         {
                             // Get the colors of the overlapping pixels
-                            Color ColorA = bitsB[x + y * SpriteB.Width];
-                            Color ColorB = bitsA[xPos + yPosA * SpriteA.Width];
+                            Color ColorB = bitsB[x + y * SpriteB.Width];
+                            Color ColorA = bitsA[xPos + yPosA * SpriteA.Width];
 
                             // A hit needs both overlapping pixels to have nonzero alpha; any fully
                             // transparent pixel never collides.
@@ -375,7 +375,7 @@ namespace Amoeba
                     return xy;
                 else
                 {
-                    xy.X = 1*(Math.Abs(xy.X)/xy.X);
+                    xy.X = Math.Abs(xy.X)/xy.X;
                     xy.Y = 0;
                     return xy;
                 }
