@@ -58,7 +58,7 @@ namespace Amoeba {
         /// Scale factor is 1.414 * sqrt(r² - (Frame - r)²) / MaxOpenAnim with r = MaxOpenAnim /
         /// 1.333, about 6; Frame 0 gives 0 and Frame 8 gives about 1, centred on the viewport.
         /// </summary>
-        public Rectangle Rect { get { return new Rectangle((int)(graphics.Viewport.Width / 2 - (int)Size.X / 2 * (1.414 * (float)Math.Sqrt(Math.Pow(MaxOpenAnim / 1.333, 2) - Math.Pow((float)Frame - MaxOpenAnim / 1.333, 2))) / MaxOpenAnim), (int)(graphics.Viewport.Height / 2 - (int)Size.Y / 2 * (1.414 * (float)Math.Sqrt(Math.Pow(MaxOpenAnim / 1.333, 2) - Math.Pow((float)Frame - MaxOpenAnim / 1.333, 2))) / MaxOpenAnim), (int)(Size.X * (1.414 * (float)Math.Sqrt(Math.Pow(MaxOpenAnim / 1.333, 2) - Math.Pow((float)Frame - MaxOpenAnim / 1.333, 2))) / MaxOpenAnim), (int)(Size.Y * (1.414 * (float)Math.Sqrt(Math.Pow(MaxOpenAnim / 1.333, 2) - Math.Pow((float)Frame - MaxOpenAnim / 1.333, 2))) / MaxOpenAnim)); } }
+        public Rectangle Rect { get { return new Rectangle((int)(graphics.Viewport.Width / 2 - (int)Size.X / 2 * (1.414 * (float)Math.Sqrt(Math.Pow(MaxOpenAnim / 1.333, 2) - Math.Pow(Frame - MaxOpenAnim / 1.333, 2))) / MaxOpenAnim), (int)(graphics.Viewport.Height / 2 - (int)Size.Y / 2 * (1.414 * (float)Math.Sqrt(Math.Pow(MaxOpenAnim / 1.333, 2) - Math.Pow(Frame - MaxOpenAnim / 1.333, 2))) / MaxOpenAnim), (int)(Size.X * (1.414 * (float)Math.Sqrt(Math.Pow(MaxOpenAnim / 1.333, 2) - Math.Pow(Frame - MaxOpenAnim / 1.333, 2))) / MaxOpenAnim), (int)(Size.Y * (1.414 * (float)Math.Sqrt(Math.Pow(MaxOpenAnim / 1.333, 2) - Math.Pow(Frame - MaxOpenAnim / 1.333, 2))) / MaxOpenAnim)); } }
 
         public AmoebaForm(GraphicsDevice graphics, string Text, Vector2 size, bool autoSizeY, SpriteFont sf) {
             Triggers = new List<Trigger>();
@@ -185,7 +185,7 @@ namespace Amoeba {
             for (int y = boarderWidth; y < h - boarderWidth; y++) {
                 for (int x = boarderWidth; x < w - boarderWidth; x++) {
                     // The inner shade runs from dark top-left to light bottom-right at half alpha.
-                    float v = (float)0.5f * ((float)x / (float)w) +  0.5f * ((float)y / (float)h);
+                    float v = 0.5f * ((float)x / w) + 0.5f * ((float)y / h);
                     c[x + (y) * r.Width] = new Color(v,v,v,0.5f);
                 }
             }
