@@ -17,7 +17,7 @@ namespace Amoeba
     abstract class XNAControl
     {
         public delegate void Click(object Sender, int Index);
-        private Click k; // (F) make button respond to clicks
+        private Click clickHandlers; // (F) make button respond to clicks
 
         public XNAControl Parent=null;
         private string texturePath; // (F) this is the path of the image you want to use
@@ -27,7 +27,7 @@ namespace Amoeba
         /// losing one in the delegate combine.
         /// </summary>
         public event Click click
-        { [MethodImpl(MethodImplOptions.Synchronized)] add { k += value; } [MethodImpl(MethodImplOptions.Synchronized)] remove { k -= value; } }
+        { [MethodImpl(MethodImplOptions.Synchronized)] add { clickHandlers += value; } [MethodImpl(MethodImplOptions.Synchronized)] remove { clickHandlers -= value; } }
 
         public string TexturePath // (F) this is the path of the image you want to use
         {
@@ -106,7 +106,7 @@ namespace Amoeba
         /// </summary>
         public virtual void OnClick()
         {
-            Click click = k;
+            Click click = clickHandlers;
             if (click != null) click(this, ID); // (F) clicking is ON
         }
     }
