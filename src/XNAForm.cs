@@ -75,7 +75,7 @@ namespace Amoeba
                     bool break2 = false;
                     while (!break2)
                     {
-                        bool Down = false;
+                        bool passedFocus = false;
                         // Clears the focused control and gives focus to the next XNAButton after
                         // it; labels and other types are skipped.
                         foreach (XNAControl x in Controls.ToArray())
@@ -83,9 +83,9 @@ namespace Amoeba
                             if (x.focus == true)
                             {
                                 x.focus = !x.focus;
-                                Down = true;
+                                passedFocus = true;
                             }
-                            else if (x.GetType() == typeof(XNAButton) && Down)
+                            else if (x.GetType() == typeof(XNAButton) && passedFocus)
                             {
 
                                 x.focus = true;
@@ -96,7 +96,7 @@ namespace Amoeba
                         }
                         // When nothing was focused, or the focused control had no button after it,
                         // focus wraps to the first button; with no buttons at all nothing takes focus.
-                        if (!Down)
+                        if (!passedFocus)
                         {
                             break2 = true;
                             foreach (XNAControl x in Controls.ToArray())
@@ -119,7 +119,7 @@ namespace Amoeba
                     bool break2 = false;
                     while (!break2)
                     {
-                        bool down = false;
+                        bool passedFocus = false;
                         // Walks back from FocusedID; this needs FocusedID to be a valid list
                         // index, so with -1 nothing is found here and focus goes to the last
                         // button.
@@ -130,11 +130,11 @@ namespace Amoeba
                                 if (Controls[i].focus)
                                 {
                                     Controls[i].focus = !Controls[i].focus;
-                                    down = true;
+                                    passedFocus = true;
 
                                 }
 
-                                else if (Controls[i].GetType() == typeof(XNAButton) && down)
+                                else if (Controls[i].GetType() == typeof(XNAButton) && passedFocus)
                                 {
                                     Controls[i].focus = true;
                                     break2 = true;
@@ -145,7 +145,7 @@ namespace Amoeba
 
 
                         }
-                        if (!down)
+                        if (!passedFocus)
                         {
                             // Wraps to the last button in the list when no earlier button took
                             // focus; with no buttons at all nothing takes focus.
