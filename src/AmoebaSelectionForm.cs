@@ -141,18 +141,18 @@ namespace Amoeba {
 
             // The side options are placed outside the width of the second title so they never
             // overlap it.
-            int fX = (int)font.MeasureString(Title2).X;// how long the message is
+            int titleWidth = (int)font.MeasureString(Title2).X;// how long the message is
 
             //Draw the left texture
             Color leftcolor = Color.White;
             if (LeftSelected)
                 leftcolor = Color.Green;
-            sb.Draw(TextureLeft, new Vector2(sb.GraphicsDevice.Viewport.Width / 2 - fX / 2 - TextureLeft.Width * 3, sb.GraphicsDevice.Viewport.Height / 2 - TextureLeft.Height / 2), Color.White);
+            sb.Draw(TextureLeft, new Vector2(sb.GraphicsDevice.Viewport.Width / 2 - titleWidth / 2 - TextureLeft.Width * 3, sb.GraphicsDevice.Viewport.Height / 2 - TextureLeft.Height / 2), Color.White);
             // Each option text must contain a '[': the part before it is the first line and the
             // rest, with the bracket put back, is the second.
             string[] leftstring = LeftText.Split('[');leftstring[1] = "[" + leftstring[1];
-            sb.DrawString(font, leftstring[0], new Vector2(sb.GraphicsDevice.Viewport.Width / 2 - fX / 2 - TextureLeft.Width * 3 - font.MeasureString(leftstring[0]).X, sb.GraphicsDevice.Viewport.Height / 2 - TextureLeft.Height / 2), leftcolor);
-            sb.DrawString(font, leftstring[1], new Vector2(sb.GraphicsDevice.Viewport.Width / 2 - fX / 2 - TextureLeft.Width * 3 - font.MeasureString(leftstring[1]).X, sb.GraphicsDevice.Viewport.Height / 2 - TextureLeft.Height / 2 + font.MeasureString(leftstring[0]).Y + 3), leftcolor);
+            sb.DrawString(font, leftstring[0], new Vector2(sb.GraphicsDevice.Viewport.Width / 2 - titleWidth / 2 - TextureLeft.Width * 3 - font.MeasureString(leftstring[0]).X, sb.GraphicsDevice.Viewport.Height / 2 - TextureLeft.Height / 2), leftcolor);
+            sb.DrawString(font, leftstring[1], new Vector2(sb.GraphicsDevice.Viewport.Width / 2 - titleWidth / 2 - TextureLeft.Width * 3 - font.MeasureString(leftstring[1]).X, sb.GraphicsDevice.Viewport.Height / 2 - TextureLeft.Height / 2 + font.MeasureString(leftstring[0]).Y + 3), leftcolor);
 
             //draw the top texture
             Color topcolor = Color.White;
@@ -167,20 +167,20 @@ namespace Amoeba {
             Color Rightcolor = Color.White;
             if (RightSelected)
                 Rightcolor = Color.Green;
-            sb.Draw(TextureRight, new Vector2(sb.GraphicsDevice.Viewport.Width / 2 + fX / 2 + TextureRight.Width * 2, sb.GraphicsDevice.Viewport.Height / 2 - TextureRight.Height / 2), Color.White);
+            sb.Draw(TextureRight, new Vector2(sb.GraphicsDevice.Viewport.Width / 2 + titleWidth / 2 + TextureRight.Width * 2, sb.GraphicsDevice.Viewport.Height / 2 - TextureRight.Height / 2), Color.White);
             string[] Rightstring = RightText.Split('[');Rightstring[1] = "[" + Rightstring[1];
-            sb.DrawString(font, Rightstring[0], new Vector2(sb.GraphicsDevice.Viewport.Width / 2 + fX / 2 + TextureRight.Width * 3, sb.GraphicsDevice.Viewport.Height / 2 - TextureRight.Height / 2), Rightcolor);
-            sb.DrawString(font, Rightstring[1], new Vector2(sb.GraphicsDevice.Viewport.Width / 2 + fX / 2 + TextureRight.Width * 3, sb.GraphicsDevice.Viewport.Height / 2 - TextureRight.Height / 2 + font.MeasureString(Rightstring[0]).Y + 3), Rightcolor);
+            sb.DrawString(font, Rightstring[0], new Vector2(sb.GraphicsDevice.Viewport.Width / 2 + titleWidth / 2 + TextureRight.Width * 3, sb.GraphicsDevice.Viewport.Height / 2 - TextureRight.Height / 2), Rightcolor);
+            sb.DrawString(font, Rightstring[1], new Vector2(sb.GraphicsDevice.Viewport.Width / 2 + titleWidth / 2 + TextureRight.Width * 3, sb.GraphicsDevice.Viewport.Height / 2 - TextureRight.Height / 2 + font.MeasureString(Rightstring[0]).Y + 3), Rightcolor);
 
             //draw the accept push button
-            Color nocolor = new Color(.2f, .2f, .2f, 1);
+            Color acceptcolor = new Color(.2f, .2f, .2f, 1);
             // The accept label is grey until some option is selected, showing that accepting would
             // do nothing.
             if (RightSelected || LeftSelected || TopSelected)
-                nocolor = Color.White;
+                acceptcolor = Color.White;
             sb.Draw(TextureAccept, new Vector2(sb.GraphicsDevice.Viewport.Width / 2 - TextureAccept.Width / 2, sb.GraphicsDevice.Viewport.Height / 2 + TextureAccept.Height * 2), Color.White);
             string message = "Accept";
-            sb.DrawString(font, message, new Vector2(sb.GraphicsDevice.Viewport.Width / 2 - font.MeasureString(message).X / 2, sb.GraphicsDevice.Viewport.Height / 2 + TextureAccept.Height * 3), nocolor);
+            sb.DrawString(font, message, new Vector2(sb.GraphicsDevice.Viewport.Width / 2 - font.MeasureString(message).X / 2, sb.GraphicsDevice.Viewport.Height / 2 + TextureAccept.Height * 3), acceptcolor);
 
         }
     }
