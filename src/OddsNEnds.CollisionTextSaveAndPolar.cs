@@ -42,11 +42,11 @@ namespace Amoeba
 
             // Min and max of the four transformed corners give the bounding box of the rotated
             // sprite.
-            Vector2 upperB = Vector2.Min(Vector2.Min(originB, originCornerB),Vector2.Min(originCorner2B, originCorner3B));
-            Vector2 upper2B = Vector2.Max(Vector2.Max(originB, originCornerB), Vector2.Max(originCorner2B, originCorner3B));
-            Rectangle newRectB = new Rectangle((int)upperB.X,(int)upperB.Y,
-                                (int)(upper2B.X - upperB.X),
-                                (int)(upper2B.Y - upperB.Y));
+            Vector2 minB = Vector2.Min(Vector2.Min(originB, originCornerB),Vector2.Min(originCorner2B, originCorner3B));
+            Vector2 maxB = Vector2.Max(Vector2.Max(originB, originCornerB), Vector2.Max(originCorner2B, originCorner3B));
+            Rectangle newRectB = new Rectangle((int)minB.X,(int)minB.Y,
+                                (int)(maxB.X - minB.X),
+                                (int)(maxB.Y - minB.Y));
 
 
             Matrix TransformA =
@@ -62,11 +62,11 @@ namespace Amoeba
                                                            new Vector2(SpriteA.Width,SpriteA.Height),
                                                            TransformA);
 
-            Vector2 upperA = Vector2.Min(Vector2.Min(originA, originCornerA),Vector2.Min(originCorner2A, originCorner3A));
-            Vector2 upper2A = Vector2.Max(Vector2.Max(originA, originCornerA), Vector2.Max(originCorner2A, originCorner3A));
-            Rectangle newRectA = new Rectangle((int)upperA.X,(int)upperA.Y,
-                                (int)(upper2A.X - upperA.X),
-                                (int)(upper2A.Y - upperA.Y));
+            Vector2 minA = Vector2.Min(Vector2.Min(originA, originCornerA),Vector2.Min(originCorner2A, originCorner3A));
+            Vector2 maxA = Vector2.Max(Vector2.Max(originA, originCornerA), Vector2.Max(originCorner2A, originCorner3A));
+            Rectangle newRectA = new Rectangle((int)minA.X,(int)minA.Y,
+                                (int)(maxA.X - minA.X),
+                                (int)(maxA.Y - minA.Y));
 
 
             // Reading texture data is costly, so pixels are compared only when the bounding boxes
