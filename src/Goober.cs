@@ -74,7 +74,7 @@ namespace Amoeba
 
                 // Faces the direction of travel; the quarter turn offset makes the sprite's drawn
                 // axis line up with the velocity.
-                Rotation = OddsNEnds.ATan(Velocity) + 3.141592653f / 2;
+                Rotation = OddsNEnds.ATan(Velocity) + MathHelper.PiOver2;
 
                 if (Absorbing)
                 {
@@ -110,7 +110,7 @@ namespace Amoeba
 
         public Texture2D[] Generate(int width)
         {
-            Color Green = new Color(1f, 0f, 1f);
+            Color Pink = new Color(1f, 0f, 1f);
             Color Yellow = new Color(1f, 1f, 0f);
 
             // Twenty frames make one full cycle of the sine wobble, since the phase is i / 20 of a
@@ -131,20 +131,20 @@ namespace Amoeba
                     // Body outline: a sqrt(t)(1-t) envelope that is zero at both ends and widest
                     // near a third of the way across, bent up and down by a t squared term so the
                     // tail swings most.
-                    Yy.High = (float)(Math.Sqrt((float)x / (float)width) * (width / 2)) * (1 - ((float)x / (float)width)) + (float)Math.Pow(((float)x / (float)width), 2) * (float)Math.Sin(((float)i / (float)Tex.Length * 2 * Math.PI)) * width / 2 + Tx.Height / 2;
-                    Yy.Low = (float)-(Math.Sqrt((float)x / (float)width) * (width / 2)) * (1 - ((float)x / (float)width)) + (float)Math.Pow(((float)x / (float)width), 2) * (float)Math.Sin(((float)i / (float)Tex.Length * 2 * Math.PI)) * width / 2 + Tx.Height / 2;
+                    Yy.High = (float)(Math.Sqrt(x / width) * (width / 2)) * (1 - (x / width)) + (float)Math.Pow((x / width), 2) * (float)Math.Sin(((float)i / (float)Tex.Length * 2 * Math.PI)) * width / 2 + Tx.Height / 2;
+                    Yy.Low = (float)-(Math.Sqrt(x / width) * (width / 2)) * (1 - (x / width)) + (float)Math.Pow((x / width), 2) * (float)Math.Sin(((float)i / (float)Tex.Length * 2 * Math.PI)) * width / 2 + Tx.Height / 2;
 
-                    Cx[(int)x + (int)Yy.High * Tx.Width] = Green;
-                    if (x > 1) Cx[(int)x - 1 + (int)Yy.High * Tx.Width] = new Color(Green, 0.5f);
-                    if (x < Tx.Width - 1) Cx[(int)x + 1 + (int)Yy.High * Tx.Width] = new Color(Green, 0.5f);
-                    if (Yy.High < Tx.Width - 1) Cx[(int)x + (int)(Yy.High + 1) * Tx.Width] = new Color(Green, 0.5f);
-                    if (Yy.High > 1) Cx[(int)x + (int)(Yy.High - 1) * Tx.Width] = new Color(Green, 0.5f);
+                    Cx[(int)x + (int)Yy.High * Tx.Width] = Pink;
+                    if (x > 1) Cx[(int)x - 1 + (int)Yy.High * Tx.Width] = new Color(Pink, 0.5f);
+                    if (x < Tx.Width - 1) Cx[(int)x + 1 + (int)Yy.High * Tx.Width] = new Color(Pink, 0.5f);
+                    if (Yy.High < Tx.Width - 1) Cx[(int)x + (int)(Yy.High + 1) * Tx.Width] = new Color(Pink, 0.5f);
+                    if (Yy.High > 1) Cx[(int)x + (int)(Yy.High - 1) * Tx.Width] = new Color(Pink, 0.5f);
 
-                    Cx[(int)x + (int)Yy.Low * Tx.Width] = Green;
-                    if (x > 1) Cx[(int)x - 1 + (int)Yy.Low * Tx.Width] = new Color(Green, 0.5f);
-                    if (x < Tx.Width - 1) Cx[(int)x + 1 + (int)Yy.Low * Tx.Width] = new Color(Green, 0.5f);
-                    if (Yy.Low < Tx.Width - 1) Cx[(int)x + (int)(Yy.Low + 1) * Tx.Width] = new Color(Green, 0.5f);
-                    if (Yy.Low > 1) Cx[(int)x + (int)(Yy.Low - 1) * Tx.Width] = new Color(Green, 0.5f);
+                    Cx[(int)x + (int)Yy.Low * Tx.Width] = Pink;
+                    if (x > 1) Cx[(int)x - 1 + (int)Yy.Low * Tx.Width] = new Color(Pink, 0.5f);
+                    if (x < Tx.Width - 1) Cx[(int)x + 1 + (int)Yy.Low * Tx.Width] = new Color(Pink, 0.5f);
+                    if (Yy.Low < Tx.Width - 1) Cx[(int)x + (int)(Yy.Low + 1) * Tx.Width] = new Color(Pink, 0.5f);
+                    if (Yy.Low > 1) Cx[(int)x + (int)(Yy.Low - 1) * Tx.Width] = new Color(Pink, 0.5f);
 
 
                     // Fills between the outlines with alpha that falls off from the centre line of
@@ -152,10 +152,10 @@ namespace Amoeba
                     // edges.
                     for (int h = (int)Yy.Low + 1; h < (int)Yy.High; h++)
                     {
-                        Vector2 VecPoint = new Vector2(x - width / 2, h - width / 2 - ((float)Math.Pow(((float)x / (float)width), 2) * (float)Math.Sin(((float)i / (float)Tex.Length * 2 * Math.PI)) * width / 2));
+                        Vector2 VecPoint = new Vector2(x - width / 2, h - width / 2 - ((float)Math.Pow((x / width), 2) * (float)Math.Sin(((float)i / (float)Tex.Length * 2 * Math.PI)) * width / 2));
                         float Alpha = 1 - (VecPoint.Length() / (width / 2)) + 0.1f;
 
-                        Cx[(int)x + h * Tx.Width] = new Color(Green, Alpha);
+                        Cx[(int)x + h * Tx.Width] = new Color(Pink, Alpha);
                     }
                 }
 
@@ -176,7 +176,7 @@ namespace Amoeba
                         // Colour blends from yellow at the blob centre to the body colour at its
                         // rim, but it keeps the alpha already painted there, so it only shows
                         // where the body was drawn.
-                        Cx[(int)(x + width / 3) + h * Tx.Width] = new Color(((Green.R * Lerp + Yellow.R * (1 - Lerp))) / 255, ((Green.G * Lerp + Yellow.G * (1 - Lerp))) / 255, ((Green.B * Lerp + Yellow.B * (1 - Lerp))) / 255, Cx[(int)(x + width / 3) + h * Tx.Width].A / 255f);
+                        Cx[(int)(x + width / 3) + h * Tx.Width] = new Color(((Pink.R * Lerp + Yellow.R * (1 - Lerp))) / 255, ((Pink.G * Lerp + Yellow.G * (1 - Lerp))) / 255, ((Pink.B * Lerp + Yellow.B * (1 - Lerp))) / 255, Cx[(int)(x + width / 3) + h * Tx.Width].A / 255f);
                     }
                 }
 
