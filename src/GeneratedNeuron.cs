@@ -167,7 +167,7 @@ namespace Amoeba
                     {
                         Vector2 Cal = new Vector2(x - Neuron.Width / 2, y - Neuron.Width / 2);
                         // Alpha falls from 1 at the centre to 0 at the rim.
-                        float strength = (float)(1 - Math.Abs(Cal.Length() / (amt / 2)));
+                        float strength = 1 - Math.Abs(Cal.Length() / (amt / 2));
                         colors[(int)x + y * Neuron.Width] = new Color(FillColor, strength);
                     }
                 }

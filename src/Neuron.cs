@@ -84,7 +84,7 @@ namespace Amoeba
                 if (Absorbing)
                 {
                     // About 1/30 per update, so a full fade from alpha 1 takes roughly 30 updates.
-                    Alpha -= 0.0333333352f;
+                    Alpha -= 1f / 30f;
                     if (Alpha <= 0) return true;
                 }
                 return false;
@@ -161,7 +161,7 @@ namespace Amoeba
                     for (int y = (int)answer.Low + 2; y < answer.High - 1; y++)
                     {
                         Vector2 Dist = new Vector2(x - tex.Width / 2, y - tex.Width / 2);
-                        float alpha = 1 - (float)Math.Abs(Dist.Length() / (r / 2));
+                        float alpha = 1 - Math.Abs(Dist.Length() / (r / 2));
                         data[(int)x + y * tex.Width] = new Color(borders, alpha);
                     }
                 }
