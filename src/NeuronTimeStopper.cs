@@ -131,7 +131,7 @@ namespace Amoeba
 
                 // Stepping by 0.1 rather than 1 puts several samples on each pixel column so the
                 // circle outline has no gaps where it is steep.
-                for (float x = (float)0; x < size; x += 0.1f)
+                for (float x = 0; x < size; x += 0.1f)
                 {
                     OddsNEnds.DualAnswer Y;
 
@@ -242,7 +242,7 @@ namespace Amoeba
 
                 // The hand angle goes from a full turn down toward zero as i grows, so successive
                 // frames rotate it one fifteenth of a turn.
-                float Inc = (float)(1 - ((float)i / (float)Tex.Length)) * (float)Math.PI * 2;
+                float Inc = (1 - ((float)i / (float)Tex.Length)) * (float)Math.PI * 2;
 
                 // Draws a full diameter through the centre, from one side of the circle to the
                 // other.

@@ -98,12 +98,12 @@ namespace Amoeba
           OddsNEnds.DualAnswer quad;
           quad.High =
           (float)(
-          Math.Sqrt(x / width) * width / 2.0 * (1f - (float)(x / width)) +
+          Math.Sqrt(x / width) * width / 2.0 * (1f - x / width) +
               Math.Pow((x / width), 2) * Math.Sin(h / (float)Animation.Length * Math.PI * 2) * width / 2 +
               texture.Height / 2
           );
           quad.Low =
-          (float)(-Math.Sqrt(x / width) * width / 2.0 * (1f - (float)(x / width)) +
+          (float)(-Math.Sqrt(x / width) * width / 2.0 * (1f - x / width) +
               Math.Pow((x / width), 2) * Math.Sin(h / (float)Animation.Length * Math.PI * 2) * width / 2 +
               texture.Height / 2);
           // The outline pixel and its four neighbours get half alpha. These act as a soft edge.
