@@ -9,7 +9,7 @@ namespace Amoeba
         public float Scale;
         bool growing, shrinking;
 
-        int Frame = (0);
+        int Frame = 0;
         public Vector2 Position;
         Vector2 velocity;
         public Vector2 Velocity
@@ -32,7 +32,7 @@ namespace Amoeba
 
         static Texture2D[] Animation;
 
-        public Texture2D Texture { get { while (true) { try { return Animation[(Frame)]; } catch { } } } }
+        public Texture2D Texture { get { while (true) { try { return Animation[Frame]; } catch { } } } }
 
         GraphicsDevice graphics;
         Random random;
@@ -90,7 +90,7 @@ namespace Amoeba
         }
         public Texture2D[] Generate(int width)
         {
-            Color tex = new Color(1, 1, 0.8f);
+            Color color = new Color(1, 1, 0.8f);
             Texture2D[] r = new Texture2D[1];
             //Frame1 effect !no animation! --Not animted!
             Texture2D edge = new Texture2D(graphics, width, width);
@@ -110,8 +110,8 @@ namespace Amoeba
                     // Points at the rim, where opacity is near zero, are made fully opaque so the
                     // ring edge shows.
                     if (opacity <= .001f) opacity = 1;
-                    Edge[(int)y + width / 2 + (int)answer.High * width] = new Color(tex, opacity);
-                    Edge[(int)y + width / 2 + (int)answer.Low * width] = new Color(tex, opacity);
+                    Edge[(int)y + width / 2 + (int)answer.High * width] = new Color(color, opacity);
+                    Edge[(int)y + width / 2 + (int)answer.Low * width] = new Color(color, opacity);
                 }
                 edge.SetData(Edge);
                 r[0] = edge;
