@@ -36,19 +36,19 @@ namespace Amoeba
         {
             get
             {
-                Texture2D Ware;
+                Texture2D ret;
                 // Retries until the frame can be read; if Frame is out of range this loop never
                 // ends.
                 while (true)
                 {
                     try
                     {
-                        Ware = Animation[Frame];
+                        ret = Animation[Frame];
                         break;
                     }
                     catch { }
                 }
-                return Ware;
+                return ret;
             }
         }
         public float AccelConstant = 0.2f;
@@ -111,7 +111,6 @@ namespace Amoeba
                 Texture2D Tex = new Texture2D(graphics, width, width);
                 Color[] colors = new Color[Tex.Width * Tex.Height];
                 float y;
-                float x;
                 // The outer ring grows with the square root of the frame, quickly at first and
                 // then more slowly, and fades linearly, so frame 0 has radius 0 and full alpha.
                 float R = width / 2 * (float)Math.Sqrt((float)z / (float)Animation.Length);
@@ -143,9 +142,9 @@ namespace Amoeba
                         float scale = 1 - new Vector2(y, y2 - width / 2).Length() / OY;
                         colors[(int)(y + width / 2) + y2 * Tex.Width] = new Color(YellowColor, scale);
                     }
-                    colors[(int)(y + width / 2) + (int)da.Low * Tex.Width] = (YellowColor);
+                    colors[(int)(y + width / 2) + (int)da.Low * Tex.Width] = YellowColor;
                     OddsNEnds.ThickenBoarder(ref colors, (int)(y + width / 2), (int)da.Low, YellowColor, Tex, 1f / 2, 1);
-                    colors[(int)(y + width / 2) + (int)da.High * Tex.Width] = (YellowColor);
+                    colors[(int)(y + width / 2) + (int)da.High * Tex.Width] = YellowColor;
                     OddsNEnds.ThickenBoarder(ref colors, (int)(y + width / 2), (int)da.High, YellowColor, Tex, 1f / 2, 1);
                 }
                 Tex.SetData(colors);
