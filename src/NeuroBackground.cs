@@ -30,7 +30,7 @@ namespace Amoeba
 
             // Corner-to-corner distance of the margin, used to scale corner brightness from 0 up
             // to 1.
-            float lengthAtNine = (float)Math.Sqrt(Math.Pow((w - mw) / 2, 2) + Math.Pow((h - mh) / 2, 2));
+            float marginDiagonal = (float)Math.Sqrt(Math.Pow((w - mw) / 2, 2) + Math.Pow((h - mh) / 2, 2));
 
             // Each margin pixel gets a one-in-32 chance of a speck, mirrored into all four
             // corners. Index 0 is skipped so that w - x and h - y stay inside the array.
@@ -39,7 +39,7 @@ namespace Amoeba
                     if (random.Next(0, 32) == 0)
                     {
                         float dist = (float)Math.Sqrt(Math.Pow(x, 2) + Math.Pow(y, 2));
-                        float brightness = (float)Math.Sqrt(dist / lengthAtNine);
+                        float brightness = (float)Math.Sqrt(dist / marginDiagonal);
                         colors[x + y * w] = new Color(257f / 256f, 0, 0, brightness);
                         colors[(w - x) + y * w] = new Color(257f / 256f, 0, 0, brightness);
                         colors[x + (h - y) * w] = new Color(257f / 256f, 0, 0, brightness);
