@@ -225,8 +225,8 @@ namespace Amoeba
                 {
                     // Each point and its mirror below the centre line get the glow, with alpha 1 -
                     // sqrt(|gradient| / 24).
-                    data[(int)(x + (DownwardVector.X * gradient)) + width / 2 + ((int)(y + (DownwardVector.Y * gradient)) + width / 2) * texture.Width] = new Color(FillColor, 1 - (float)Math.Sqrt((float)(Math.Abs(gradient) / 24f)));
-                    data[(int)(x + (DownwardVector.X * gradient)) + width / 2 + ((int)(-(y + (DownwardVector.Y * gradient))) + width / 2) * texture.Width] = new Color(FillColor, 1 - (float)Math.Sqrt((float)(Math.Abs(gradient) / 24f)));
+                    data[(int)(x + (DownwardVector.X * gradient)) + width / 2 + ((int)(y + (DownwardVector.Y * gradient)) + width / 2) * texture.Width] = new Color(FillColor, 1 - (float)Math.Sqrt(Math.Abs(gradient) / 24f));
+                    data[(int)(x + (DownwardVector.X * gradient)) + width / 2 + ((int)(-(y + (DownwardVector.Y * gradient))) + width / 2) * texture.Width] = new Color(FillColor, 1 - (float)Math.Sqrt(Math.Abs(gradient) / 24f));
                 }
                 if (step > 1)
                     step = 1;

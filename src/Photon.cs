@@ -13,7 +13,7 @@ namespace Amoeba
     {
         public Rectangle Rect
         {
-            get { return new Rectangle((int)Position.X, (int)Position.Y, (int)Texture.Width, (int)Texture.Height); }
+            get { return new Rectangle((int)Position.X, (int)Position.Y, Texture.Width, Texture.Height); }
         }
         public Vector2 Position;
         public Vector2 Velocity;

@@ -332,7 +332,7 @@ namespace Amoeba
 
                 // Generate the circle and set its random characteristics.
                 PoisonCircle Circ = new PoisonCircle();
-                Color C = new Color((float)random.Next(64, 256) / 256f, (float)random.Next(64, 256) / 256f, (float)random.Next(64, 256) / 256f, 1.0f);
+                Color C = new Color(random.Next(64, 256) / 256f, random.Next(64, 256) / 256f, random.Next(64, 256) / 256f, 1.0f);
                 Circ.Generate(random, Circ.Position, Game.GraphicsDevice);
                 Circ.Forward = random.Next(0, 2);
                 Circ.velocity = new Vector2((float)random.Next(600, 1200) / 100, 0);
@@ -563,7 +563,7 @@ namespace Amoeba
                             {
                                 AmoebaCount++;
                                 GeneratedAmoeba Amoeba =
-                                    new GeneratedAmoeba(new Vector2((float)random.Next(view.TitleSafeArea.X + LeftTurret.BaseRect.Width / 2, view.TitleSafeArea.X + view.TitleSafeArea.Width - RightTurret.BaseRect.Width / 2), -100),
+                                    new GeneratedAmoeba(new Vector2(random.Next(view.TitleSafeArea.X + LeftTurret.BaseRect.Width / 2, view.TitleSafeArea.X + view.TitleSafeArea.Width - RightTurret.BaseRect.Width / 2), -100),
                                         random.Next(), Game.GraphicsDevice, 30, Game.Content);
                                 Amoeba.GenerateComplexAmoebaTakeTwo(Amoeba.graphics, 30, null, true);
                                 // Keeps new amoebas at size 20 or more.
