@@ -295,10 +295,9 @@ namespace Amoeba
         /// </summary>
         void LoadAllThroughThread ()
         {
-            Thread t = Thread . CurrentThread ;
             // On Xbox 360 this pins the loader to hardware thread 5 so it does not share a core
             // with the game loop.
-            t . SetProcessorAffinity ( new[] { 5 } ) ;
+            Thread . CurrentThread . SetProcessorAffinity ( new[] { 5 } ) ;
 
             this . random = new Random () ;
 
