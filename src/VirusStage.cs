@@ -374,10 +374,10 @@ namespace Amoeba
         /// </summary>
         public int VaccumCount, FastTurnCount, VirusUpgradeStage, TimeStopperCount;
         /// <summary>
-        /// f and i are the backing delegates for the MainMenu and StageComplete events.
+        /// mainMenu and stageComplete are the backing delegates for the MainMenu and StageComplete events.
         /// </summary>
-        private ToMainMenu f;
-        private CompletedStage i;
+        private ToMainMenu mainMenu;
+        private CompletedStage stageComplete;
         bool isPaused = false;
         public Player player;
         GamePadState PrevGS;
@@ -443,11 +443,11 @@ namespace Amoeba
         {
             add
             {
-                f += value;
+                mainMenu += value;
             }
             remove
             {
-                f -= value;
+                mainMenu -= value;
             }
         }
         /// <summary>
@@ -458,11 +458,11 @@ namespace Amoeba
         {
             add
             {
-                i += value;
+                stageComplete += value;
             }
             remove
             {
-                i -= value;
+                stageComplete -= value;
             }
         }
         float NewWBCChance;
@@ -1563,10 +1563,10 @@ namespace Amoeba
                                         // EndLoading is set only when a handler is attached.
                                         // Without one, the count still resets to 0 but nothing
                                         // else happens.
-                                        if (i != null)
+                                        if (stageComplete != null)
                                         {
                                             EndLoading = true;
-                                            i(player);
+                                            stageComplete(player);
                                         }
                                     }
                                     AminoAcids[aa].Collectible = false;
@@ -1908,8 +1908,8 @@ namespace Amoeba
                                 }
                                 else if (gs.IsButtonDown(Buttons.Back) && PrevGS.IsButtonUp(Buttons.Back))//exit to the Main Menu
                                 {
-                                    if (f != null)
-                                        f(player);
+                                    if (mainMenu != null)
+                                        mainMenu(player);
                                 }
                             }
                         }
