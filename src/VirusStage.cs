@@ -994,9 +994,9 @@ namespace Amoeba
                             {
                                 // Points the item at the player's world position, which is screen
                                 // position plus offset, at twice the player's speed.
-                                Vector2 TEMP = You.Position + You.Offset - RBC[r].Position;
-                                TEMP.Normalize();
-                                RBC[r].Velocity = TEMP * (You.Speed * 2);
+                                Vector2 toPlayer = You.Position + You.Offset - RBC[r].Position;
+                                toPlayer.Normalize();
+                                RBC[r].Velocity = toPlayer * (You.Speed * 2);
                             }
                             // A cheap distance check between centres rules out far items before
                             // the per-pixel test.
@@ -1141,9 +1141,9 @@ namespace Amoeba
                         {
                             if (Vaccuming)//vaccum powe rup
                             {
-                                Vector2 TEMP = You.Position + You.Offset - Trinities[t].Position;
-                                TEMP.Normalize();
-                                Trinities[t].Velocity = TEMP * (You.Speed * 2);
+                                Vector2 toPlayer = You.Position + You.Offset - Trinities[t].Position;
+                                toPlayer.Normalize();
+                                Trinities[t].Velocity = toPlayer * (You.Speed * 2);
                             }
                             if ((Trinities[t].Position - You.Offset - You.Position).Length() < You.Rect.Width / 2 + Trinities[t].CollideRect.Width / 2)//when close to player
                             {
@@ -1192,9 +1192,9 @@ namespace Amoeba
                         {
                             if (Vaccuming)//vaccum powe rup
                             {
-                                Vector2 TEMP = You.Position + You.Offset - Vaccums[v].Position;
-                                TEMP.Normalize();
-                                Vaccums[v].Velocity = TEMP * (You.Speed * 2);
+                                Vector2 toPlayer = You.Position + You.Offset - Vaccums[v].Position;
+                                toPlayer.Normalize();
+                                Vaccums[v].Velocity = toPlayer * (You.Speed * 2);
                             }
                             if ((Vaccums[v].Position - You.Offset - You.Position).Length() < You.Rect.Width / 2 + Vaccums[v].CollideRect.Width / 2)//when close to player
                             {
@@ -1240,9 +1240,9 @@ namespace Amoeba
                         {
                             if (Vaccuming)//vaccum powe rup
                             {
-                                Vector2 TEMP = You.Position + You.Offset - TimeStoppers[y].Position;
-                                TEMP.Normalize();
-                                TimeStoppers[y].Velocity = TEMP * (You.Speed * 2);
+                                Vector2 toPlayer = You.Position + You.Offset - TimeStoppers[y].Position;
+                                toPlayer.Normalize();
+                                TimeStoppers[y].Velocity = toPlayer * (You.Speed * 2);
                             }
                             if ((TimeStoppers[y].Position - You.Offset - You.Position).Length() < You.Rect.Width / 2 + TimeStoppers[y].CollideRect.Width / 2)//when close to player
                             {
@@ -1288,9 +1288,9 @@ namespace Amoeba
                         {
                             if (Vaccuming)//vaccum powe rup
                             {
-                                Vector2 TEMP = You.Position + You.Offset - FastTurns[f].Position;
-                                TEMP.Normalize();
-                                FastTurns[f].Velocity = TEMP * (You.Speed * 2);
+                                Vector2 toPlayer = You.Position + You.Offset - FastTurns[f].Position;
+                                toPlayer.Normalize();
+                                FastTurns[f].Velocity = toPlayer * (You.Speed * 2);
                             }
                             if ((FastTurns[f].Position - You.Offset - You.Position).Length() < You.Rect.Width / 2 + FastTurns[f].CollideRect.Width / 2)//when close to player
                             {
@@ -1540,9 +1540,9 @@ namespace Amoeba
                         {
                             if (Vaccuming)//vaccum powe rup
                             {
-                                Vector2 TEMP = You.Position + You.Offset - AminoAcids[aa].Position;
-                                TEMP.Normalize();
-                                AminoAcids[aa].Velocity = TEMP * (You.Speed * 2);
+                                Vector2 toPlayer = You.Position + You.Offset - AminoAcids[aa].Position;
+                                toPlayer.Normalize();
+                                AminoAcids[aa].Velocity = toPlayer * (You.Speed * 2);
                             }
                             if ((AminoAcids[aa].Position - You.Offset - You.Position).Length() < You.Rect.Width / 2 + AminoAcids[aa].CollideRect.Width / 2)//when close to player
                             {
@@ -1662,7 +1662,7 @@ namespace Amoeba
                                     // movement is a fixed 5 pixels per frame beyond the 0.2 dead
                                     // zone. X stays between half a width and two widths in from
                                     // the safe area's left edge.
-                                    You.Position.X += 5f * (float)(Math.Abs(gs.ThumbSticks.Left.X) / gs.ThumbSticks.Left.X);
+                                    You.Position.X += 5f * (Math.Abs(gs.ThumbSticks.Left.X) / gs.ThumbSticks.Left.X);
                                     if (You.Position.X < view.TitleSafeArea.X + You.Width / 2f)
                                         You.Position.X = view.TitleSafeArea.X + You.Width / 2f;
                                     else if (You.Position.X > view.TitleSafeArea.X + You.Width * 2)
@@ -1670,12 +1670,12 @@ namespace Amoeba
                                 }
                                 if (Math.Abs(gs.ThumbSticks.Left.Y) > 0.2f)//player turns/moves/swivels vertically
                                 {
-                                    int num = 1;
+                                    int turnFactor = 1;
                                     if (Animations.Difficulty == Difficulty.Easy)
-                                        num = 2;
+                                        turnFactor = 2;
                                     if (FastTurning)
-                                        num = 4;
-                                    You.Rotation -= You.RotationAmount * (float)(Math.Abs(gs.ThumbSticks.Left.Y) / gs.ThumbSticks.Left.Y) * num;
+                                        turnFactor = 4;
+                                    You.Rotation -= You.RotationAmount * (Math.Abs(gs.ThumbSticks.Left.Y) / gs.ThumbSticks.Left.Y) * turnFactor;
                                     // Tilt is kept within ±pi/8 radians (22.5°) and keeps its
                                     // sign.
                                     if (Math.Abs(You.Rotation) > Math.PI / 8)
@@ -1683,15 +1683,15 @@ namespace Amoeba
                                 }
                                 else if (You.Rotation != 0)//player turns back to normal
                                 {
-                                    int num = 1;
+                                    int turnFactor = 1;
                                     if (Animations.Difficulty == Difficulty.Easy)
-                                        num = 2;
+                                        turnFactor = 2;
                                     if (FastTurning)
-                                        num = 4;
-                                    // The return step is RotationAmount × pi/8 × num, in the
+                                        turnFactor = 4;
+                                    // The return step is RotationAmount × pi/8 × turnFactor, in the
                                     // direction of the current tilt. It snaps to 0 once under
                                     // 0.01, so it cannot swing back and forth past level.
-                                    You.Rotation -= You.RotationAmount * (float)(((Math.PI / 8) * (Math.Abs(You.Rotation) / You.Rotation))) * num;//turns back to normal in desired direction
+                                    You.Rotation -= You.RotationAmount * (float)(((Math.PI / 8) * (Math.Abs(You.Rotation) / You.Rotation))) * turnFactor;//turns back to normal in desired direction
                                     if (Math.Abs(You.Rotation) < 0.01f)//to make it look nicer it stops when reaches 0 so it doesn't overshoot in other direction, and switches directions back and forth
                                         You.Rotation = 0;
                                 }
@@ -1796,18 +1796,18 @@ namespace Amoeba
                                 }
                                 if (ks.IsKeyDown(Keys.Up) || ks.IsKeyDown(Keys.Down))//player turns vertically
                                 {
-                                    int num = 1;
+                                    int turnFactor = 1;
                                     if (FastTurning)
-                                        num = 2;
+                                        turnFactor = 2;
                                     if (ks.IsKeyDown(Keys.Up))
                                     {
-                                        You.Rotation += -You.RotationAmount * num;
+                                        You.Rotation += -You.RotationAmount * turnFactor;
                                         if (Math.Abs(You.Rotation) > Math.PI / 8)
                                             You.Rotation = (float)((Math.PI / 8) * (Math.Abs(You.Rotation) / You.Rotation));
                                     }
                                     else if (ks.IsKeyDown(Keys.Down))
                                     {
-                                        You.Rotation += You.RotationAmount * num;
+                                        You.Rotation += You.RotationAmount * turnFactor;
                                         if (Math.Abs(You.Rotation) > Math.PI / 8)
                                             You.Rotation = (float)((Math.PI / 8) * (Math.Abs(You.Rotation) / You.Rotation));
                                     }
@@ -1815,10 +1815,10 @@ namespace Amoeba
                                 else
                                     if (You.Rotation != 0)//player turns back to normal
                                 {
-                                    int num = 1;
+                                    int turnFactor = 1;
                                     if (FastTurning)
-                                        num = 2;
-                                    You.Rotation -= You.RotationAmount * (float)(((Math.PI / 8) * (Math.Abs(You.Rotation) / You.Rotation))) * num;//turns back to normal in desired direction
+                                        turnFactor = 2;
+                                    You.Rotation -= You.RotationAmount * (float)(((Math.PI / 8) * (Math.Abs(You.Rotation) / You.Rotation))) * turnFactor;//turns back to normal in desired direction
                                     if (Math.Abs(You.Rotation) < 0.01f)//to make it look nicer it stops when reaches 0 so it doesn't overshoot in other direction, and switches directions back and forth
                                         You.Rotation = 0;
                                 }
