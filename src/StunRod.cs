@@ -134,7 +134,7 @@ namespace Amoeba
                         // which gives the glow inside the caps.
                         float alpha = (1 - (Math.Abs(size / 2 - i) / (radius / 2)));
                         value[xOffset + i * texture.Width] = 
-                            new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(alpha));
+                            new Color((float)color.R / 255, (float)color.G / 255, (float)color.B / 255, alpha);
                     }
 
                     xOffset = (int)Math.Sqrt(
@@ -152,7 +152,7 @@ namespace Amoeba
                     {
                         float alpha = (1 - (Math.Abs(size / 2 - i) / (radius / 2)));
                         value[xOffset + i * texture.Width] =
-                            new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(alpha));
+                            new Color((float)color.R / 255, (float)color.G / 255, (float)color.B / 255, alpha);
                     }
                 }
 
@@ -167,18 +167,18 @@ namespace Amoeba
                     points.Low = size / 2 - (radius / 2) + 1;
 
                     value[xOffset + (int)points.High * texture.Width] = color;
-                    value[xOffset + (int)(points.High - 1) * texture.Width] = new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(0.5f));
-                    value[xOffset + (int)(points.High + 1) * texture.Width] = new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(0.5f));
+                    value[xOffset + (int)(points.High - 1) * texture.Width] = new Color((float)color.R / 255, (float)color.G / 255, (float)color.B / 255, 0.5f);
+                    value[xOffset + (int)(points.High + 1) * texture.Width] = new Color((float)color.R / 255, (float)color.G / 255, (float)color.B / 255, 0.5f);
 
                     value[xOffset + (int)points.Low * texture.Width] = color;
-                    value[xOffset + (int)(points.Low - 1) * texture.Width] = new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(0.5f));
-                    value[xOffset + (int)(points.Low + 1) * texture.Width] = new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(0.5f));
+                    value[xOffset + (int)(points.Low - 1) * texture.Width] = new Color((float)color.R / 255, (float)color.G / 255, (float)color.B / 255, 0.5f);
+                    value[xOffset + (int)(points.Low + 1) * texture.Width] = new Color((float)color.R / 255, (float)color.G / 255, (float)color.B / 255, 0.5f);
 
                     for (int i = (int)points.Low + 2; i <= (int)points.High - 2; i++)
                     {
                         float alpha = (1 - (Math.Abs(size / 2 - i) / (radius / 2)));
                         value[xOffset + i * texture.Width] =
-                            new Color((float)color.R / (float)255, (float)color.G / (float)255, (float)color.B / (float)255, (float)(alpha));
+                            new Color((float)color.R / 255, (float)color.G / 255, (float)color.B / 255, alpha);
                     }
                 }
 
@@ -193,7 +193,7 @@ namespace Amoeba
                     newOffset = new int[size];
                     stepped = new bool[size];
                 }
-                bool doIt = true;
+                bool overwrite = true;
                 int previousOffset = 0;
                 for (float i = 0; i < size - 1; i += Speed)
                 {
@@ -205,7 +205,7 @@ namespace Amoeba
                         {
                             Direction = -Direction;
                             if (newOffset[(int)i] > radius / 2 || newOffset[(int)i] < -radius / 2)
-                                doIt = !doIt;
+                                overwrite = !overwrite;
                             Speed = random.Next(50, 150) / 100f;
                         }
                         newOffset[(int)i] = previousOffset + Direction;
@@ -221,18 +221,18 @@ namespace Amoeba
                     else if (!stepped[(int)i])
                         continue;
 
-                    // The bolt is a white pixel with coloured neighbours. When doIt is false, it
-                    // only writes pixels that are still empty.
-                    if ((doIt || value[(int)i + (newOffset[(int)i] + size / 2) * texture.Width] == default(Color)))
+                    // The bolt is a white pixel with coloured neighbours. When overwrite is false,
+                    // it only writes pixels that are still empty.
+                    if ((overwrite || value[(int)i + (newOffset[(int)i] + size / 2) * texture.Width] == default(Color)))
                     {
                         value[(int)i + (newOffset[(int)i] + size / 2) * texture.Width] = Color.White;
-                        if (((doIt && value[(int)(i - 1) + (newOffset[(int)i] + size / 2) * texture.Width] != Color.White) || value[(int)(i - 1) + (newOffset[(int)i] + size / 2) * texture.Width] == default(Color)))
+                        if (((overwrite && value[(int)(i - 1) + (newOffset[(int)i] + size / 2) * texture.Width] != Color.White) || value[(int)(i - 1) + (newOffset[(int)i] + size / 2) * texture.Width] == default(Color)))
                             value[(int)(i - 1) + (newOffset[(int)i] + size / 2) * texture.Width] = color;
-                        if (((doIt && value[(int)(i + 1) + (newOffset[(int)i] + size / 2) * texture.Width] != Color.White) || value[(int)(i + 1) + (newOffset[(int)i] + size / 2) * texture.Width] == default(Color)))
+                        if (((overwrite && value[(int)(i + 1) + (newOffset[(int)i] + size / 2) * texture.Width] != Color.White) || value[(int)(i + 1) + (newOffset[(int)i] + size / 2) * texture.Width] == default(Color)))
                             value[(int)(i + 1) + (newOffset[(int)i] + size / 2) * texture.Width] = color;
-                        if (((doIt && value[(int)i + (newOffset[(int)i] + 1 + size / 2) * texture.Width] != Color.White) || value[(int)i + (newOffset[(int)i] + 1 + size / 2) * texture.Width] == default(Color)))
+                        if (((overwrite && value[(int)i + (newOffset[(int)i] + 1 + size / 2) * texture.Width] != Color.White) || value[(int)i + (newOffset[(int)i] + 1 + size / 2) * texture.Width] == default(Color)))
                             value[(int)i + (newOffset[(int)i] + 1 + size / 2) * texture.Width] = color;
-                        if (((doIt && value[(int)i + (newOffset[(int)i] - 1 + size / 2) * texture.Width] != Color.White) || value[(int)i + (newOffset[(int)i] - 1 + size / 2) * texture.Width] == default(Color)))
+                        if (((overwrite && value[(int)i + (newOffset[(int)i] - 1 + size / 2) * texture.Width] != Color.White) || value[(int)i + (newOffset[(int)i] - 1 + size / 2) * texture.Width] == default(Color)))
                             value[(int)i + (newOffset[(int)i] - 1 + size / 2) * texture.Width] = color;
                     }
 
@@ -240,16 +240,16 @@ namespace Amoeba
                     // second negation on the odd frame restores the stored path.
                     newOffset[(int)i] = -newOffset[(int)i];
 
-                    if ((doIt || value[(int)i + (newOffset[(int)i] + size / 2) * texture.Width] == default(Color)))
+                    if ((overwrite || value[(int)i + (newOffset[(int)i] + size / 2) * texture.Width] == default(Color)))
                     {
                         value[(int)i + (newOffset[(int)i] + size / 2) * texture.Width] = Color.White;
-                        if (((doIt && value[(int)(i - 1) + (newOffset[(int)i] + size / 2) * texture.Width] != Color.White) || value[(int)(i - 1) + (newOffset[(int)i] + size / 2) * texture.Width] == default(Color)))
+                        if (((overwrite && value[(int)(i - 1) + (newOffset[(int)i] + size / 2) * texture.Width] != Color.White) || value[(int)(i - 1) + (newOffset[(int)i] + size / 2) * texture.Width] == default(Color)))
                             value[(int)(i - 1) + (newOffset[(int)i] + size / 2) * texture.Width] = color;
-                        if (((doIt && value[(int)(i + 1) + (newOffset[(int)i] + size / 2) * texture.Width] != Color.White) || value[(int)(i + 1) + (newOffset[(int)i] + size / 2) * texture.Width] == default(Color)))
+                        if (((overwrite && value[(int)(i + 1) + (newOffset[(int)i] + size / 2) * texture.Width] != Color.White) || value[(int)(i + 1) + (newOffset[(int)i] + size / 2) * texture.Width] == default(Color)))
                             value[(int)(i + 1) + (newOffset[(int)i] + size / 2) * texture.Width] = color;
-                        if (((doIt && value[(int)i + (newOffset[(int)i] + 1 + size / 2) * texture.Width] != Color.White) || value[(int)i + (newOffset[(int)i] + 1 + size / 2) * texture.Width] == default(Color)))
+                        if (((overwrite && value[(int)i + (newOffset[(int)i] + 1 + size / 2) * texture.Width] != Color.White) || value[(int)i + (newOffset[(int)i] + 1 + size / 2) * texture.Width] == default(Color)))
                             value[(int)i + (newOffset[(int)i] + 1 + size / 2) * texture.Width] = color;
-                        if (((doIt && value[(int)i + (newOffset[(int)i] - 1 + size / 2) * texture.Width] != Color.White) || value[(int)i + (newOffset[(int)i] - 1 + size / 2) * texture.Width] == default(Color)))
+                        if (((overwrite && value[(int)i + (newOffset[(int)i] - 1 + size / 2) * texture.Width] != Color.White) || value[(int)i + (newOffset[(int)i] - 1 + size / 2) * texture.Width] == default(Color)))
                             value[(int)i + (newOffset[(int)i] - 1 + size / 2) * texture.Width] = color;
                     }
                 }
