@@ -117,11 +117,9 @@ namespace Amoeba
 
                         for (Vector2 i = new Vector2(forward - size / 2, up - size / 2); i.Y >= 0; i.Y--)
                         {
-                            Vector2 pixelToOrigin = new Vector2(i.Length(), 0);
-
                             float alpha = 1 - (i.Y - (float)0) / ((float)up - size / 2);
 
-                            value[(int)(i.X + size / 2) + ((int)i.Y + size / 2) * closed.Width] = new Color((float)c.R / (float)255, (float)c.G / (float)255, (float)c.B / (float)255, (float)(alpha));
+                            value[(int)(i.X + size / 2) + ((int)i.Y + size / 2) * closed.Width] = new Color((float)c.R / 255, (float)c.G / 255, (float)c.B / 255, alpha);
                         }
 
                     }
@@ -139,7 +137,7 @@ namespace Amoeba
                             {
                                 float alpha = Math.Abs(1 - (float)((x - size / 2) - Origin.X) / ((float)(forward - size / 2) - Origin.X));
 
-                                value[x + up * closed.Width] = new Color((float)c.R / (float)255, (float)c.G / (float)255, (float)c.B / (float)255, (float)(alpha));
+                                value[x + up * closed.Width] = new Color((float)c.R / 255, (float)c.G / 255, (float)c.B / 255, alpha);
                             }
                         else
                             for (int x = forward; x >= Origin.X + size / 2; x--)
@@ -147,7 +145,7 @@ namespace Amoeba
                                 float alpha = Math.Abs(1 - ((float)Origin.X - (x - size / 2)) / ((float)Origin.X - (forward - size / 2)));
 
 
-                                value[x + up * closed.Width] = new Color((float)c.R / (float)255, (float)c.G / (float)255, (float)c.B / (float)255, (float)(alpha));
+                                value[x + up * closed.Width] = new Color((float)c.R / 255, (float)c.G / 255, (float)c.B / 255, alpha);
                             }
 
                     }
@@ -162,11 +160,9 @@ namespace Amoeba
 
                         for (Vector2 i = new Vector2(forward - size / 2, up - size / 2); i.Y <= 0; i.Y++)
                         {
-                            Vector2 pixelToOrigin = new Vector2(i.Length(), 0);
-
                             float alpha = 1 - (i.Y - (float)0) / ((float)up - size / 2);
 
-                            value[(int)(i.X + size / 2) + ((int)i.Y + size / 2) * closed.Width] = new Color((float)c.R / (float)255, (float)c.G / (float)255, (float)c.B / (float)255, (float)(alpha));
+                            value[(int)(i.X + size / 2) + ((int)i.Y + size / 2) * closed.Width] = new Color((float)c.R / 255, (float)c.G / 255, (float)c.B / 255, alpha);
                         }
 
                     }
@@ -180,7 +176,7 @@ namespace Amoeba
                             {
                                 float alpha = Math.Abs(1 - (float)((x - size / 2) - Origin.X) / ((float)(forward - size / 2) - Origin.X));
 
-                                value[x + up * closed.Width] = new Color((float)c.R / (float)255, (float)c.G / (float)255, (float)c.B / (float)255, (float)(alpha));
+                                value[x + up * closed.Width] = new Color((float)c.R / 255, (float)c.G / 255, (float)c.B / 255, alpha);
                             }
                         else
                             for (int x = forward; x >= Origin.X + size / 2; x--)
@@ -188,7 +184,7 @@ namespace Amoeba
                                 float alpha = Math.Abs(1 - ((float)Origin.X - (x - size / 2)) / ((float)Origin.X - (forward - size / 2)));
 
 
-                                value[x + up * closed.Width] = new Color((float)c.R / (float)255, (float)c.G / (float)255, (float)c.B / (float)255, (float)(alpha));
+                                value[x + up * closed.Width] = new Color((float)c.R / 255, (float)c.G / 255, (float)c.B / 255, alpha);
                             }
 
                     }
