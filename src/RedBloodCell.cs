@@ -63,8 +63,8 @@ namespace Amoeba
 
         public Texture2D GenerateRedBloodCell(int size)
         {
-            Texture2D Neuron = new Texture2D(graphics, size + 1, size + 1);
-            Color[] colors = new Color[Neuron.Width * Neuron.Height];
+            Texture2D texture = new Texture2D(graphics, size + 1, size + 1);
+            Color[] colors = new Color[texture.Width * texture.Height];
 
             // Values above 1 saturate, so this is opaque full red.
             Color color = new Color(256f, 0f, 0f, 256f);
@@ -83,25 +83,25 @@ namespace Amoeba
                     // pixels outside that are translucent and inside are opaque.
                     if (dist > size / 4 + size / 8)
                     {
-                        float rotation;
-                        rotation = (float)Math.Cos((size / 2 - dist / (size / 4)) * Math.PI - Math.PI / 2);
+                        float shade;
+                        shade = (float)Math.Cos((size / 2 - dist / (size / 4)) * Math.PI - Math.PI / 2);
                         // Floors keep the rim and centre from going fully dark.
-                        if (rotation < .18f)
-                            rotation = .18f;
-                        colors[x + z * Neuron.Width] = new Color(color.R / 256f * rotation, color.G / 256f, color.B / 256f, rotation * 2);
+                        if (shade < .18f)
+                            shade = .18f;
+                        colors[x + z * texture.Width] = new Color(color.R / 256f * shade, color.G / 256f, color.B / 256f, shade * 2);
                     }
                     else
                     {
-                        float rotation;
-                        rotation = (float)Math.Sin(dist / (size / 4 + size / 8) * Math.PI / 2);
-                        if (rotation < .2f)
-                            rotation = .2f; 
-                        colors[x + z * Neuron.Width] = new Color(color.R / 256f * rotation, color.G / 256f, color.B / 256f);
+                        float shade;
+                        shade = (float)Math.Sin(dist / (size / 4 + size / 8) * Math.PI / 2);
+                        if (shade < .2f)
+                            shade = .2f; 
+                        colors[x + z * texture.Width] = new Color(color.R / 256f * shade, color.G / 256f, color.B / 256f);
                     }
                 }
             }
-            Neuron.SetData<Color>(colors);
-            return Neuron;
+            texture.SetData<Color>(colors);
+            return texture;
         }
     }
 }
