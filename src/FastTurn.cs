@@ -85,9 +85,7 @@ namespace Amoeba
             for (int i = 0; i < ret.Length; i++)
             {
                 // Expects content assets FastTurn0 to FastTurn19; if one is missing, Load throws.
-                Texture2D tex = Content.Load<Texture2D>("Viral\\FastTurns\\FastTurn" + i.ToString());
-
-                ret[i] = tex;
+                ret[i] = Content.Load<Texture2D>("Viral\\FastTurns\\FastTurn" + i.ToString());
             }
 
             return ret;
