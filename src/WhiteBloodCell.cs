@@ -83,7 +83,7 @@ namespace Amoeba
 
             for (int i = 0; i < ret.Length; i++)
             {
-                float rad = r * (float)(Math.Cos(((float)i / (float)ret.Length) * 2 * Math.PI) + 1) / 2;
+                float rad = r * (float)(Math.Cos(((float)i / ret.Length) * 2 * Math.PI) + 1) / 2;
                 Texture2D tex = new Texture2D(graphics, size, size);
                 Color[] data = new Color[tex.Width * tex.Height];
                 // Ext holds one point per wave plus the centre in the last slot; interior pixels
@@ -102,7 +102,6 @@ namespace Amoeba
                 for (float j = 0; j < 180; j += 1)
                 {
                     float rot = j / 180 * MathHelper.Pi;
-                    float width = ((float)size * MathHelper.Pi);
                     int x = 0;
                     OddsNEnds.DualAnswer y = new OddsNEnds.DualAnswer();
                     float radius = (float)Math.Cos(rot * Waves) * rad + (size / 2 - 1 - rad);
@@ -128,7 +127,7 @@ namespace Amoeba
                         y.Low = -(int)((Math.Cos(rot - MathHelper.Pi / 2) * l));
                         y.High = (int)((Math.Cos(rot - MathHelper.Pi / 2) * l));
                         float alpha = 1.1f;
-                        float closest = r * (3 + 1f * (float)Math.Cos(((float)i / (float)ret.Length) * 2 * Math.PI));
+                        float closest = r * (3 + (float)Math.Cos(((float)i / ret.Length) * 2 * Math.PI));
                         Vector2 Pos = new Vector2(X , y.Low + size / 2);
                         for (int k = 0; k < ext.Length; k++)
                         {
@@ -145,7 +144,7 @@ namespace Amoeba
                         data[X + (int)(y.Low + size / 2) * tex.Width] = new Color(cover.R / 256.0f, cover.G / 256.0f, cover.B / 256.0f, alpha * 2);
 
                         alpha = 1.1f;
-                        closest = r * (3 + 1f * (float)Math.Cos(((float)i / (float)ret.Length) * 2 * Math.PI));
+                        closest = r * (3 + (float)Math.Cos(((float)i / ret.Length) * 2 * Math.PI));
                         Pos = new Vector2(X, y.High + size / 2);
                         for (int k = 0; k < ext.Length; k++)
                         {
