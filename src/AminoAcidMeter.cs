@@ -61,15 +61,15 @@ namespace Amoeba
             if (StartColor.R >= 128)
                 R = 11;
             else
-                R = (int)(11f * ((float)StartColor.R / 128f));
+                R = (int)(11f * (StartColor.R / 128f));
             if (StartColor.G >= 128)
                 G = 11;
             else
-                G = (int)(11f * ((float)StartColor.G / 128f));
+                G = (int)(11f * (StartColor.G / 128f));
             if (StartColor.B >= 128)
                 B = 11;
             else
-                B = (int)(11f * ((float)StartColor.B / 128f));
+                B = (int)(11f * (StartColor.B / 128f));
             if (brighten)
             {
                 FillColor = new Color((FillColor.R + R) / (255f + 1), (FillColor.G + G) / 255f, (FillColor.B + B) / 255f, 1f);

@@ -61,15 +61,15 @@ namespace Amoeba
             if (StartColor.R >= 128)
                 R = 11;
             else
-                R = (int)(11f * ((float)StartColor.R / 128f));
+                R = (int)(11f * (StartColor.R / 128f));
             if (StartColor.G >= 128)
                 G = 11;
             else
-                G = (int)(11f * ((float)StartColor.G / 128f));
+                G = (int)(11f * (StartColor.G / 128f));
             if (StartColor.B >= 128)
                 B = 11;
             else
-                B = (int)(11f * ((float)StartColor.B / 128f));
+                B = (int)(11f * (StartColor.B / 128f));
             if (brighten)
             {
                 // Color(float,...) takes 0..1, so byte values are divided back down; the red
@@ -95,7 +95,6 @@ namespace Amoeba
                 }
             }
 
-            Viewport v = graphics.Viewport;
             sb.Draw(Texture, new Rectangle((int)Position.X, (int)Position.Y, (int)(Texture.Width * Scale), (int)(Texture.Height * Scale)), FillColor);
         }
 
@@ -117,7 +116,7 @@ namespace Amoeba
                 data[(int)x + y * texture.Width] = new Color(1f, 1f, 1f, .5f);
                 // A cap row is filled only while its height fraction is below displayCount /
                 // Total.
-                if ((float)(texture.Height - y) / (float)texture.Height < (float)displayCount / (float)Total && y != 0)
+                if ((float)(texture.Height - y) / texture.Height < displayCount / Total && y != 0)
                     for (int i = (int)x + 1; i < texture.Width - 2 - x; i++)
                         data[i + y * texture.Width] = new Color((float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), 1f);
             }
@@ -137,7 +136,7 @@ namespace Amoeba
                 for (int x = 2; x < texture.Width - 2; x++)
                 {
                     // Rows above the current fill level keep only their outline.
-                    if ((float)(texture.Height - y) / (float)texture.Height >= (float)displayCount / (float)Total)
+                    if ((float)(texture.Height - y) / texture.Height >= displayCount / Total)
                         break;
                     // Brightness peaks at the centre column (1.0) and falls to 0.5 at the edges,
                     // giving a rounded look.
@@ -153,7 +152,7 @@ namespace Amoeba
                 data[(int)x + y * texture.Width] = new Color(1f, 1f, 1f, .5f);
                 y = -(int)Math.Sqrt(Math.Pow((texture.Width / 2) - 1, 2) - Math.Pow((x + 1 - (texture.Width / 2)), 2)) + (texture.Width / 2) + 1;
                 data[(int)x + y * texture.Width] = new Color(1f, 1f, 1f, .5f);
-                if ((float)(texture.Height - y) / (float)texture.Height < (float)displayCount / (float)Total && y != texture.Height - 1)
+                if ((float)(texture.Height - y) / texture.Height < displayCount / Total && y != texture.Height - 1)
                     for (int i = (int)x + 1; i < texture.Width - 2 - x; i++)
                         data[i + y * texture.Width] = new Color((float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), 1f);
             }
