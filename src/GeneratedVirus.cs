@@ -275,7 +275,7 @@ namespace Amoeba
                         // A spike's length shrinks, and its alpha rises, as its start moves toward
                         // the centre. The inner loop draws one diagonal down and then one up (dir
                         // flips).
-                        for (int w = 0; w < Animation[i].Height / 2 * waveHeight * (float)((Animation[i].Width / 2 - offset) / (Animation[i].Width / 2)); w++)
+                        for (int w = 0; w < Animation[i].Height / 2 * waveHeight * ((Animation[i].Width / 2 - offset) / (Animation[i].Width / 2)); w++)
                         {
                             float x = offset - w;
                             float newY = (int)(y + w * dir);
@@ -283,17 +283,17 @@ namespace Amoeba
                             // the top and bottom so the neighbour pixels stay in range.
                             if (x >= 0 && newY >= 1 && newY <= Animation[i].Height - 1)
                             {
-                                Data[(int)(x + (int)newY * Animation[i].Width)] = new Color(ColorBase.R, ColorBase.G, ColorBase.B, 1 - (float)(Animation[i].Width / 2 - offset) / (Animation[i].Width / 2));
+                                Data[(int)(x + (int)newY * Animation[i].Width)] = new Color(ColorBase.R, ColorBase.G, ColorBase.B, 1 - (Animation[i].Width / 2 - offset) / (Animation[i].Width / 2));
                                 // Neighbour pixels are set only while still empty, so a thickened
                                 // stroke never overwrites a pixel that was drawn earlier.
                                 if (newY >= 1 && Data[(int)(x + (int)(newY - 1) * Animation[i].Width)] == default(Color))
-                                    Data[(int)(x + (int)(newY - 1) * Animation[i].Width)] = new Color(ColorBase.R, ColorBase.G, ColorBase.B, 1 - (float)(Animation[i].Width / 2 - offset) / (Animation[i].Width / 2));
+                                    Data[(int)(x + (int)(newY - 1) * Animation[i].Width)] = new Color(ColorBase.R, ColorBase.G, ColorBase.B, 1 - (Animation[i].Width / 2 - offset) / (Animation[i].Width / 2));
                                 if (newY < Animation[i].Height - 1 && Data[(int)(x + (int)(newY + 1) * Animation[i].Width)] == default(Color))
-                                    Data[(int)(x + (int)(newY + 1) * Animation[i].Width)] = new Color(ColorBase.R, ColorBase.G, ColorBase.B, 1 - (float)(Animation[i].Width / 2 - offset) / (Animation[i].Width / 2));
+                                    Data[(int)(x + (int)(newY + 1) * Animation[i].Width)] = new Color(ColorBase.R, ColorBase.G, ColorBase.B, 1 - (Animation[i].Width / 2 - offset) / (Animation[i].Width / 2));
                                 if (x >= 1 && Data[(int)(x - 1 + (int)newY * Animation[i].Width)] == default(Color))
-                                    Data[(int)(x - 1 + (int)newY * Animation[i].Width)] = new Color(ColorBase.R, ColorBase.G, ColorBase.B, 1 - (float)(Animation[i].Width / 2 - offset) / (Animation[i].Width / 2));
+                                    Data[(int)(x - 1 + (int)newY * Animation[i].Width)] = new Color(ColorBase.R, ColorBase.G, ColorBase.B, 1 - (Animation[i].Width / 2 - offset) / (Animation[i].Width / 2));
                                 if (Data[(int)(x + 1 + (int)newY * Animation[i].Width)] == default(Color))
-                                    Data[(int)(x + 1 + (int)newY * Animation[i].Width)] = new Color(ColorBase.R, ColorBase.G, ColorBase.B, 1 - (float)(Animation[i].Width / 2 - offset) / (Animation[i].Width / 2));
+                                    Data[(int)(x + 1 + (int)newY * Animation[i].Width)] = new Color(ColorBase.R, ColorBase.G, ColorBase.B, 1 - (Animation[i].Width / 2 - offset) / (Animation[i].Width / 2));
                             }
                         }
                         dir *= -1;
@@ -310,14 +310,14 @@ namespace Amoeba
                         int y = (int)(waveHeight * scale * (Math.Sin(w / (float)(Animation[i].Width / 2) * 2 * Math.PI * wavesCount) * ((Animation[i].Height - 3) / 2)) + Animation[i].Height / 2 + 1);
                         int x = (int)w;
                         Data[x + y * Animation[i].Width] = ColorBase;
-                        if (y >= 1 && Data[x + (int)(y - 1) * Animation[i].Width] == default(Color))
-                            Data[x + (int)(y - 1) * Animation[i].Width] = ColorBase;
-                        if (Data[x + (int)(y + 1) * Animation[i].Width] == default(Color))
-                            Data[x + (int)(y + 1) * Animation[i].Width] = ColorBase;
-                        if (Data[x - 1 + (int)y * Animation[i].Width] == default(Color))
-                            Data[x - 1 + (int)y * Animation[i].Width] = ColorBase;
-                        if (Data[x + 1 + (int)y * Animation[i].Width] == default(Color))
-                            Data[x + 1 + (int)y * Animation[i].Width] = ColorBase;
+                        if (y >= 1 && Data[x + (y - 1) * Animation[i].Width] == default(Color))
+                            Data[x + (y - 1) * Animation[i].Width] = ColorBase;
+                        if (Data[x + (y + 1) * Animation[i].Width] == default(Color))
+                            Data[x + (y + 1) * Animation[i].Width] = ColorBase;
+                        if (Data[x - 1 + y * Animation[i].Width] == default(Color))
+                            Data[x - 1 + y * Animation[i].Width] = ColorBase;
+                        if (Data[x + 1 + y * Animation[i].Width] == default(Color))
+                            Data[x + 1 + y * Animation[i].Width] = ColorBase;
                     }
 
                 // middle is the body's lower edge. It ranges from the centre row at value 0 to the
@@ -327,7 +327,7 @@ namespace Amoeba
                 float start = Animation[i].Width / 2;
                 // end is the body's right extent. It is longest when value is small (0.75 of the
                 // width plus a quarter) and shrinks to 0.75 of the width at value 1.
-                float end = 2 * Animation[i].Width / 8 + Animation[i].Width / 2 + (float)(Animation[i].Width / 4) * (1 - value);
+                float end = 2 * Animation[i].Width / 8 + Animation[i].Width / 2 + Animation[i].Width / 4 * (1 - value);
                 float normalRatio = end / 14 * value;
                 float bottomRatio = end / 3.5f * value;
                 float diameter = middle - (Animation[i].Height - 2 - middle);
@@ -363,7 +363,7 @@ namespace Amoeba
                         // toward both horizontal ends (transparency). It is capped by the 0.6 and
                         // 1.5 factors to at most 0.9.
                         float transparency = 1 - Math.Abs((x - start - (end - Animation[i].Width / 2) / 2) / (end / 2));
-                        float dist = 1 - ((float)Math.Abs(y - (Animation[i].Height - 2) / 2f) / (Animation[i].Height / 2 * value));
+                        float dist = 1 - (Math.Abs(y - (Animation[i].Height - 2) / 2f) / (Animation[i].Height / 2 * value));
                         dist *= .6f;
                         Data[x + y * Animation[i].Width] = new Color(ColorBase.R / 256f, ColorBase.G / 256f, ColorBase.B / 256f, 1.5f * dist * transparency);
                     }
@@ -402,7 +402,7 @@ namespace Amoeba
                     for (int t = (int)buckets[0].Low + 1; t < (int)buckets[0].High; t++)
                     {
                         float transparency = 1 - Math.Abs((x - start - (end - Animation[i].Width / 2) / 2) / (end / 2));
-                        float dist = 1 - ((float)Math.Abs(t - (Animation[i].Height - 2) / 2f) / (Animation[i].Height / 2 * value));
+                        float dist = 1 - (Math.Abs(t - (Animation[i].Height - 2) / 2f) / (Animation[i].Height / 2 * value));
                         dist *= .6f;
                         Data[(int)(x + t * Animation[i].Width)] = new Color(ColorBase.R / 256f, ColorBase.G / 256f, ColorBase.B / 256f, 1.5f * dist * transparency);
                     }
@@ -434,7 +434,7 @@ namespace Amoeba
                     for (int y = (int)buckets[(int)(x - (end - 1 - bottomRatio))].Low + 1; y < buckets[(int)(x - (end - 1 - bottomRatio))].High; y++)
                     {
                         float transparency = 1 - Math.Abs((x - start - (end - Animation[i].Width / 2) / 2) / (end / 2));
-                        float dist = 1 - ((float)Math.Abs(y - (Animation[i].Height - 2) / 2f) / (Animation[i].Height * value / 2));
+                        float dist = 1 - (Math.Abs(y - (Animation[i].Height - 2) / 2f) / (Animation[i].Height * value / 2));
                         dist *= .6f;
                         Data[(int)(x + y * Animation[i].Width)] = new Color(ColorBase.R / 256f, ColorBase.G / 256f, ColorBase.B / 256f, 1.5f * dist * transparency);
                     }
