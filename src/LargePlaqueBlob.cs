@@ -146,8 +146,8 @@ namespace Amoeba
                     int x = size / 2;
                     if (border - (size / 2 - size * BlobSize / 2) < size * BlobSize / 6)
                         x = -(int)(0.5 * Math.Sqrt(Math.Pow(size * BlobSize / 6, 2) - Math.Pow(border - (int)(size / 2 - size * BlobSize / 2) - size * BlobSize / 6, 2)) *
-                            ((Math.Sin(((float)t / (float)textures.Length) * Math.PI * 2) + 1) / 2) + Math.Sqrt(Math.Pow((int)(size / 2 * BlobSize + 1), 2) - Math.Pow(border - size / 2, 2)) *
-                            ((Math.Sin((1 - ((float)t / (float)textures.Length)) * Math.PI * 2) + 1) / 2)) + size / 2;
+                            ((Math.Sin(((float)t / textures.Length) * Math.PI * 2) + 1) / 2) + Math.Sqrt(Math.Pow((int)(size / 2 * BlobSize + 1), 2) - Math.Pow(border - size / 2, 2)) *
+                            ((Math.Sin((1 - ((float)t / textures.Length)) * Math.PI * 2) + 1) / 2)) + size / 2;
                     else if (border - (size / 2 - size * BlobSize / 2) < size * BlobSize / 6 + size * BlobSize / 3 * 2)
                     {
                         // This value is replaced on the next line before use.
@@ -156,16 +156,16 @@ namespace Amoeba
                         // The middle section uses a cosine over its two-thirds span, weighted
                         // against the outer circle by the opposite phase of the frame cycle.
                         x = (int)(Math.Cos(((border - size * BlobSize / 6) / (size * BlobSize / 3 * 2)) * Math.PI * 2 + 1) / 2 *
-                            (size * BlobSize / 6) * ((Math.Sin(((float)t / (float)textures.Length) * Math.PI * 2) + 1) / 2) -
+                            (size * BlobSize / 6) * ((Math.Sin(((float)t / textures.Length) * Math.PI * 2) + 1) / 2) -
                             Math.Sqrt(Math.Pow((int)(size / 2 * BlobSize + 1), 2) - Math.Pow(border - size / 2, 2)) *
-                            ((Math.Sin((1 - ((float)t / (float)textures.Length)) * Math.PI * 2) + 1) / 2)) + size / 2;
+                            ((Math.Sin((1 - ((float)t / textures.Length)) * Math.PI * 2) + 1) / 2)) + size / 2;
                     }
                     else if (border - (size / 2 - size * BlobSize / 2) < size * BlobSize / 3 * 3)
                     {
                         x = -(int)(0.5 * Math.Sqrt(Math.Pow(size * BlobSize / 6, 2) - Math.Pow(border - (int)(size / 2 - size * BlobSize / 2) -
                             (size * BlobSize/6 + size * BlobSize / 3 * 2), 2)) *
-                            ((Math.Sin(((float)t / (float)textures.Length) * Math.PI * 2) + 1) / 2) + Math.Sqrt(Math.Pow((int)(size / 2 * BlobSize + 1), 2) - Math.Pow(border - size / 2, 2)) *
-                            ((Math.Sin((1 - ((float)t / (float)textures.Length)) * Math.PI * 2) + 1) / 2)) + size / 2;
+                            ((Math.Sin(((float)t / textures.Length) * Math.PI * 2) + 1) / 2) + Math.Sqrt(Math.Pow((int)(size / 2 * BlobSize + 1), 2) - Math.Pow(border - size / 2, 2)) *
+                            ((Math.Sin((1 - ((float)t / textures.Length)) * Math.PI * 2) + 1) / 2)) + size / 2;
                     }
                     colors[x + border * texture.Width] = new Color(BorderColor.R / 255f, BorderColor.G / 255f, BorderColor.B / 255f, 0.5f);
                     // Left of centre the gap to the centre is filled with fading colour; otherwise
@@ -183,8 +183,6 @@ namespace Amoeba
                     {
                         for (int width = x - 1; width >= size / 2; width--)
                         {
-                            Vector2 Position = new Vector2(width - size / 2, border - size / 2);
-                            float percent = 1f - (Position.Length() / (size / 2));
                             colors[width + border * texture.Width] = new Color(0, 0, 0, 0);
 
                         }

@@ -181,9 +181,9 @@ namespace Amoeba
                     // sin(2πt/15) is high; the second is a single hump weighted by the opposite
                     // phase.
                     int radius = (int)(size / 2 - (Math.Sin((((float)border - (size / 2 - size / 2 * BlobSize)) /
-                        (size * BlobSize)) * 3 * Math.PI ) * ((Math.Sin(((float)t / (float)textures.Length) * Math.PI * 2) + 1) / 2) * 0.5 +
+                        (size * BlobSize)) * 3 * Math.PI ) * ((Math.Sin(((float)t / textures.Length) * Math.PI * 2) + 1) / 2) * 0.5 +
                         Math.Sin(((border - (size / 2 - size / 2 * BlobSize)) / (size * BlobSize)) * Math.PI) *
-                        ((Math.Sin((1 - ((float)t / (float)textures.Length)) * Math.PI * 2) + 1) / 2) * 3) * 2 * size / 20d);
+                        ((Math.Sin((1 - ((float)t / textures.Length)) * Math.PI * 2) + 1) / 2) * 3) * 2 * size / 20d);
                     colors[radius + border * texture.Width] = new Color(BorderColor.R / 255f, BorderColor.G / 255f, BorderColor.B / 255f, 0.5f);
                     // Fill runs from just right of the edge up to the centre column, where the
                     // right-half pass takes over.
