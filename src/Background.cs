@@ -66,7 +66,7 @@ namespace Amoeba
       Top = TextureTop[Index];
       TopRect = new Rectangle(
       (int)((-Offset.X + x) + (start + TextureTop.Length * FullSets) * TextureWidth) + Top.Width / 2,
-      (int)view.TitleSafeArea.Y + (-(int)Offset.Y + Top.Height / 2),
+      view.TitleSafeArea.Y + (-(int)Offset.Y + Top.Height / 2),
       Top.Width,
       Top.Height);
 
@@ -127,7 +127,7 @@ namespace Amoeba
         }
         // The -0.25 phase starts each wave at its trough, where the edge height is 5. So the jump
         // in amplitude at a wave boundary causes no step.
-        int TopHeight = (int)((Math.Sin((((float)LastTextureWave / (float)WaveWidth) - 0.25f) * Math.PI * 2) + 1) * WaveHeight) + 5;
+        int TopHeight = (int)((Math.Sin((((float)LastTextureWave / WaveWidth) - 0.25f) * Math.PI * 2) + 1) * WaveHeight) + 5;
         TempColors[x + TopHeight * texture.Width] = new Color(FillColor.R / 256f, FillColor.G / 256f, FillColor.B / 256f, 0.5f);
         if (Top)
         {

@@ -107,7 +107,7 @@ namespace Amoeba {
                 for (int angle = 0; angle < 360; angle += 40) {
                     // The radius falls linearly with the frame index; at size 16 frame 0 gives 6
                     // and frame 15 gives 3.
-                    int radius = (int)((size / 2 - 2) * (1 - (float)increment / (float)animation.Length));
+                    int radius = (int)((size / 2 - 2) * (1 - (float)increment / animation.Length));
                     // The inner dots sit a quarter size inside the outer ring, wrapping up by half
                     // the size less two when that would go below zero.
                     int roRadius = radius - size / 4;
