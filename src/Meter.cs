@@ -118,7 +118,7 @@ namespace Amoeba
                 // Total.
                 if ((float)(texture.Height - y) / texture.Height < displayCount / Total && y != 0)
                     for (int i = (int)x + 1; i < texture.Width - 2 - x; i++)
-                        data[i + y * texture.Width] = new Color((float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), 1f);
+                        data[i + y * texture.Width] = new Color(.5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (texture.Width / 2)), .5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (texture.Width / 2)), .5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (texture.Width / 2)), 1f);
             }
             // Straight sides span the height minus both caps (about 0.9 of the radius at each
             // end).
@@ -140,7 +140,7 @@ namespace Amoeba
                         break;
                     // Brightness peaks at the centre column (1.0) and falls to 0.5 at the edges,
                     // giving a rounded look.
-                    data[x + y * texture.Width] = new Color((float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - x) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - x) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - x) / (float)(texture.Width / 2)), 1f);
+                    data[x + y * texture.Width] = new Color(.5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - x) / (texture.Width / 2)), .5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - x) / (texture.Width / 2)), .5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - x) / (texture.Width / 2)), 1f);
                 }
             }
             // Top cap, mirrored from the bottom one, with a finer .1 step.
@@ -154,7 +154,7 @@ namespace Amoeba
                 data[(int)x + y * texture.Width] = new Color(1f, 1f, 1f, .5f);
                 if ((float)(texture.Height - y) / texture.Height < displayCount / Total && y != texture.Height - 1)
                     for (int i = (int)x + 1; i < texture.Width - 2 - x; i++)
-                        data[i + y * texture.Width] = new Color((float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), 1f);
+                        data[i + y * texture.Width] = new Color(.5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (texture.Width / 2)), .5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (texture.Width / 2)), .5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (texture.Width / 2)), 1f);
             }
             texture.SetData<Color>(data);
             return texture;
