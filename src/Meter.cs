@@ -61,15 +61,15 @@ namespace Amoeba
             if (StartColor.R >= 128)
                 R = 11;
             else
-                R = (int)(11f * ((float)StartColor.R / 128f));
+                R = (int)(11f * (StartColor.R / 128f));
             if (StartColor.G >= 128)
                 G = 11;
             else
-                G = (int)(11f * ((float)StartColor.G / 128f));
+                G = (int)(11f * (StartColor.G / 128f));
             if (StartColor.B >= 128)
                 B = 11;
             else
-                B = (int)(11f * ((float)StartColor.B / 128f));
+                B = (int)(11f * (StartColor.B / 128f));
             if (brighten)
             {
                 // Color(float,...) takes 0..1, so byte values are divided back down; the red
@@ -95,7 +95,6 @@ namespace Amoeba
                 }
             }
 
-            Viewport v = graphics.Viewport;
             sb.Draw(Texture, new Rectangle((int)Position.X, (int)Position.Y, (int)(Texture.Width * Scale), (int)(Texture.Height * Scale)), FillColor);
         }
 
@@ -117,9 +116,9 @@ namespace Amoeba
                 data[(int)x + y * texture.Width] = new Color(1f, 1f, 1f, .5f);
                 // A cap row is filled only while its height fraction is below displayCount /
                 // Total.
-                if ((float)(texture.Height - y) / (float)texture.Height < (float)displayCount / (float)Total && y != 0)
+                if ((float)(texture.Height - y) / texture.Height < displayCount / Total && y != 0)
                     for (int i = (int)x + 1; i < texture.Width - 2 - x; i++)
-                        data[i + y * texture.Width] = new Color((float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), 1f);
+                        data[i + y * texture.Width] = new Color(.5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (texture.Width / 2)), .5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (texture.Width / 2)), .5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (texture.Width / 2)), 1f);
             }
             // Straight sides span the height minus both caps (about 0.9 of the radius at each
             // end).
@@ -137,11 +136,11 @@ namespace Amoeba
                 for (int x = 2; x < texture.Width - 2; x++)
                 {
                     // Rows above the current fill level keep only their outline.
-                    if ((float)(texture.Height - y) / (float)texture.Height >= (float)displayCount / (float)Total)
+                    if ((float)(texture.Height - y) / texture.Height >= displayCount / Total)
                         break;
                     // Brightness peaks at the centre column (1.0) and falls to 0.5 at the edges,
                     // giving a rounded look.
-                    data[x + y * texture.Width] = new Color((float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - x) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - x) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - x) / (float)(texture.Width / 2)), 1f);
+                    data[x + y * texture.Width] = new Color(.5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - x) / (texture.Width / 2)), .5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - x) / (texture.Width / 2)), .5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - x) / (texture.Width / 2)), 1f);
                 }
             }
             // Top cap, mirrored from the bottom one, with a finer .1 step.
@@ -153,9 +152,9 @@ namespace Amoeba
                 data[(int)x + y * texture.Width] = new Color(1f, 1f, 1f, .5f);
                 y = -(int)Math.Sqrt(Math.Pow((texture.Width / 2) - 1, 2) - Math.Pow((x + 1 - (texture.Width / 2)), 2)) + (texture.Width / 2) + 1;
                 data[(int)x + y * texture.Width] = new Color(1f, 1f, 1f, .5f);
-                if ((float)(texture.Height - y) / (float)texture.Height < (float)displayCount / (float)Total && y != texture.Height - 1)
+                if ((float)(texture.Height - y) / texture.Height < displayCount / Total && y != texture.Height - 1)
                     for (int i = (int)x + 1; i < texture.Width - 2 - x; i++)
-                        data[i + y * texture.Width] = new Color((float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), (float).5 + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (float)(texture.Width / 2)), 1f);
+                        data[i + y * texture.Width] = new Color(.5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (texture.Width / 2)), .5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (texture.Width / 2)), .5f + .5f * (1f - (float)Math.Abs((texture.Width / 2) - i) / (texture.Width / 2)), 1f);
             }
             texture.SetData<Color>(data);
             return texture;
