@@ -159,7 +159,7 @@ namespace Amoeba
                 value *= Acceleration;
                 // The limit is checked after scaling by Acceleration. Any value at or above
                 // MaxVelocity is dropped and the old Velocity kept, except at stage 7.
-                if (value.Length() < MaxVelocity || Animations.Stage == 7)
+                if (value.Length() < MaxVelocity || Animations.Stage == GameStage.PursueAndDestroy)
                 {
                     Velocity = value;
                     if (Velocity.Y != 0)
@@ -185,7 +185,7 @@ namespace Amoeba
         {
             get
             {
-                if (Animations.Stage == 7) return acceleration * Speed;
+                if (Animations.Stage == GameStage.PursueAndDestroy) return acceleration * Speed;
                 else return acceleration;
             }
             set
@@ -609,7 +609,7 @@ namespace Amoeba
                 // Non-player cells below 400 are clamped just under the maximum reachable speed.
                 // The setter would otherwise ignore the assignment once the MaxVelocity bound is
                 // crossed.
-                if (Animations.Stage != 7 && velocity.Length() > MaxObtainableVelocity - .4f && Size < 400)
+                if (Animations.Stage != GameStage.PursueAndDestroy && velocity.Length() > MaxObtainableVelocity - .4f && Size < 400)
                     velocity = OddsNEnds.NormalizeWithoutNA(velocity) * ((MaxObtainableVelocity - .4f) / acceleration);
                 ChangedVelocity = Vector2.Zero;
             }
@@ -683,7 +683,7 @@ namespace Amoeba
             {
                 Vector2 v = MovingPosition - position;
                 v = OddsNEnds.NormalizeWithoutNA(v);
-                if (Animations.Stage == 7)
+                if (Animations.Stage == GameStage.PursueAndDestroy)
                     v *= 2;
                 Position = position + v * .01f;
             }
@@ -955,7 +955,7 @@ namespace Amoeba
                     }
                 }
 
-            if (Animations.Stage == 7)
+            if (Animations.Stage == GameStage.PursueAndDestroy)
             {
                 for (int i = 0; i < ShotPoisons.Count; i++)
                 {
