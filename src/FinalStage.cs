@@ -378,7 +378,7 @@ namespace Amoeba
             {
                 int count = 1;
 
-                if (player.AmoebaHealth != 100)
+                if (player.AmoebaHealth != MaxHealth)
                     count++;
                 if (player.MaxAmmo != MaxMaxAmmo && player.RangedAmoebaGenerator)
                     count++;
@@ -396,7 +396,7 @@ namespace Amoeba
                 // chance. rand can therefore reach a value above count − 1.
                 if (rand == 1)
                 {
-                    if (player.AmoebaHealth != 100)
+                    if (player.AmoebaHealth != MaxHealth)
                         Left = "Increase Amoeba Health [" + AmoebaMaxHealthCircCost + " particles and " + AmoebaMaxHealthPhotonCost + " photons]";
                     else
                         rand++;
@@ -541,9 +541,9 @@ namespace Amoeba
                 }
                 if (frmColony.LeftText.StartsWith("Increase Amoeba Health"))
                 {
-                    if (player.CondensedLightPhotons >= 100)
+                    if (player.CondensedLightPhotons >= AmoebaMaxHealthPhotonCost)
                     {
-                        if (player.UsableCircles >= 500)
+                        if (player.UsableCircles >= AmoebaMaxHealthCircCost)
                         {
                             player.CondensedLightPhotons -= AmoebaMaxHealthPhotonCost;
                             player.UsableCircles -= AmoebaMaxHealthCircCost;
@@ -698,7 +698,7 @@ namespace Amoeba
                     {
                         if (player.UsableCircles >= ColonyPoisonRateCircCost)
                         {
-                            player.CondensedLightPhotons -= 300;
+                            player.CondensedLightPhotons -= ColonyPoisonRatePhotonCost;
                             player.UsableCircles -= ColonyPoisonRateCircCost;
                             player.ColonyPoisonRate++;
                             ColonyStatusString = "Colony Poison Rate increased to " + player.ColonyPoisonRate;
@@ -712,9 +712,9 @@ namespace Amoeba
                 }
                 if (frmColony.TopText.StartsWith("Increase Firing Speed"))
                 {
-                    if (player.CondensedLightPhotons >= 300)
+                    if (player.CondensedLightPhotons >= FiringSpeedPhotonCost)
                     {
-                        if (player.UsableCircles >= 1400)
+                        if (player.UsableCircles >= FiringSpeedCircCost)
                         {
                             player.CondensedLightPhotons -= FiringSpeedPhotonCost;
                             player.UsableCircles -= FiringSpeedCircCost;
@@ -746,7 +746,7 @@ namespace Amoeba
                 {
                     if (player.CondensedLightPhotons >= SpeedCost)
                     {
-                        if (You.Speed < 8)
+                        if (You.Speed < MaxSpeed)
                         {
                             // Speed grows in steps of 0.2 while below 8, so the last purchase can
                             // overshoot slightly, e.g. 7.9 → 8.1.
@@ -772,7 +772,7 @@ namespace Amoeba
                 {
                     if (player.CondensedLightPhotons >= DefenseCost)
                     {
-                        if (You.Defense < 15)
+                        if (You.Defense < MaxDefense)
                         {
                             You.Defense += .3f;
                             player.AmoebaDefense = You.Defense;
@@ -791,7 +791,7 @@ namespace Amoeba
                 {
                     if (player.CondensedLightPhotons >= AttackCost)
                     {
-                        if (You.Attack < 10)
+                        if (You.Attack < MaxAttack)
                         {
                             You.Attack += .2f;
                             player.AmoebaAtkStrength = You.Attack;
@@ -1757,7 +1757,7 @@ namespace Amoeba
                             {
                                 You.Amoebas.Clear();
                                 player.CondensedLightPhotons = 0;
-                                player.Ameobas = 50;
+                                player.Ameobas = StartingYouCount;
                                 player.RangedAmoebas = 0;
                                 player.AmoebaHealth = 50;
                                 // Health is reset per amoeba, one entry per starting amoeba,
