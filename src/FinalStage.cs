@@ -263,8 +263,8 @@ namespace Amoeba
         {
             for (int i = 0; i < player.Ameobas; i++)
             {
-                GeneratedAmoeba amoeba = new GeneratedAmoeba(new Vector2(random.Next(-120, 120), random.Next(-120, 120)), player.AmoebaSeed, Game.GraphicsDevice, AttackCost, Game.Content);
-                amoeba.GenerateComplexAmoebaTakeTwo(Game.GraphicsDevice, AttackCost, 16, false);
+                GeneratedAmoeba amoeba = new GeneratedAmoeba(new Vector2(random.Next(-120, 120), random.Next(-120, 120)), player.AmoebaSeed, Game.GraphicsDevice, 20, Game.Content);
+                amoeba.GenerateComplexAmoebaTakeTwo(Game.GraphicsDevice, 20, 16, false);
                 amoeba.FillColor = player.FillColor;
                 amoeba.Size = 32;
                 // This indexes AmoebaHealths by amoeba. The list must hold at least player.Ameobas
@@ -328,10 +328,10 @@ namespace Amoeba
         {
             // The new amoeba spawns at the offset of a random existing member. This throws if the
             // cluster has no amoebas, because Next(0, 0) returns 0 and indexes an empty list.
-            GeneratedAmoeba youamoeba = new GeneratedAmoeba(You.Amoebas[random.Next(0, You.Amoebas.Count)].Position - You.Position, player.AmoebaSeed, Game.GraphicsDevice, AttackCost, Game.Content);
+            GeneratedAmoeba youamoeba = new GeneratedAmoeba(You.Amoebas[random.Next(0, You.Amoebas.Count)].Position - You.Position, player.AmoebaSeed, Game.GraphicsDevice, 20, Game.Content);
             youamoeba.ParentPos = You.Position;
             youamoeba.FillColor = player.FillColor;
-            youamoeba.GenerateComplexAmoebaTakeTwo(Game.GraphicsDevice, AttackCost, 16, false);
+            youamoeba.GenerateComplexAmoebaTakeTwo(Game.GraphicsDevice, 20, 16, false);
             youamoeba.FillColor = player.FillColor;
             youamoeba.Size = 32;
             youamoeba.Health = player.AmoebaHealth;
@@ -973,7 +973,7 @@ namespace Amoeba
 
                 for (int i = 0; i < count; i++)
                 {
-                    GeneratedAmoeba new_amoeba = new GeneratedAmoeba(new Vector2(random.Next(-120, 120), random.Next(-120, 120)), Seed, Game.GraphicsDevice, AttackCost, Game.Content);
+                    GeneratedAmoeba new_amoeba = new GeneratedAmoeba(new Vector2(random.Next(-120, 120), random.Next(-120, 120)), Seed, Game.GraphicsDevice, 20, Game.Content);
                     new_amoeba.Health = Health;
                     new_amoeba.Atkstrength = Attack;
                     new_amoeba.Defense = Defense;
@@ -1002,7 +1002,7 @@ namespace Amoeba
                     // cluster.
                     if (i == 0)
                     {
-                        new_amoeba.GenerateComplexAmoebaTakeTwo(Game.GraphicsDevice, AttackCost, 16, false);
+                        new_amoeba.GenerateComplexAmoebaTakeTwo(Game.GraphicsDevice, 20, 16, false);
                         new_amoeba.Size = 32;
                     }
                     else
@@ -2013,16 +2013,14 @@ namespace Amoeba
                 {
                     if (IsAttacking)
                     {
-                        // ColonyPoisonFieldPhotonCost (200) is used here as a pixel offset from
-                        // the right edge of the safe area. Changing that price moves these icons.
-                        spriteBatch.Draw(ButtonY, new Rectangle(view.TitleSafeArea.X + view.TitleSafeArea.Width - ColonyPoisonFieldPhotonCost, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 64, 32, 32), Color.White);
+                        spriteBatch.Draw(ButtonY, new Rectangle(view.TitleSafeArea.X + view.TitleSafeArea.Width - 200, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 64, 32, 32), Color.White);
                         spriteBatch.DrawString(MessageFont, "Disengage", new Vector2(view.TitleSafeArea.X + view.TitleSafeArea.Width - 168, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 64), Color.Red);
                     }
                     else
                     {
                         if (AttackingTimeLeft > 0)
                         {
-                            spriteBatch.Draw(ButtonY, new Rectangle(view.TitleSafeArea.X + view.TitleSafeArea.Width - ColonyPoisonFieldPhotonCost, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 64, 32, 32), new Color(Color.White, 0.7f));
+                            spriteBatch.Draw(ButtonY, new Rectangle(view.TitleSafeArea.X + view.TitleSafeArea.Width - 200, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 64, 32, 32), new Color(Color.White, 0.7f));
                             spriteBatch.DrawString(MessageFont, "Attack (" + AttackingTimeLeft + ")", new Vector2(view.TitleSafeArea.X + view.TitleSafeArea.Width - 168, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 64), new Color(Color.White, 0.7f));
                         }
                     }
@@ -2057,18 +2055,16 @@ namespace Amoeba
                 }
 
                 //Circles And Photons
-                spriteBatch.Draw(CircleIcon, new Rectangle(view.TitleSafeArea.X + view.TitleSafeArea.Width - ColonyPoisonFieldPhotonCost, view.TitleSafeArea.Y + 32, 32, 32), player.FillColor);
+                spriteBatch.Draw(CircleIcon, new Rectangle(view.TitleSafeArea.X + view.TitleSafeArea.Width - 200, view.TitleSafeArea.Y + 32, 32, 32), player.FillColor);
                 spriteBatch.DrawString(MessageFont, player.UsableCircles.ToString(), new Vector2(view.TitleSafeArea.X + view.TitleSafeArea.Width - 168, view.TitleSafeArea.Y + 32), Color.White);
-                spriteBatch.Draw(photon.Texture, new Vector2(view.TitleSafeArea.X + view.TitleSafeArea.Width - ColonyPoisonFieldPhotonCost, view.TitleSafeArea.Y + 96), Color.White);
+                spriteBatch.Draw(photon.Texture, new Vector2(view.TitleSafeArea.X + view.TitleSafeArea.Width - 200, view.TitleSafeArea.Y + 96), Color.White);
                 spriteBatch.DrawString(MessageFont, player.CondensedLightPhotons.ToString(), new Vector2(view.TitleSafeArea.X + view.TitleSafeArea.Width - 168, view.TitleSafeArea.Y + 96 + photon.Texture.Width / 2 - MessageFont.MeasureString(player.CondensedLightPhotons.ToString()).Y / 2), Color.White);
 
                 //Draw Amoeba Count
                 if (You.Amoebas.Count > 0)
                 {
                     spriteBatch.Draw(You.Amoebas[0].Animation[0], new Vector2(view.TitleSafeArea.X + 10, view.TitleSafeArea.Y + 32), player.FillColor);
-                    // AttackCost (20) doubles as the x pixel offset of the amoeba count, so
-                    // changing the price moves the text.
-                    spriteBatch.DrawString(MessageFont, You.Amoebas.Count.ToString(), new Vector2(view.TitleSafeArea.X + AttackCost + You.Amoebas[0].Animation[0].Width, view.TitleSafeArea.Y + 32 + You.Amoebas[0].Animation[0].Height / 2 - MessageFont.MeasureString(You.Amoebas.Count.ToString()).Y / 2), Color.White);
+                    spriteBatch.DrawString(MessageFont, You.Amoebas.Count.ToString(), new Vector2(view.TitleSafeArea.X + 20 + You.Amoebas[0].Animation[0].Width, view.TitleSafeArea.Y + 32 + You.Amoebas[0].Animation[0].Height / 2 - MessageFont.MeasureString(You.Amoebas.Count.ToString()).Y / 2), Color.White);
                 }
 
                 if (player.RangedAmoebaGenerator)
