@@ -190,9 +190,9 @@ namespace Amoeba
             random = new Random();
 
             blankTexture = new Texture2D(Game.GraphicsDevice, 1, 1);
-            Color[] GridColors = new Color[1];
-            GridColors[0] = new Color(255, 255, 255, 255);
-            blankTexture.SetData(GridColors);
+            Color[] BlankPixels = new Color[1];
+            BlankPixels[0] = new Color(255, 255, 255, 255);
+            blankTexture.SetData(BlankPixels);
 
             GenerateRadarCircle();
 
@@ -930,9 +930,9 @@ namespace Amoeba
                 // Spawns on a ring just beyond the screen width (width + 450) around the player,
                 // at a random angle, so new enemies appear off-screen.
                 int distFromCluster = view.Width + 450;
-                float angle2 = random.Next(0, 360) * (float)(Math.PI / 180);
-                angle2 += You.Rotation;
-                other.Position = new Vector2((float)Math.Cos(angle2) * (distFromCluster), (float)Math.Sin(angle2) * (distFromCluster)) + You.Position;
+                float angle = random.Next(0, 360) * (float)(Math.PI / 180);
+                angle += You.Rotation;
+                other.Position = new Vector2((float)Math.Cos(angle) * (distFromCluster), (float)Math.Sin(angle) * (distFromCluster)) + You.Position;
 
                 // OtherBaseChance of 2 gives a 50% chance of a colony. The > 0 guard keeps Next
                 // from throwing if it is set to 0 or below.
@@ -1177,21 +1177,21 @@ namespace Amoeba
                                 if (other.Aggressive || other.PursuingCluster != null)
                                 {
                                     AmoebaCluster secondCluster = null;
-                                    float currCl = 0;
+                                    float closestDistance = 0;
 
                                     secondCluster = You;
-                                    currCl = (You.Position - other.Position).Length();
+                                    closestDistance = (You.Position - other.Position).Length();
 
                                     // Aggressive clusters attack the nearest cluster, which is the
                                     // player unless another non-empty cluster is closer.
                                     for (int o = 0; o < Others.Count; o++)
                                     {
-                                        if (Others[o] != other && (Others[o].Position - other.Position).Length() < currCl)
+                                        if (Others[o] != other && (Others[o].Position - other.Position).Length() < closestDistance)
                                         {
                                             if (Others[o].Amoebas.Count > 0)
                                             {
                                                 secondCluster = Others[o];
-                                                currCl = (Others[o].Position - other.Position).Length();
+                                                closestDistance = (Others[o].Position - other.Position).Length();
                                             }
                                             else if (Others[o].Colony == null || Others[o].Colony.Circs.Count == 0)
                                             {
