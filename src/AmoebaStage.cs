@@ -648,20 +648,20 @@ namespace Amoeba
                             // sharing that seed never fight the player.
                             if (((a.Position - You.Position).Length() < DistanceFromCorner) && (a.Seed != You.Seed))
                             {
-                                int b = a.Poisons;
+                                int rivalPoisons = a.Poisons;
                                 for (int j = 0; j < You.Amoebas.Count; j++)
                                 {
                                     GeneratedAmoeba c = You.Amoebas[j];
                                     if ((a.Position - c.Position).Length() < DistanceFromCorner / 2)
                                     {
-                                        int d = c.Poisons;
+                                        int playerPoisons = c.Poisons;
                                         //Bigger than + padding
                                         if (a.Size < c.Size - c.Size / 5)
                                         {
                                             // A smaller rival still chases if it has enough more
                                             // poisons than the player: one extra poison per 150
                                             // units of area gap. Passive rivals never chase.
-                                            if (b - d > ((c.TotalArea - a.TotalArea) / 150) && !a.Passive)
+                                            if (rivalPoisons - playerPoisons > ((c.TotalArea - a.TotalArea) / 150) && !a.Passive)
                                             {
                                                 a.NotDoingAnything = false;
                                                 Vector2 vel = c.Position - a.Position;
@@ -680,7 +680,7 @@ namespace Amoeba
                                         {
                                             // A larger rival flees if the player holds enough more
                                             // poisons, using the same 150-area rule as above.
-                                            if (d - b > ((a.TotalArea - c.TotalArea) / 150))
+                                            if (playerPoisons - rivalPoisons > ((a.TotalArea - c.TotalArea) / 150))
                                             {
                                                 a.NotDoingAnything = false;
                                                 Vector2 vel = (a.Position - c.Position);
@@ -700,7 +700,7 @@ namespace Amoeba
                                         }
                                         else
                                         {
-                                            if (b > d && !a.Passive)
+                                            if (rivalPoisons > playerPoisons && !a.Passive)
                                             {
                                                 a.NotDoingAnything = false;
                                                 Vector2 vel = c.Position - a.Position;
@@ -1123,10 +1123,9 @@ namespace Amoeba
             }
             else
             {
-                Color Blue = new Color(0, 1, 0);
-                Blue = new Color(random.Next(0, 255) / 255.0f, random.Next(0, 255) / 255.0f, random.Next(0, 255) / 255.0f);
+                Color color = new Color(random.Next(0, 255) / 255.0f, random.Next(0, 255) / 255.0f, random.Next(0, 255) / 255.0f);
                 a = new GeneratedCircle();
-                ((GeneratedCircle)a).Generate(Blue, random, new Rectangle(), this.Game.GraphicsDevice);
+                ((GeneratedCircle)a).Generate(color, random, new Rectangle(), this.Game.GraphicsDevice);
             }
 
             Animations.SizeBounds = restore;
@@ -1134,9 +1133,9 @@ namespace Amoeba
             // An angle in radians from 0 to 6.282, just short of 2π. X and Y radii are drawn
             // separately, so spawn points fall in a roughly elliptical band rather than a true
             // circle.
-            float splinex = random.Next(0, 6283) / 1000.0f;
-            a.Position = new Vector2(random.Next(DistanceFromCorner, DistanceFromCorner * 2) * (float)Math.Sin(splinex),
-                                    random.Next(DistanceFromCorner, DistanceFromCorner * 2) * (float)Math.Cos(splinex)) + You.Position;
+            float angle = random.Next(0, 6283) / 1000.0f;
+            a.Position = new Vector2(random.Next(DistanceFromCorner, DistanceFromCorner * 2) * (float)Math.Sin(angle),
+                                    random.Next(DistanceFromCorner, DistanceFromCorner * 2) * (float)Math.Cos(angle)) + You.Position;
 
             // Each axis gets -1, 0 or 1, plus 0.00001 so the vector is never zero before it is
             // normalized. Speed is therefore always about 1 in one of eight directions, or nearly
@@ -1159,12 +1158,12 @@ namespace Amoeba
             }
             else
             {
-                Color Blue = new Color(random.Next(32, 255) / 255.0f, random.Next(32, 255) / 255.0f, random.Next(32, 255) / 255.0f);
+                Color color = new Color(random.Next(32, 255) / 255.0f, random.Next(32, 255) / 255.0f, random.Next(32, 255) / 255.0f);
             }
 
-            float splinex = random.Next(0, 6283) / 1000.0f;
-            p.Position = new Vector2(random.Next(DistanceFromCorner, DistanceFromCorner * 2) * (float)Math.Sin(splinex),
-                                    random.Next(DistanceFromCorner, DistanceFromCorner * 2) * (float)Math.Cos(splinex)) + You.Position;
+            float angle = random.Next(0, 6283) / 1000.0f;
+            p.Position = new Vector2(random.Next(DistanceFromCorner, DistanceFromCorner * 2) * (float)Math.Sin(angle),
+                                    random.Next(DistanceFromCorner, DistanceFromCorner * 2) * (float)Math.Cos(angle)) + You.Position;
 
             p.velocity = Vector2.Normalize(new Vector2(random.Next(-1, 2) + 0.00001f, random.Next(-1, 2) + 0.00001f));
             return p;
@@ -1177,9 +1176,9 @@ namespace Amoeba
         /// </summary>
         Vector2 GeneratePosition()
         {
-            float splinex = random.Next(0, 6283) / 1000.0f;
-            return new Vector2(random.Next(DistanceFromCorner + 180, DistanceFromCorner * 2 + 180) * (float)Math.Sin(splinex),
-                                    random.Next(DistanceFromCorner + 180, DistanceFromCorner * 2 + 180) * (float)Math.Cos(splinex)) + You.Position;
+            float angle = random.Next(0, 6283) / 1000.0f;
+            return new Vector2(random.Next(DistanceFromCorner + 180, DistanceFromCorner * 2 + 180) * (float)Math.Sin(angle),
+                                    random.Next(DistanceFromCorner + 180, DistanceFromCorner * 2 + 180) * (float)Math.Cos(angle)) + You.Position;
         }
 
         #region GenerateAmoeba
@@ -1212,11 +1211,11 @@ namespace Amoeba
             Vector2[] Positions = new Vector2[2];
             // Diameter of a circle with half the parent's area. For a TotalArea of 20000 the
             // radius is sqrt(10000/π) ≈ 56.4 and the diameter ≈ 112.8.
-            float area = (float)Math.Sqrt(Sender.TotalArea / 2 / Math.PI) * 2;
+            float size = (float)Math.Sqrt(Sender.TotalArea / 2 / Math.PI) * 2;
             // Offset from the parent center along its facing. It is half the diameter scaled by
             // (frames + 1) / frames, which is about 58.3 for 30 frames. The two children sit on
             // opposite sides.
-            Positions[1] = new Vector2(area / 2 * (Sender.Animation.Length - 1 + 2) / Sender.Animation.Length, 0);
+            Positions[1] = new Vector2(size / 2 * (Sender.Animation.Length - 1 + 2) / Sender.Animation.Length, 0);
             Positions[0] = -Positions[1];
             lock (Others)
             {
@@ -1227,7 +1226,7 @@ namespace Amoeba
                 GeneratedAmoeba d = new GeneratedAmoeba(Positions[i], Sender.Seed, Sender.graphics, Sender.Animation.Length, Game.Content);
                 // Rotates the local X offset by the parent's rotation to get world placement.
                 d.Position = new Vector2(Positions[i].X * (float)Math.Cos(Sender.Rotation), Positions[i].X * (float)Math.Sin(Sender.Rotation)) + Sender.Position;
-                d.GenerateComplexAmoebaTakeTwo(Sender.graphics, Sender.Animation.Length, area, true);
+                d.GenerateComplexAmoebaTakeTwo(Sender.graphics, Sender.Animation.Length, size, true);
                 d.Circles = c[i];
                 d.SplitEvent += new GeneratedAmoeba.Split(Others_SplitEvent);
                 lock (Others)
