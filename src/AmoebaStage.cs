@@ -584,8 +584,7 @@ namespace Amoeba
         /// </summary>
         void AmoebaAI()
         {
-            System.Threading.Thread ai = AmoebaAIThread;
-            ai.SetProcessorAffinity(new int[] { 1 });
+            AmoebaAIThread.SetProcessorAffinity(new int[] { 1 });
 
             while (!done)
             {
@@ -966,8 +965,7 @@ namespace Amoeba
         /// </summary>
         void CircleUpdates()
         {
-            System.Threading.Thread t = CircleUpdateThread;
-            t.SetProcessorAffinity(new int[] { 3 });
+            CircleUpdateThread.SetProcessorAffinity(new int[] { 3 });
 
             while (!done)
             {
@@ -1090,8 +1088,7 @@ namespace Amoeba
                 if (Others.Count < AmoebaCount && Goliath == null)
                 {
                     int i = random.Next(0, 100);
-                    int j = random.Next();
-                    GeneratedAmoeba a = GenerateAmoeba(j);
+                    GeneratedAmoeba a = GenerateAmoeba(random.Next());
                     lock (Others)
                     {
                         Others.Add(a);
@@ -1592,9 +1589,8 @@ namespace Amoeba
                                         }
                                         else You.Amoebas[0].RemoveGeneratedCircle((GeneratedCircle)b);
                                         BaseCircles.Add(b);
-                                        float angle = (float)random.Next(0, 628) / 100.00f;
-                                        Vector2 finalpos = new Vector2((float)Math.Cos(angle) * BaseRadius, (float)Math.Sin(angle) * BaseRadius) + BaseLocation;
-                                        b.EndPosition = finalpos;
+                                        float angle = random.Next(0, 628) / 100.00f;
+                                        b.EndPosition = new Vector2((float)Math.Cos(angle) * BaseRadius, (float)Math.Sin(angle) * BaseRadius) + BaseLocation;
                                         Vector2 Direction = b.EndPosition - b.Position;
                                         Direction.Normalize();
                                         b.velocity = Direction * 4;
