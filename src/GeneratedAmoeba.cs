@@ -326,7 +326,7 @@ namespace Amoeba
                     if (SplitAnimations == null) GenerateBinaryFission();
                     // A new random orientation between 0 and 6.28 radians is picked each time a
                     // split starts. SplitAnimations is built only once and then reused.
-                    Random r = new Random(); Rotation = r.Next(0, 314) / 50f; }
+                    Rotation = new Random().Next(0, 314) / 50f; }
                 splitting = value; }
         }
 
@@ -509,7 +509,7 @@ namespace Amoeba
                 Translation[0] += v;
                 // The diameter shrinks linearly from twice StartingSize toward completedsize over
                 // the frames.
-                var CurrentSize = StartingSize * 2 - (StartingSize * 2 - completedsize) * ((float)i / (float)Animation.Length); ;
+                var CurrentSize = StartingSize * 2 - (StartingSize * 2 - completedsize) * ((float)i / Animation.Length);
                 for (int j = 0; j < Translation.Length; j++)
                 {
 
@@ -535,7 +535,7 @@ namespace Amoeba
                                     if (colors[(int)(x + Translation[j].X + (high.High + Translation[j].Y) * SplitAnimations[i].Width)] != FillColor)
                                         colors[(int)(x + Translation[j].X + (high.High + Translation[j].Y) * SplitAnimations[i].Width)] =
                                         new Color((255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f,
-                                    (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * ((float)y / (float)Steps)) / 255f);
+                                    (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * ((float)y / Steps)) / 255f);
                                     high.High--;
                                 }
                             }
@@ -555,7 +555,7 @@ namespace Amoeba
                                     {
                                         colors[(int)(x + Translation[j].X + (high.Low + Translation[j].Y) * SplitAnimations[i].Width)] =
                                         new Color((255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f,
-                                    (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * ((float)y / (float)Steps)) / 255f);
+                                    (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * ((float)y / Steps)) / 255f);
                                     }
                                     high.Low++;
                                 }
@@ -1046,7 +1046,7 @@ namespace Amoeba
                                     colors[(int)(x + t.Width / 2 + (high + t.Height / 2) * t.Width)] =
                                         new Color((Color.White.R * (borderPercent + (1 - borderPercent) / Steps * y)) / 255,
                                     (Color.White.G * (borderPercent + (1 - borderPercent) / Steps * y)) / 255,
-                                    (Color.White.B * (borderPercent + (1 - borderPercent) / Steps * y)) / 255, (Color.White.A * ((float)y / (float)Steps)) / 255);
+                                    (Color.White.B * (borderPercent + (1 - borderPercent) / Steps * y)) / 255, (Color.White.A * ((float)y / Steps)) / 255);
                                     high--;
                                 }
                             }
@@ -1070,7 +1070,7 @@ namespace Amoeba
 
 
                                         c = new Color((Color.White.R * (hyp / distance)) / 255,
-                                    (Color.White.G * (hyp / distance)) / 255, (Color.White.B * (hyp / distance)) / 255, (float)Color.White.A);
+                                    (Color.White.G * (hyp / distance)) / 255, (Color.White.B * (hyp / distance)) / 255, Color.White.A);
                                     }
                                     colors[(int)(x + t.Width / 2 + (y + t.Height / 2) * t.Width)] = c;
                                 }
@@ -1089,7 +1089,7 @@ namespace Amoeba
                                     colors[(int)(x + t.Width / 2 + (high + t.Height / 2) * t.Width)] =
                                         new Color((Color.White.R * (borderPercent + (1 - borderPercent) / Steps * y)) / 255,
                                     (Color.White.G * (borderPercent + (1 - borderPercent) / Steps * y)) / 255, (Color.White.B * (borderPercent + (1 - borderPercent) / Steps * y)) / 255,
-                                    (Color.White.A * ((float)y / (float)Steps)) / 255);
+                                    (Color.White.A * ((float)y / Steps)) / 255);
                                     high++;
                                 }
                             }
@@ -1113,7 +1113,7 @@ namespace Amoeba
 
 
                                         c = new Color((Color.White.R * (hyp / distance)) / 255,
-                                    (Color.White.G * (hyp / distance)) / 255, (Color.White.B * (hyp / distance)) / 255, (float)Color.White.A);
+                                    (Color.White.G * (hyp / distance)) / 255, (Color.White.B * (hyp / distance)) / 255, Color.White.A);
                                     }
                                     colors[(int)(x + t.Width / 2 + (y + t.Height / 2) * t.Width)] = c;
                                 }
@@ -1152,7 +1152,7 @@ namespace Amoeba
 
                 borderPercent = random.Next(40, 80) / 100f;
 
-                FillColor = new Color(random.Next((int)128, (int)256) / 255f, random.Next(128, 256) / 255f,
+                FillColor = new Color(random.Next(128, 256) / 255f, random.Next(128, 256) / 255f,
                                     random.Next(128, 256) / 255f, (float)random.Next(196, 256) / 255);
 
                 fade = true;
@@ -1450,7 +1450,7 @@ namespace Amoeba
                 var completedsize = (float)Math.Sqrt((TotalArea / 2) / Math.PI) * 2;
                 Translation[1] = new Vector2(completedsize / 2f * (currentAnim + 2) / Animation.Length, 0);
                 Translation[0] = -Translation[1];
-                var CurrentSize = size - (size - completedsize) * ((float)currentAnim / (float)Animation.Length); ;
+                var CurrentSize = size - (size - completedsize) * ((float)currentAnim / Animation.Length);
                 x -= Translation[j].X;
                 // X is clamped to the radius of the current half, so the square root never takes a
                 // negative value.
@@ -1491,7 +1491,7 @@ namespace Amoeba
                 var completedsize = (float)Math.Sqrt((TotalArea / 2) / Math.PI) * 2;
                 Translation[1] = new Vector2(completedsize / 2f * (currentAnim + 2) / Animation.Length, 0);
                 Translation[0] = -Translation[1];
-                var CurrentSize = size - (size - completedsize) * ((float)currentAnim / (float)Animation.Length); ;
+                var CurrentSize = size - (size - completedsize) * ((float)currentAnim / Animation.Length);
                 y -= Translation[j].Y;
                 if (Math.Abs(y) > CurrentSize / 2)
                     y = Math.Abs(y) / y * (CurrentSize / 2);
