@@ -1177,10 +1177,10 @@ namespace Amoeba
             {
                 // Cells below 30 borrow the size-30 cache slot and a 60-pixel texture, then get
                 // their real size back.
-                float s1 = size;
+                float realSize = size;
                 size = 30;
                 Animation = GenerateTextures(60, Content);
-                size = s1;
+                size = realSize;
             }
             else Animation = GenerateTextures((int)Size * 2, Content);
             DoneGenerating = true;
@@ -1193,7 +1193,7 @@ namespace Amoeba
         void GenerateRandomCircles()
         {
             int count;
-            var t = 0f;
+            var circleArea = 0f;
 
             count = (int)(TotalArea / 150f);
             var CircleSize = Animations.SizeBounds;
@@ -1221,15 +1221,15 @@ namespace Amoeba
                 }
 
                 Circles.Add(g);
-                t += (float)(Math.Pow((g.Size / 2), 2) * Math.PI);
+                circleArea += (float)(Math.Pow((g.Size / 2), 2) * Math.PI);
             }
             Animations.SizeBounds = CircleSize;
 
             var growth = (this.growth / 12f + 1f) - (float)Math.Sin(Math.PI / 2f) * (this.growth / 2f);
-            // Solves TotalArea for Size with t*3+10 as the target area. The factor 3 makes the
+            // Solves TotalArea for Size with circleArea*3+10 as the target area. The factor 3 makes the
             // body about three times the summed circle area, so the inner circles cover roughly a
             // third of it.
-            Size = (float)(0.63662 * (2.12058 * Math.Sqrt(Math.Pow(growth, 2) + 0.698623 * (t * 3f + 10)) + 0.549779 * growth));
+            Size = (float)(0.63662 * (2.12058 * Math.Sqrt(Math.Pow(growth, 2) + 0.698623 * (circleArea * 3f + 10)) + 0.549779 * growth));
         }
 
         #endregion
@@ -1242,22 +1242,22 @@ namespace Amoeba
             {
                 bool skippedFirst = false;
                 int first = random.Next(0, Circles.Count);
-                int firstArrow = 0;
+                int step = 0;
                 bool done = false;
                 while (!done)
                 {
-                    if (Circles[first + firstArrow].GetType() == typeof(GeneratedCircle))
+                    if (Circles[first + step].GetType() == typeof(GeneratedCircle))
                     {
                         // The first generated circle found is passed over. Only circles larger
                         // than 6 are shrunk.
                         if (!skippedFirst)
                             skippedFirst = true;
-                        else if (Circles[first + firstArrow].Size > 6)
+                        else if (Circles[first + step].Size > 6)
                         {
 
-                            var s = (float)(Math.Pow(Circles[first + firstArrow].Size / 2, 2) * Math.PI -
-                                Math.Pow((Circles[first + firstArrow].Size - .1f) / 2, 2) * Math.PI);
-                            Circles[first + firstArrow].Size -= .1f;
+                            var s = (float)(Math.Pow(Circles[first + step].Size / 2, 2) * Math.PI -
+                                Math.Pow((Circles[first + step].Size - .1f) / 2, 2) * Math.PI);
+                            Circles[first + step].Size -= .1f;
 
                             //Recalc size
                             var growth = (this.growth / 12f + 1f) - (float)Math.Sin(Math.PI / 2f) * (this.growth / 2f);
@@ -1269,15 +1269,15 @@ namespace Amoeba
                             return true;
                         }
                     }
-                    if (firstArrow + first == first - 1)
+                    if (step + first == first - 1)
                     {
                         done = true;
                         continue;
                     }
-                    firstArrow++;
-                    if (first + firstArrow > Circles.Count - 1)
+                    step++;
+                    if (first + step > Circles.Count - 1)
                     {
-                        firstArrow = -first;
+                        step = -first;
                         if (first == 0) done = true;
                     }
                 }
