@@ -206,15 +206,15 @@ namespace Amoeba
                             // keeps the divisor nonzero.
                             for (int y = (int)(Math.Sqrt((Math.Pow(Circ, 2) * Math.Pow(Circ, 2)) * ((Math.Pow(Circ, 2) - (Math.Pow(x, 2))))) / Math.Pow(Circ + .0001f, 2)); y >= 0; y--)
                             {
-                                Vector2 Position = new Vector2(x, y);
+                                Vector2 offset = new Vector2(x, y);
                                 // With equal bounds random.Next returns the lower value, so each
                                 // channel is a deterministic radial gradient.
-                                colors[x + Texture.Width / 2 + (y + Texture.Width / 2) * Texture.Width] = new Color(random.Next((int)(256 - Range * (Position.Length() / Circ)), (int)(256 - Range * (Position.Length() / Circ))) / (256f), random.Next((int)(256 - Range * (Position.Length() / Circ)), (int)(256 - Range * (Position.Length() / Circ))) / (256f), random.Next((int)(256 - Range * (Position.Length() / Circ)), (int)(256 - Range * (Position.Length() / Circ))) / (256f), random.Next((int)(256 - Range * (Position.Length() / Circ)), (int)(256 - Range * (Position.Length() / Circ))) / (256f));
+                                colors[x + Texture.Width / 2 + (y + Texture.Width / 2) * Texture.Width] = new Color(random.Next((int)(256 - Range * (offset.Length() / Circ)), (int)(256 - Range * (offset.Length() / Circ))) / (256f), random.Next((int)(256 - Range * (offset.Length() / Circ)), (int)(256 - Range * (offset.Length() / Circ))) / (256f), random.Next((int)(256 - Range * (offset.Length() / Circ)), (int)(256 - Range * (offset.Length() / Circ))) / (256f), random.Next((int)(256 - Range * (offset.Length() / Circ)), (int)(256 - Range * (offset.Length() / Circ))) / (256f));
                             }
                             for (int y = -(int)(Math.Sqrt((Math.Pow(Circ, 2) * Math.Pow(Circ, 2)) * ((Math.Pow(Circ, 2) - (Math.Pow(x, 2))))) / Math.Pow(Circ + .0001f, 2)); y < 0; y++)
                             {
-                                Vector2 Position = new Vector2(x, y);
-                                colors[x + Texture.Width / 2 + (y + Texture.Width / 2) * Texture.Width] = new Color(random.Next((int)(256 - Range * (Position.Length() / Circ)), (int)(256 - Range * (Position.Length() / Circ))) / (256f), random.Next((int)(256 - Range * (Position.Length() / Circ)), (int)(256 - Range * (Position.Length() / Circ))) / (256f), random.Next((int)(256 - Range * (Position.Length() / Circ)), (int)(256 - Range * (Position.Length() / Circ))) / (256f), random.Next((int)(256 - Range * (Position.Length() / Circ)), (int)(256 - Range * (Position.Length() / Circ))) / (256f));
+                                Vector2 offset = new Vector2(x, y);
+                                colors[x + Texture.Width / 2 + (y + Texture.Width / 2) * Texture.Width] = new Color(random.Next((int)(256 - Range * (offset.Length() / Circ)), (int)(256 - Range * (offset.Length() / Circ))) / (256f), random.Next((int)(256 - Range * (offset.Length() / Circ)), (int)(256 - Range * (offset.Length() / Circ))) / (256f), random.Next((int)(256 - Range * (offset.Length() / Circ)), (int)(256 - Range * (offset.Length() / Circ))) / (256f), random.Next((int)(256 - Range * (offset.Length() / Circ)), (int)(256 - Range * (offset.Length() / Circ))) / (256f));
 
                             }
                         }
@@ -238,12 +238,12 @@ namespace Amoeba
                         for (int x = -Circ; x <= Circ; x++)
                         {
                             int y = (int)(Math.Sqrt((Math.Pow(Circ, 2) * Math.Pow(Circ, 2)) * ((Math.Pow(Circ, 2) - (Math.Pow(x, 2))))) / Math.Pow(Circ + .0001f, 2));
-                            Vector2 Position = new Vector2(x, y);
-                            OddsNEnds.ThickenBoarder(ref colors, x + Texture.Width / 2, y + Texture.Height / 2, new Color((256 - Range * (Position.Length() / Circ)) / 256f, (256 - Range * (Position.Length() / Circ)) / 256f, (256 - Range * (Position.Length() / Circ)) / 256f, (256 - Range * (Position.Length() / Circ)) / 256f), Texture, .5f, 6);
-                            OddsNEnds.ThickenBoarder(ref colors, x + Texture.Width / 2, -y + Texture.Height / 2, new Color((256 - Range * (Position.Length() / Circ)) / 256f, (256 - Range * (Position.Length() / Circ)) / 256f, (256 - Range * (Position.Length() / Circ)) / 256f, (256 - Range * (Position.Length() / Circ)) / 256f), Texture, .5f, 6);
+                            Vector2 offset = new Vector2(x, y);
+                            OddsNEnds.ThickenBoarder(ref colors, x + Texture.Width / 2, y + Texture.Height / 2, new Color((256 - Range * (offset.Length() / Circ)) / 256f, (256 - Range * (offset.Length() / Circ)) / 256f, (256 - Range * (offset.Length() / Circ)) / 256f, (256 - Range * (offset.Length() / Circ)) / 256f), Texture, .5f, 6);
+                            OddsNEnds.ThickenBoarder(ref colors, x + Texture.Width / 2, -y + Texture.Height / 2, new Color((256 - Range * (offset.Length() / Circ)) / 256f, (256 - Range * (offset.Length() / Circ)) / 256f, (256 - Range * (offset.Length() / Circ)) / 256f, (256 - Range * (offset.Length() / Circ)) / 256f), Texture, .5f, 6);
 
-                            colors[x + Texture.Width / 2 + (y + Texture.Width / 2) * Texture.Width] = new Color((256 - Range * (Position.Length() / Circ)) / 256f, (256 - Range * (Position.Length() / Circ)) / 256f, (256 - Range * (Position.Length() / Circ)) / 256f, (256 - Range * (Position.Length() / Circ)) / 256f);
-                            colors[x + Texture.Width / 2 + (-y + Texture.Width / 2) * Texture.Width] = new Color((256 - Range * (Position.Length() / Circ)) / 256f, (256 - Range * (Position.Length() / Circ)) / 256f, (256 - Range * (Position.Length() / Circ)) / 256f, (256 - Range * (Position.Length() / Circ)) / 256f);
+                            colors[x + Texture.Width / 2 + (y + Texture.Width / 2) * Texture.Width] = new Color((256 - Range * (offset.Length() / Circ)) / 256f, (256 - Range * (offset.Length() / Circ)) / 256f, (256 - Range * (offset.Length() / Circ)) / 256f, (256 - Range * (offset.Length() / Circ)) / 256f);
+                            colors[x + Texture.Width / 2 + (-y + Texture.Width / 2) * Texture.Width] = new Color((256 - Range * (offset.Length() / Circ)) / 256f, (256 - Range * (offset.Length() / Circ)) / 256f, (256 - Range * (offset.Length() / Circ)) / 256f, (256 - Range * (offset.Length() / Circ)) / 256f);
                             // The interior is filled with nearly transparent black, leaving a
                             // visible outline only.
                             for (int y2 = -y + 1; y2 < y; y2++)
@@ -355,22 +355,22 @@ namespace Amoeba
                             {
                                 if (!Reversed)
                                 {
-                                    Vector2 Center = Position - c.Position;
-                                    Center = OddsNEnds.NormalizeWithoutNA(Center);
-                                    velocity = Center;
+                                    Vector2 apart = Position - c.Position;
+                                    apart = OddsNEnds.NormalizeWithoutNA(apart);
+                                    velocity = apart;
                                     // Places this circle exactly one combined radius away from c
                                     // along the separating direction.
-                                    Center *= c.Radius + Radius;
-                                    Position = Center + c.Position;
+                                    apart *= c.Radius + Radius;
+                                    Position = apart + c.Position;
                                 }
                                 else
                                     if (!c.Reversed)
                                     {
-                                        Vector2 Center = c.Position - Position;
-                                        Center = OddsNEnds.NormalizeWithoutNA(Center);
-                                        c.velocity = Center;
-                                        Center *= c.Radius + Radius;
-                                        c.Position = Center + Position;
+                                        Vector2 apart = c.Position - Position;
+                                        apart = OddsNEnds.NormalizeWithoutNA(apart);
+                                        c.velocity = apart;
+                                        apart *= c.Radius + Radius;
+                                        c.Position = apart + Position;
                                     }
                             }
                         }
