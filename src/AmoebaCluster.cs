@@ -113,8 +113,7 @@ namespace Amoeba
                 isplayer = value;
                 for (int i = 0; i < Amoebas.Count; i++)
                 {
-                    GeneratedAmoeba a = Amoebas[i];
-                    a.Player = value;
+                    Amoebas[i].Player = value;
                 }
             }
         }
@@ -229,7 +228,7 @@ namespace Amoeba
                 Frame++;
                 Accelerating = false;
             }
-            Vector2 a = Vector2.Zero;
+            Vector2 mean = Vector2.Zero;
             lock (Amoebas)
             {
                 for (int i = 0; i < Amoebas.Count; i++)
@@ -250,9 +249,9 @@ namespace Amoeba
                             {
                                 if (pos - center == Vector2.Zero)
                                     pos = center + new Vector2(1, 1);
-                                Vector2 g2 = pos - center;
-                                g2 = OddsNEnds.NormalizeWithoutNA(g2);
-                                amoeba.MovingPosition = center + g2 * (g.Size + amoeba.Size);
+                                Vector2 apart = pos - center;
+                                apart = OddsNEnds.NormalizeWithoutNA(apart);
+                                amoeba.MovingPosition = center + apart * (g.Size + amoeba.Size);
 
                                 break;
                             }
@@ -272,18 +271,18 @@ namespace Amoeba
                                 amoeba.Position = amoeba.Position - Position + ((amoeba.MovingPosition - (amoeba.Position - Position)) * .1f);
                         amoeba.Update(Position, Vector2.Zero, true, CircleUpdate);
                     }
-                    a += Amoebas[i].Position;
+                    mean += Amoebas[i].Position;
 
                 }
                 // Re-centres the cluster on the mean member position; an empty list divides by
                 // zero here.
-                a /= Amoebas.Count;
+                mean /= Amoebas.Count;
                 for (int i = 0; i < Amoebas.Count; i++)
                 {
-                    Amoebas[i].ParentPos = a;
-                    Amoebas[i].Position = Amoebas[i].Position - a - (a - Position);
+                    Amoebas[i].ParentPos = mean;
+                    Amoebas[i].Position = Amoebas[i].Position - mean - (mean - Position);
                 }
-                Position = a;
+                Position = mean;
             }
             AccelAdjustmentPercent = 0;
             // Only the player's cluster slows by 2% per frame.
@@ -371,8 +370,7 @@ namespace Amoeba
             {
                 int i = random.Next(0, Amoebas.Count);
                 int x = 0;
-                PoisonCircle p = null;
-                p = Amoebas[i].Shoot(direction);
+                PoisonCircle p = Amoebas[i].Shoot(direction);
                 if (p != null)
                     return p;
                 x++;
