@@ -68,7 +68,7 @@ namespace Amoeba
         private List<GeneratedCircle> Generate()
         {
             List<GeneratedCircle> list=new List<GeneratedCircle>();
-            var b = SizeBounds;
+            var previousBounds = SizeBounds;
             // The circle sizes are set to 4 to 12 here, and the previous bounds are put back after
             // the loop.
             SizeBounds = new DualAnswer(4, 12);
@@ -81,7 +81,7 @@ namespace Amoeba
                 p.Y = (float)Math.Sqrt(Math.Pow(Radius, 2) - Math.Pow(p.X, 2));
                 GeneratedCircle g = new GeneratedCircle();
                 // Each colour channel runs from 0.25 to just under 1.
-                Color color=new Color((float)random.Next(64,256)/256f, (float)random.Next(64, 256) / 256f, (float)random.Next(64, 256) / 256f,1);
+                Color color=new Color(random.Next(64,256)/256f, random.Next(64, 256) / 256f, random.Next(64, 256) / 256f,1);
                 g.Generate(color,random, new Rectangle(0, 0, graphics.Viewport.Width, graphics.Viewport.Height), graphics);
                 g.Forward = random.Next(0, 2);
                 if (g.Forward == 0) g.Forward = -1;
@@ -92,7 +92,7 @@ namespace Amoeba
                 g.health = 60;
                 list.Add(g);
             }
-            SizeBounds = b;
+            SizeBounds = previousBounds;
             return list;
         }
     }
