@@ -24,7 +24,7 @@ namespace Amoeba {
 
         public void Draw(SpriteBatch sb) {
             // The origin is the texture centre, so Rotation turns the arrow about its middle.
-            sb.Draw(Texture, new Vector2(Position.X, Position.Y), null, FillColor, Rotation, new Vector2(Texture.Width / 2, Texture.Height / 2), 1, SpriteEffects.None, 0);
+            sb.Draw(Texture, Position, null, FillColor, Rotation, new Vector2(Texture.Width / 2, Texture.Height / 2), 1, SpriteEffects.None, 0);
         }
 
         /// <summary>
@@ -38,7 +38,7 @@ namespace Amoeba {
             for (int x = -width; x < width; x++) {
                 // Alpha is 1 at x = 0 and drops with the fourth root of distance; with width 64, x
                 // = 32 gives 0.
-                float v = 1 - (float)Math.Pow((float)Math.Abs(x) / (float)(width / 2), 0.25f);
+                float v = 1 - (float)Math.Pow((float)Math.Abs(x) / (width / 2), 0.25f);
                 // Column height shrinks 1.66 pixels per step from centre, so with width 64 it goes
                 // negative beyond |x| = 19 and those columns stay empty.
                 int target = (int)(width / 2 - (Math.Abs(x) * 1.66f));
