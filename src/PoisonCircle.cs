@@ -17,9 +17,9 @@ namespace Amoeba
         /// </summary>
         public void Generate(Random random, Vector2 Position, GraphicsDevice graphicsDevice)
         {
-            int z = random.Next(0, 2);
-            if (z == 0) z = -1;
-            Forward = z;
+            int forward = random.Next(0, 2);
+            if (forward == 0) forward = -1;
+            Forward = forward;
             this.Position = Position;
 
             base.Generate(random.Next(), graphicsDevice, new Color(0f, 1f, 0f));
