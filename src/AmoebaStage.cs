@@ -628,8 +628,8 @@ namespace Amoeba
                             // Either way the pass ends here and resumes on the next tick.
                             if ((a.Position - You.Position).Length() > DistanceFromCorner * 4)
                             {
-                                int b = random.Next(0, 4);
-                                if (b == 1 && a.Size < You.Amoebas[0].SizeBounds.High * 2.5f)
+                                int roll = random.Next(0, 4);
+                                if (roll == 1 && a.Size < You.Amoebas[0].SizeBounds.High * 2.5f)
                                     a.Position = GeneratePosition(); //Teleport to the player's area
                                 else
                                 {
@@ -1380,12 +1380,12 @@ namespace Amoeba
         /// </summary>
         public static void LoadEpinephrine(GraphicsDevice g)
         {
-            int r = 40;
+            int diameter = 40;
             Color one = Color.Navy;
             Color two = Color.Green;
-            EpinephrineTex = new Texture2D(g, r + 1, r + 1);
+            EpinephrineTex = new Texture2D(g, diameter + 1, diameter + 1);
             Color[] Data = new Color[EpinephrineTex.Width * EpinephrineTex.Height];
-            int radius = r / 2;
+            int radius = diameter / 2;
             OddsNEnds.DualAnswer offset;
             for (int x = -radius; x <= radius; x++)
             {
