@@ -190,9 +190,9 @@ namespace Amoeba
             random = new Random();
 
             blankTexture = new Texture2D(Game.GraphicsDevice, 1, 1);
-            Color[] GridColors = new Color[1];
-            GridColors[0] = new Color(255, 255, 255, 255);
-            blankTexture.SetData(GridColors);
+            Color[] BlankPixels = new Color[1];
+            BlankPixels[0] = new Color(255, 255, 255, 255);
+            blankTexture.SetData(BlankPixels);
 
             GenerateRadarCircle();
 
@@ -263,8 +263,8 @@ namespace Amoeba
         {
             for (int i = 0; i < player.Ameobas; i++)
             {
-                GeneratedAmoeba amoeba = new GeneratedAmoeba(new Vector2(random.Next(-120, 120), random.Next(-120, 120)), player.AmoebaSeed, Game.GraphicsDevice, AttackCost, Game.Content);
-                amoeba.GenerateComplexAmoebaTakeTwo(Game.GraphicsDevice, AttackCost, 16, false);
+                GeneratedAmoeba amoeba = new GeneratedAmoeba(new Vector2(random.Next(-120, 120), random.Next(-120, 120)), player.AmoebaSeed, Game.GraphicsDevice, 20, Game.Content);
+                amoeba.GenerateComplexAmoebaTakeTwo(Game.GraphicsDevice, 20, 16, false);
                 amoeba.FillColor = player.FillColor;
                 amoeba.Size = 32;
                 // This indexes AmoebaHealths by amoeba. The list must hold at least player.Ameobas
@@ -328,10 +328,10 @@ namespace Amoeba
         {
             // The new amoeba spawns at the offset of a random existing member. This throws if the
             // cluster has no amoebas, because Next(0, 0) returns 0 and indexes an empty list.
-            GeneratedAmoeba youamoeba = new GeneratedAmoeba(You.Amoebas[random.Next(0, You.Amoebas.Count)].Position - You.Position, player.AmoebaSeed, Game.GraphicsDevice, AttackCost, Game.Content);
+            GeneratedAmoeba youamoeba = new GeneratedAmoeba(You.Amoebas[random.Next(0, You.Amoebas.Count)].Position - You.Position, player.AmoebaSeed, Game.GraphicsDevice, 20, Game.Content);
             youamoeba.ParentPos = You.Position;
             youamoeba.FillColor = player.FillColor;
-            youamoeba.GenerateComplexAmoebaTakeTwo(Game.GraphicsDevice, AttackCost, 16, false);
+            youamoeba.GenerateComplexAmoebaTakeTwo(Game.GraphicsDevice, 20, 16, false);
             youamoeba.FillColor = player.FillColor;
             youamoeba.Size = 32;
             youamoeba.Health = player.AmoebaHealth;
@@ -378,7 +378,7 @@ namespace Amoeba
             {
                 int count = 1;
 
-                if (player.AmoebaHealth != 100)
+                if (player.AmoebaHealth != MaxHealth)
                     count++;
                 if (player.MaxAmmo != MaxMaxAmmo && player.RangedAmoebaGenerator)
                     count++;
@@ -396,7 +396,7 @@ namespace Amoeba
                 // chance. rand can therefore reach a value above count − 1.
                 if (rand == 1)
                 {
-                    if (player.AmoebaHealth != 100)
+                    if (player.AmoebaHealth != MaxHealth)
                         Left = "Increase Amoeba Health [" + AmoebaMaxHealthCircCost + " particles and " + AmoebaMaxHealthPhotonCost + " photons]";
                     else
                         rand++;
@@ -541,9 +541,9 @@ namespace Amoeba
                 }
                 if (frmColony.LeftText.StartsWith("Increase Amoeba Health"))
                 {
-                    if (player.CondensedLightPhotons >= 100)
+                    if (player.CondensedLightPhotons >= AmoebaMaxHealthPhotonCost)
                     {
-                        if (player.UsableCircles >= 500)
+                        if (player.UsableCircles >= AmoebaMaxHealthCircCost)
                         {
                             player.CondensedLightPhotons -= AmoebaMaxHealthPhotonCost;
                             player.UsableCircles -= AmoebaMaxHealthCircCost;
@@ -698,7 +698,7 @@ namespace Amoeba
                     {
                         if (player.UsableCircles >= ColonyPoisonRateCircCost)
                         {
-                            player.CondensedLightPhotons -= 300;
+                            player.CondensedLightPhotons -= ColonyPoisonRatePhotonCost;
                             player.UsableCircles -= ColonyPoisonRateCircCost;
                             player.ColonyPoisonRate++;
                             ColonyStatusString = "Colony Poison Rate increased to " + player.ColonyPoisonRate;
@@ -712,9 +712,9 @@ namespace Amoeba
                 }
                 if (frmColony.TopText.StartsWith("Increase Firing Speed"))
                 {
-                    if (player.CondensedLightPhotons >= 300)
+                    if (player.CondensedLightPhotons >= FiringSpeedPhotonCost)
                     {
-                        if (player.UsableCircles >= 1400)
+                        if (player.UsableCircles >= FiringSpeedCircCost)
                         {
                             player.CondensedLightPhotons -= FiringSpeedPhotonCost;
                             player.UsableCircles -= FiringSpeedCircCost;
@@ -746,7 +746,7 @@ namespace Amoeba
                 {
                     if (player.CondensedLightPhotons >= SpeedCost)
                     {
-                        if (You.Speed < 8)
+                        if (You.Speed < MaxSpeed)
                         {
                             // Speed grows in steps of 0.2 while below 8, so the last purchase can
                             // overshoot slightly, e.g. 7.9 → 8.1.
@@ -772,7 +772,7 @@ namespace Amoeba
                 {
                     if (player.CondensedLightPhotons >= DefenseCost)
                     {
-                        if (You.Defense < 15)
+                        if (You.Defense < MaxDefense)
                         {
                             You.Defense += .3f;
                             player.AmoebaDefense = You.Defense;
@@ -791,7 +791,7 @@ namespace Amoeba
                 {
                     if (player.CondensedLightPhotons >= AttackCost)
                     {
-                        if (You.Attack < 10)
+                        if (You.Attack < MaxAttack)
                         {
                             You.Attack += .2f;
                             player.AmoebaAtkStrength = You.Attack;
@@ -930,9 +930,9 @@ namespace Amoeba
                 // Spawns on a ring just beyond the screen width (width + 450) around the player,
                 // at a random angle, so new enemies appear off-screen.
                 int distFromCluster = view.Width + 450;
-                float angle2 = random.Next(0, 360) * (float)(Math.PI / 180);
-                angle2 += You.Rotation;
-                other.Position = new Vector2((float)Math.Cos(angle2) * (distFromCluster), (float)Math.Sin(angle2) * (distFromCluster)) + You.Position;
+                float angle = random.Next(0, 360) * (float)(Math.PI / 180);
+                angle += You.Rotation;
+                other.Position = new Vector2((float)Math.Cos(angle) * (distFromCluster), (float)Math.Sin(angle) * (distFromCluster)) + You.Position;
 
                 // OtherBaseChance of 2 gives a 50% chance of a colony. The > 0 guard keeps Next
                 // from throwing if it is set to 0 or below.
@@ -973,7 +973,7 @@ namespace Amoeba
 
                 for (int i = 0; i < count; i++)
                 {
-                    GeneratedAmoeba new_amoeba = new GeneratedAmoeba(new Vector2(random.Next(-120, 120), random.Next(-120, 120)), Seed, Game.GraphicsDevice, AttackCost, Game.Content);
+                    GeneratedAmoeba new_amoeba = new GeneratedAmoeba(new Vector2(random.Next(-120, 120), random.Next(-120, 120)), Seed, Game.GraphicsDevice, 20, Game.Content);
                     new_amoeba.Health = Health;
                     new_amoeba.Atkstrength = Attack;
                     new_amoeba.Defense = Defense;
@@ -1002,7 +1002,7 @@ namespace Amoeba
                     // cluster.
                     if (i == 0)
                     {
-                        new_amoeba.GenerateComplexAmoebaTakeTwo(Game.GraphicsDevice, AttackCost, 16, false);
+                        new_amoeba.GenerateComplexAmoebaTakeTwo(Game.GraphicsDevice, 20, 16, false);
                         new_amoeba.Size = 32;
                     }
                     else
@@ -1177,21 +1177,21 @@ namespace Amoeba
                                 if (other.Aggressive || other.PursuingCluster != null)
                                 {
                                     AmoebaCluster secondCluster = null;
-                                    float currCl = 0;
+                                    float closestDistance = 0;
 
                                     secondCluster = You;
-                                    currCl = (You.Position - other.Position).Length();
+                                    closestDistance = (You.Position - other.Position).Length();
 
                                     // Aggressive clusters attack the nearest cluster, which is the
                                     // player unless another non-empty cluster is closer.
                                     for (int o = 0; o < Others.Count; o++)
                                     {
-                                        if (Others[o] != other && (Others[o].Position - other.Position).Length() < currCl)
+                                        if (Others[o] != other && (Others[o].Position - other.Position).Length() < closestDistance)
                                         {
                                             if (Others[o].Amoebas.Count > 0)
                                             {
                                                 secondCluster = Others[o];
-                                                currCl = (Others[o].Position - other.Position).Length();
+                                                closestDistance = (Others[o].Position - other.Position).Length();
                                             }
                                             else if (Others[o].Colony == null || Others[o].Colony.Circs.Count == 0)
                                             {
@@ -1757,7 +1757,7 @@ namespace Amoeba
                             {
                                 You.Amoebas.Clear();
                                 player.CondensedLightPhotons = 0;
-                                player.Ameobas = 50;
+                                player.Ameobas = StartingYouCount;
                                 player.RangedAmoebas = 0;
                                 player.AmoebaHealth = 50;
                                 // Health is reset per amoeba, one entry per starting amoeba,
@@ -2013,16 +2013,14 @@ namespace Amoeba
                 {
                     if (IsAttacking)
                     {
-                        // ColonyPoisonFieldPhotonCost (200) is used here as a pixel offset from
-                        // the right edge of the safe area. Changing that price moves these icons.
-                        spriteBatch.Draw(ButtonY, new Rectangle(view.TitleSafeArea.X + view.TitleSafeArea.Width - ColonyPoisonFieldPhotonCost, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 64, 32, 32), Color.White);
+                        spriteBatch.Draw(ButtonY, new Rectangle(view.TitleSafeArea.X + view.TitleSafeArea.Width - 200, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 64, 32, 32), Color.White);
                         spriteBatch.DrawString(MessageFont, "Disengage", new Vector2(view.TitleSafeArea.X + view.TitleSafeArea.Width - 168, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 64), Color.Red);
                     }
                     else
                     {
                         if (AttackingTimeLeft > 0)
                         {
-                            spriteBatch.Draw(ButtonY, new Rectangle(view.TitleSafeArea.X + view.TitleSafeArea.Width - ColonyPoisonFieldPhotonCost, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 64, 32, 32), new Color(Color.White, 0.7f));
+                            spriteBatch.Draw(ButtonY, new Rectangle(view.TitleSafeArea.X + view.TitleSafeArea.Width - 200, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 64, 32, 32), new Color(Color.White, 0.7f));
                             spriteBatch.DrawString(MessageFont, "Attack (" + AttackingTimeLeft + ")", new Vector2(view.TitleSafeArea.X + view.TitleSafeArea.Width - 168, view.TitleSafeArea.Y + view.TitleSafeArea.Height - 64), new Color(Color.White, 0.7f));
                         }
                     }
@@ -2057,18 +2055,16 @@ namespace Amoeba
                 }
 
                 //Circles And Photons
-                spriteBatch.Draw(CircleIcon, new Rectangle(view.TitleSafeArea.X + view.TitleSafeArea.Width - ColonyPoisonFieldPhotonCost, view.TitleSafeArea.Y + 32, 32, 32), player.FillColor);
+                spriteBatch.Draw(CircleIcon, new Rectangle(view.TitleSafeArea.X + view.TitleSafeArea.Width - 200, view.TitleSafeArea.Y + 32, 32, 32), player.FillColor);
                 spriteBatch.DrawString(MessageFont, player.UsableCircles.ToString(), new Vector2(view.TitleSafeArea.X + view.TitleSafeArea.Width - 168, view.TitleSafeArea.Y + 32), Color.White);
-                spriteBatch.Draw(photon.Texture, new Vector2(view.TitleSafeArea.X + view.TitleSafeArea.Width - ColonyPoisonFieldPhotonCost, view.TitleSafeArea.Y + 96), Color.White);
+                spriteBatch.Draw(photon.Texture, new Vector2(view.TitleSafeArea.X + view.TitleSafeArea.Width - 200, view.TitleSafeArea.Y + 96), Color.White);
                 spriteBatch.DrawString(MessageFont, player.CondensedLightPhotons.ToString(), new Vector2(view.TitleSafeArea.X + view.TitleSafeArea.Width - 168, view.TitleSafeArea.Y + 96 + photon.Texture.Width / 2 - MessageFont.MeasureString(player.CondensedLightPhotons.ToString()).Y / 2), Color.White);
 
                 //Draw Amoeba Count
                 if (You.Amoebas.Count > 0)
                 {
                     spriteBatch.Draw(You.Amoebas[0].Animation[0], new Vector2(view.TitleSafeArea.X + 10, view.TitleSafeArea.Y + 32), player.FillColor);
-                    // AttackCost (20) doubles as the x pixel offset of the amoeba count, so
-                    // changing the price moves the text.
-                    spriteBatch.DrawString(MessageFont, You.Amoebas.Count.ToString(), new Vector2(view.TitleSafeArea.X + AttackCost + You.Amoebas[0].Animation[0].Width, view.TitleSafeArea.Y + 32 + You.Amoebas[0].Animation[0].Height / 2 - MessageFont.MeasureString(You.Amoebas.Count.ToString()).Y / 2), Color.White);
+                    spriteBatch.DrawString(MessageFont, You.Amoebas.Count.ToString(), new Vector2(view.TitleSafeArea.X + 20 + You.Amoebas[0].Animation[0].Width, view.TitleSafeArea.Y + 32 + You.Amoebas[0].Animation[0].Height / 2 - MessageFont.MeasureString(You.Amoebas.Count.ToString()).Y / 2), Color.White);
                 }
 
                 if (player.RangedAmoebaGenerator)

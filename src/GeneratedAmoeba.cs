@@ -159,7 +159,7 @@ namespace Amoeba
                 value *= Acceleration;
                 // The limit is checked after scaling by Acceleration. Any value at or above
                 // MaxVelocity is dropped and the old Velocity kept, except at stage 7.
-                if (value.Length() < MaxVelocity || Animations.Stage == 7)
+                if (value.Length() < MaxVelocity || Animations.Stage == GameStage.PursueAndDestroy)
                 {
                     Velocity = value;
                     if (Velocity.Y != 0)
@@ -185,7 +185,7 @@ namespace Amoeba
         {
             get
             {
-                if (Animations.Stage == 7) return acceleration * Speed;
+                if (Animations.Stage == GameStage.PursueAndDestroy) return acceleration * Speed;
                 else return acceleration;
             }
             set
@@ -326,7 +326,7 @@ namespace Amoeba
                     if (SplitAnimations == null) GenerateBinaryFission();
                     // A new random orientation between 0 and 6.28 radians is picked each time a
                     // split starts. SplitAnimations is built only once and then reused.
-                    Random r = new Random(); Rotation = r.Next(0, 314) / 50f; }
+                    Rotation = new Random().Next(0, 314) / 50f; }
                 splitting = value; }
         }
 
@@ -509,7 +509,7 @@ namespace Amoeba
                 Translation[0] += v;
                 // The diameter shrinks linearly from twice StartingSize toward completedsize over
                 // the frames.
-                var CurrentSize = StartingSize * 2 - (StartingSize * 2 - completedsize) * ((float)i / (float)Animation.Length); ;
+                var CurrentSize = StartingSize * 2 - (StartingSize * 2 - completedsize) * ((float)i / Animation.Length);
                 for (int j = 0; j < Translation.Length; j++)
                 {
 
@@ -535,7 +535,7 @@ namespace Amoeba
                                     if (colors[(int)(x + Translation[j].X + (high.High + Translation[j].Y) * SplitAnimations[i].Width)] != FillColor)
                                         colors[(int)(x + Translation[j].X + (high.High + Translation[j].Y) * SplitAnimations[i].Width)] =
                                         new Color((255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f,
-                                    (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * ((float)y / (float)Steps)) / 255f);
+                                    (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * ((float)y / Steps)) / 255f);
                                     high.High--;
                                 }
                             }
@@ -555,7 +555,7 @@ namespace Amoeba
                                     {
                                         colors[(int)(x + Translation[j].X + (high.Low + Translation[j].Y) * SplitAnimations[i].Width)] =
                                         new Color((255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f,
-                                    (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * ((float)y / (float)Steps)) / 255f);
+                                    (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * (borderPercent + (1 - borderPercent) / Steps * y)) / 255f, (255f * ((float)y / Steps)) / 255f);
                                     }
                                     high.Low++;
                                 }
@@ -609,7 +609,7 @@ namespace Amoeba
                 // Non-player cells below 400 are clamped just under the maximum reachable speed.
                 // The setter would otherwise ignore the assignment once the MaxVelocity bound is
                 // crossed.
-                if (Animations.Stage != 7 && velocity.Length() > MaxObtainableVelocity - .4f && Size < 400)
+                if (Animations.Stage != GameStage.PursueAndDestroy && velocity.Length() > MaxObtainableVelocity - .4f && Size < 400)
                     velocity = OddsNEnds.NormalizeWithoutNA(velocity) * ((MaxObtainableVelocity - .4f) / acceleration);
                 ChangedVelocity = Vector2.Zero;
             }
@@ -683,7 +683,7 @@ namespace Amoeba
             {
                 Vector2 v = MovingPosition - position;
                 v = OddsNEnds.NormalizeWithoutNA(v);
-                if (Animations.Stage == 7)
+                if (Animations.Stage == GameStage.PursueAndDestroy)
                     v *= 2;
                 Position = position + v * .01f;
             }
@@ -955,7 +955,7 @@ namespace Amoeba
                     }
                 }
 
-            if (Animations.Stage == 7)
+            if (Animations.Stage == GameStage.PursueAndDestroy)
             {
                 for (int i = 0; i < ShotPoisons.Count; i++)
                 {
@@ -1046,7 +1046,7 @@ namespace Amoeba
                                     colors[(int)(x + t.Width / 2 + (high + t.Height / 2) * t.Width)] =
                                         new Color((Color.White.R * (borderPercent + (1 - borderPercent) / Steps * y)) / 255,
                                     (Color.White.G * (borderPercent + (1 - borderPercent) / Steps * y)) / 255,
-                                    (Color.White.B * (borderPercent + (1 - borderPercent) / Steps * y)) / 255, (Color.White.A * ((float)y / (float)Steps)) / 255);
+                                    (Color.White.B * (borderPercent + (1 - borderPercent) / Steps * y)) / 255, (Color.White.A * ((float)y / Steps)) / 255);
                                     high--;
                                 }
                             }
@@ -1070,7 +1070,7 @@ namespace Amoeba
 
 
                                         c = new Color((Color.White.R * (hyp / distance)) / 255,
-                                    (Color.White.G * (hyp / distance)) / 255, (Color.White.B * (hyp / distance)) / 255, (float)Color.White.A);
+                                    (Color.White.G * (hyp / distance)) / 255, (Color.White.B * (hyp / distance)) / 255, Color.White.A);
                                     }
                                     colors[(int)(x + t.Width / 2 + (y + t.Height / 2) * t.Width)] = c;
                                 }
@@ -1089,7 +1089,7 @@ namespace Amoeba
                                     colors[(int)(x + t.Width / 2 + (high + t.Height / 2) * t.Width)] =
                                         new Color((Color.White.R * (borderPercent + (1 - borderPercent) / Steps * y)) / 255,
                                     (Color.White.G * (borderPercent + (1 - borderPercent) / Steps * y)) / 255, (Color.White.B * (borderPercent + (1 - borderPercent) / Steps * y)) / 255,
-                                    (Color.White.A * ((float)y / (float)Steps)) / 255);
+                                    (Color.White.A * ((float)y / Steps)) / 255);
                                     high++;
                                 }
                             }
@@ -1113,7 +1113,7 @@ namespace Amoeba
 
 
                                         c = new Color((Color.White.R * (hyp / distance)) / 255,
-                                    (Color.White.G * (hyp / distance)) / 255, (Color.White.B * (hyp / distance)) / 255, (float)Color.White.A);
+                                    (Color.White.G * (hyp / distance)) / 255, (Color.White.B * (hyp / distance)) / 255, Color.White.A);
                                     }
                                     colors[(int)(x + t.Width / 2 + (y + t.Height / 2) * t.Width)] = c;
                                 }
@@ -1152,7 +1152,7 @@ namespace Amoeba
 
                 borderPercent = random.Next(40, 80) / 100f;
 
-                FillColor = new Color(random.Next((int)128, (int)256) / 255f, random.Next(128, 256) / 255f,
+                FillColor = new Color(random.Next(128, 256) / 255f, random.Next(128, 256) / 255f,
                                     random.Next(128, 256) / 255f, (float)random.Next(196, 256) / 255);
 
                 fade = true;
@@ -1177,10 +1177,10 @@ namespace Amoeba
             {
                 // Cells below 30 borrow the size-30 cache slot and a 60-pixel texture, then get
                 // their real size back.
-                float s1 = size;
+                float realSize = size;
                 size = 30;
                 Animation = GenerateTextures(60, Content);
-                size = s1;
+                size = realSize;
             }
             else Animation = GenerateTextures((int)Size * 2, Content);
             DoneGenerating = true;
@@ -1193,7 +1193,7 @@ namespace Amoeba
         void GenerateRandomCircles()
         {
             int count;
-            var t = 0f;
+            var circleArea = 0f;
 
             count = (int)(TotalArea / 150f);
             var CircleSize = Animations.SizeBounds;
@@ -1221,15 +1221,15 @@ namespace Amoeba
                 }
 
                 Circles.Add(g);
-                t += (float)(Math.Pow((g.Size / 2), 2) * Math.PI);
+                circleArea += (float)(Math.Pow((g.Size / 2), 2) * Math.PI);
             }
             Animations.SizeBounds = CircleSize;
 
             var growth = (this.growth / 12f + 1f) - (float)Math.Sin(Math.PI / 2f) * (this.growth / 2f);
-            // Solves TotalArea for Size with t*3+10 as the target area. The factor 3 makes the
+            // Solves TotalArea for Size with circleArea*3+10 as the target area. The factor 3 makes the
             // body about three times the summed circle area, so the inner circles cover roughly a
             // third of it.
-            Size = (float)(0.63662 * (2.12058 * Math.Sqrt(Math.Pow(growth, 2) + 0.698623 * (t * 3f + 10)) + 0.549779 * growth));
+            Size = (float)(0.63662 * (2.12058 * Math.Sqrt(Math.Pow(growth, 2) + 0.698623 * (circleArea * 3f + 10)) + 0.549779 * growth));
         }
 
         #endregion
@@ -1242,22 +1242,22 @@ namespace Amoeba
             {
                 bool skippedFirst = false;
                 int first = random.Next(0, Circles.Count);
-                int firstArrow = 0;
+                int step = 0;
                 bool done = false;
                 while (!done)
                 {
-                    if (Circles[first + firstArrow].GetType() == typeof(GeneratedCircle))
+                    if (Circles[first + step].GetType() == typeof(GeneratedCircle))
                     {
                         // The first generated circle found is passed over. Only circles larger
                         // than 6 are shrunk.
                         if (!skippedFirst)
                             skippedFirst = true;
-                        else if (Circles[first + firstArrow].Size > 6)
+                        else if (Circles[first + step].Size > 6)
                         {
 
-                            var s = (float)(Math.Pow(Circles[first + firstArrow].Size / 2, 2) * Math.PI -
-                                Math.Pow((Circles[first + firstArrow].Size - .1f) / 2, 2) * Math.PI);
-                            Circles[first + firstArrow].Size -= .1f;
+                            var s = (float)(Math.Pow(Circles[first + step].Size / 2, 2) * Math.PI -
+                                Math.Pow((Circles[first + step].Size - .1f) / 2, 2) * Math.PI);
+                            Circles[first + step].Size -= .1f;
 
                             //Recalc size
                             var growth = (this.growth / 12f + 1f) - (float)Math.Sin(Math.PI / 2f) * (this.growth / 2f);
@@ -1269,15 +1269,15 @@ namespace Amoeba
                             return true;
                         }
                     }
-                    if (firstArrow + first == first - 1)
+                    if (step + first == first - 1)
                     {
                         done = true;
                         continue;
                     }
-                    firstArrow++;
-                    if (first + firstArrow > Circles.Count - 1)
+                    step++;
+                    if (first + step > Circles.Count - 1)
                     {
-                        firstArrow = -first;
+                        step = -first;
                         if (first == 0) done = true;
                     }
                 }
@@ -1450,7 +1450,7 @@ namespace Amoeba
                 var completedsize = (float)Math.Sqrt((TotalArea / 2) / Math.PI) * 2;
                 Translation[1] = new Vector2(completedsize / 2f * (currentAnim + 2) / Animation.Length, 0);
                 Translation[0] = -Translation[1];
-                var CurrentSize = size - (size - completedsize) * ((float)currentAnim / (float)Animation.Length); ;
+                var CurrentSize = size - (size - completedsize) * ((float)currentAnim / Animation.Length);
                 x -= Translation[j].X;
                 // X is clamped to the radius of the current half, so the square root never takes a
                 // negative value.
@@ -1491,7 +1491,7 @@ namespace Amoeba
                 var completedsize = (float)Math.Sqrt((TotalArea / 2) / Math.PI) * 2;
                 Translation[1] = new Vector2(completedsize / 2f * (currentAnim + 2) / Animation.Length, 0);
                 Translation[0] = -Translation[1];
-                var CurrentSize = size - (size - completedsize) * ((float)currentAnim / (float)Animation.Length); ;
+                var CurrentSize = size - (size - completedsize) * ((float)currentAnim / Animation.Length);
                 y -= Translation[j].Y;
                 if (Math.Abs(y) > CurrentSize / 2)
                     y = Math.Abs(y) / y * (CurrentSize / 2);
